@@ -1,0 +1,12 @@
+using System.Xml.Serialization;
+
+namespace MediationPortal.Services.Models.Payments.R_10046
+{
+    public struct Declarations
+    {
+        /// <summary>
+        /// Namespace for this segment's XML; it must match the schema exactly.
+        /// </summary>
+        public const string SchemaVersion = "http://ereg.egov.bg/segment/R-10046";
+    }
+}
