@@ -6,18 +6,11 @@ using AutoMapper;
 using MediationPortal.RegisterData;
 using MediationPortal.Services.Helpers;
 using MediationPortal.Services.Models;
-using MediationPortal.Services.Models.AccountModels;
-using MediationPortal.Services.Models.ApplicationData;
-using MediationPortal.Services.Models.AttachedDocument;
 using MediationPortal.Services.Models.FormFilingClasses;
 using MediationPortal.Services.Models.MediatorModels;
 using MediationPortal.Services.Models.TrainingOrganizationModels;
 using System.Data.Entity;
-using MediationPortal.Services.Models.ApplicationStatistic;
-using MediationPortal.Services.Models.Organizations;
-using MediationPortal.Services.Models.Records;
 using System.Data.Entity.Core.Objects;
-using MediationPortal.Services.Models.ApplicationForms;
 using Newtonsoft.Json;
 
 namespace MediationPortal.Services.Configuration

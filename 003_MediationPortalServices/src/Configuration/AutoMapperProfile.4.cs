@@ -6,7 +6,7 @@ namespace MediationPortal.Services.Configuration
     using Models.FormFilingClasses;
     using Models.MediatorModels;
     using MediationPortal.Services.Models.MediationCaseModels;
-    using MediationPortal.Services.Helpers.BussinessNomenclatures;
+    using static MediationPortal.Services.Helpers.BussinessNomenclatures;
     using MediationPortal.Services.Helpers;
     using MediationPortal.Services.Models;
 

@@ -7,6 +7,7 @@ namespace MediationPortal.Services.Helpers
     {
         public static readonly int BulgarianCitizen = 1;
         public static readonly int Foreigner = 2;
+        public static readonly int ForeignCitizen = Foreigner;
         public static readonly int LegalEntity = 3;
     }
 }

@@ -1,7 +1,9 @@
 using System;
 
-namespace MediationPortal.Services.Helpers.BussinessNomenclatures
+namespace MediationPortal.Services.Helpers
 {
+    public static partial class BussinessNomenclatures
+    {
     /// <summary>
     /// Guids for workflow actions on an application form. Several pair by meaning with a status in
     /// eApplicationFormStatus but have different values, so an action Guid cannot be used as a
@@ -35,4 +37,5 @@ namespace MediationPortal.Services.Helpers.BussinessNomenclatures
         public static readonly Guid CancelledProcedure = new Guid("E48689C3-38B7-4A94-8CE0-F7ACE44FAA0E");
 
     }
+}
 }

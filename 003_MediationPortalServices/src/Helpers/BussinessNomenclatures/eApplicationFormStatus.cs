@@ -1,7 +1,9 @@
 using System;
 
-namespace MediationPortal.Services.Helpers.BussinessNomenclatures
+namespace MediationPortal.Services.Helpers
 {
+    public static partial class BussinessNomenclatures
+    {
     /// <summary>
     /// Guids for an application form's workflow state. Values are stored with each form, so they
     /// must stay fixed.
@@ -28,4 +30,5 @@ namespace MediationPortal.Services.Helpers.BussinessNomenclatures
         public static readonly Guid RemovingApprovedByEmployee = new Guid("b587095f-5cb1-467d-99fb-552ac7b68cb1");
         public static readonly Guid RemovingApprovedByMinister = new Guid("ab0b39d6-3de1-4e8b-a1e6-379dfe2c3f97");
     }
+}
 }

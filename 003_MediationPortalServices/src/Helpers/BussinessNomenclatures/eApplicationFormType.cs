@@ -1,7 +1,9 @@
 using System;
 
-namespace MediationPortal.Services.Helpers.BussinessNomenclatures
+namespace MediationPortal.Services.Helpers
 {
+    public static partial class BussinessNomenclatures
+    {
     /// <summary>
     /// Form type Guids. These same values are the keys of the eApplicationNotifications entries, so
     /// each one here must stay in step with its notification.
@@ -16,4 +18,5 @@ namespace MediationPortal.Services.Helpers.BussinessNomenclatures
         public static readonly Guid ModifyOrganizationForm = new Guid("34fe56bb-8b7a-4d0d-acfb-dd868e9c0c31");
         public static readonly Guid RemoveOrganizationForm = new Guid("f9cf2d7f-fac2-493e-bd52-5ed37b581934");
     }
+}
 }

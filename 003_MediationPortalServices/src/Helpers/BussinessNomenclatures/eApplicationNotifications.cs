@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
 
-namespace MediationPortal.Services.Helpers.BussinessNomenclatures
+namespace MediationPortal.Services.Helpers
 {
+    public static partial class BussinessNomenclatures
+    {
     /// <summary>
     /// Static catalog of applicant-facing notification texts, one entry per application form type,
     /// keyed by the same Guid as that form type in eApplicationFormType.
@@ -249,4 +251,5 @@ namespace MediationPortal.Services.Helpers.BussinessNomenclatures
         }
     }
 
+}
 }

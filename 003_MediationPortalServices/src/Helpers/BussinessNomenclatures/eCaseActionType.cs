@@ -1,7 +1,9 @@
 using System;
 
-namespace MediationPortal.Services.Helpers.BussinessNomenclatures
+namespace MediationPortal.Services.Helpers
 {
+    public static partial class BussinessNomenclatures
+    {
     /// <summary>
     /// Fixed ids for actions taken on a case. Every entry must stay distinct, since code tells
     /// actions apart only by these values. Changing a value means data holding the old one no
@@ -36,4 +38,5 @@ namespace MediationPortal.Services.Helpers.BussinessNomenclatures
         public static readonly Guid SignInRepresentativeApplicant = new Guid("e715e34d-7783-453c-a83a-3a71e19fbcb5");
         public static readonly Guid SignInRepresentativeRespondingParty = new Guid("b5533b3d-d4da-432e-95ac-7339d4c278eb");
     }
+}
 }

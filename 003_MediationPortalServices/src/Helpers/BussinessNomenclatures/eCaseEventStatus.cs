@@ -1,7 +1,9 @@
 using System;
 
-namespace MediationPortal.Services.Helpers.BussinessNomenclatures
+namespace MediationPortal.Services.Helpers
 {
+    public static partial class BussinessNomenclatures
+    {
     /// <summary>
     /// States of a single case event: awaiting confirmation, confirmed or rejected, a file expected
     /// or received, and ended.
@@ -15,4 +17,5 @@ namespace MediationPortal.Services.Helpers.BussinessNomenclatures
         public static readonly Guid Rejected = new Guid("E9284149-02FC-4E64-A73A-A60309EBAD36");
         public static readonly Guid Ended = new Guid("41CE2736-1DD0-4DF0-A500-0100999C05F1");
     }
+}
 }

@@ -1,7 +1,9 @@
 using System;
 
-namespace MediationPortal.Services.Helpers.BussinessNomenclatures
+namespace MediationPortal.Services.Helpers
 {
+    public static partial class BussinessNomenclatures
+    {
     /// <summary>
     /// Code cannot rely on declaration order here. A Guid carries no meaningful order, so status
     /// checks must test each value by equality.
@@ -17,4 +19,5 @@ namespace MediationPortal.Services.Helpers.BussinessNomenclatures
         public static readonly Guid Terminated = new Guid("0861725c-a615-4da7-b699-dc2e082b9fec");
         public static readonly Guid AgreementReached = new Guid("09bf7f8c-4f1e-4b0f-9832-905811eb6eb4");
     }
+}
 }

@@ -1,7 +1,9 @@
 using System;
 
-namespace MediationPortal.Services.Helpers.BussinessNomenclatures
+namespace MediationPortal.Services.Helpers
 {
+    public static partial class BussinessNomenclatures
+    {
     /// <summary>
     /// Fixed ids of content pages. They cover register, modify and cancel pages for mediators and
     /// training organizations, mediation texts, two privacy declarations, two example agreements
@@ -38,4 +40,5 @@ namespace MediationPortal.Services.Helpers.BussinessNomenclatures
         public static readonly Guid BankInformation =                           new Guid("FADA9C20-0C2C-4534-AD51-6510A181F504");
         public static readonly Guid PaymentWithCode =                            new Guid("D9FD2272-1ED3-45A3-B0D2-B0C630801A5C");
     }
+}
 }

@@ -1,7 +1,9 @@
 using System;
 
-namespace MediationPortal.Services.Helpers.BussinessNomenclatures
+namespace MediationPortal.Services.Helpers
 {
+    public static partial class BussinessNomenclatures
+    {
     /// <summary>
     /// Fixed template ids. Guid cannot be const, so these are static readonly. They cannot serve as
     /// switch case labels or attribute arguments, so compare with == instead.
@@ -30,4 +32,5 @@ namespace MediationPortal.Services.Helpers.BussinessNomenclatures
         public static readonly Guid Certificate_RegisterOrganization = new Guid("8234DB34-DE59-4947-A51F-71B4C813CF88");
         public static readonly Guid Application_Organization = new Guid("2BCBDD93-0F72-439C-800E-480E0F6A210C");
     }
+}
 }

@@ -1,7 +1,9 @@
 using System;
 
-namespace MediationPortal.Services.Helpers.BussinessNomenclatures
+namespace MediationPortal.Services.Helpers
 {
+    public static partial class BussinessNomenclatures
+    {
     /// <summary>
     /// Guids for a mediator's state in the register. They are compared against stored values, so
     /// the literals must not change.
@@ -12,4 +14,5 @@ namespace MediationPortal.Services.Helpers.BussinessNomenclatures
         public static readonly Guid WrittenOff = new Guid("3e422180-f504-4e2a-86ae-dee80fde64db");
         public static readonly Guid Removed = new Guid("0a7e9a44-ad67-435d-a766-e33ebc958f48");
     }
+}
 }

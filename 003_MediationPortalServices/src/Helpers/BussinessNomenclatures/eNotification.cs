@@ -1,7 +1,9 @@
 using System;
 
-namespace MediationPortal.Services.Helpers.BussinessNomenclatures
+namespace MediationPortal.Services.Helpers
 {
+    public static partial class BussinessNomenclatures
+    {
     /// <summary>
     /// One notification kind: its id plus the title and body text for each stage. The properties
     /// have no setters, so a value is fixed once built. default(eNotification) skips the
@@ -91,4 +93,5 @@ namespace MediationPortal.Services.Helpers.BussinessNomenclatures
             this.Execution = _Execution;
         }
     }
+}
 }

@@ -1,7 +1,9 @@
 using System;
 
-namespace MediationPortal.Services.Helpers.BussinessNomenclatures
+namespace MediationPortal.Services.Helpers
 {
+    public static partial class BussinessNomenclatures
+    {
     /// <summary>
     /// Guids for a training organization's state in the register. Stored data refers to these
     /// values.
@@ -12,4 +14,5 @@ namespace MediationPortal.Services.Helpers.BussinessNomenclatures
         public static readonly Guid PendingApproval = new Guid("58d0a5bd-c123-44ce-a08f-dc78bb82c295");
         public static readonly Guid SuspendedActivity = new Guid("cbb27483-46dc-4550-8884-26f6fda9e949");
     }
+}
 }

@@ -1,7 +1,9 @@
 using System;
 
-namespace MediationPortal.Services.Helpers.BussinessNomenclatures
+namespace MediationPortal.Services.Helpers
 {
+    public static partial class BussinessNomenclatures
+    {
     /// <summary>
     /// Guids recorded for user activities: page visits, login and logout. Each value must stay
     /// unique and unchanged, or earlier activity records are lost to queries.
@@ -33,4 +35,5 @@ namespace MediationPortal.Services.Helpers.BussinessNomenclatures
         public static readonly Guid LogOut = new Guid("0a7c3f21-085c-4454-ae89-611c25c4c433");
         public static readonly Guid LogIn = new Guid("cc1ea28a-85bb-4298-ad05-99c85ec7f588");
     }
+}
 }

@@ -1,7 +1,9 @@
 using System;
 
-namespace MediationPortal.Services.Helpers.BussinessNomenclatures
+namespace MediationPortal.Services.Helpers
 {
+    public static partial class BussinessNomenclatures
+    {
     /// <summary>
     /// Role Guids. Unlike its neighbours this class is not static, but it has only static members.
     /// </summary>
@@ -15,4 +17,5 @@ namespace MediationPortal.Services.Helpers.BussinessNomenclatures
         public static readonly Guid EmployeeRegister = new Guid("9bdc369f-e049-4ab8-b0f0-687e98f17125");
 
     }
+}
 }

@@ -1,4 +1,5 @@
 using MediationPortal.Services.Enums;
+using MediationPortal.Services.Models.Others.Correspondent;
 using System;
 using System.Collections.Generic;
 

@@ -65,7 +65,7 @@ namespace MediationPortal.Services.REGIXServices.Implementations
                     statInfoModel.Owners.Add(dataPerson);
                 }
             }
-            return OperationResult<StateOfPayInfoModel>.Success(result: statInfoModel);
+            return OperationResult<StateOfPayInfoModel>.Success(resultObject: statInfoModel);
         }
 
 
@@ -189,7 +189,7 @@ namespace MediationPortal.Services.REGIXServices.Implementations
                 }
             }
 
-            return OperationResult<ActualStateInfoModel>.Success(result: infoModel);
+            return OperationResult<ActualStateInfoModel>.Success(resultObject: infoModel);
         }
 
         public static ServiceRequestData GenerateActualStateRequest(string Eik)

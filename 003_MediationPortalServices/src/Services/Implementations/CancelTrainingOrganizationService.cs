@@ -174,6 +174,10 @@ namespace MediationPortal.Services.Services.Implementations
                 throw new BusinessException("Грешка при прекратяване на дейността на организация", ex);
             }
         }
+        internal override string ExecuteRemoveForm(Guid formGuid)
+        {
+            throw new NotSupportedException();
+        }
 
         /// <summary>
         /// Validation gathers every message before returning, so the user sees all missing

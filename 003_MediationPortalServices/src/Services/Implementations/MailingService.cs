@@ -22,7 +22,7 @@ namespace MediationPortal.Services.Services.Implementations
         private static int PORT = int.Parse(WebConfigurationManager.AppSettings["EMailSMTPPORT"]);
         private static string SENDER = WebConfigurationManager.AppSettings["EMailAddress"];
 
-        public async Task<OperationResult<string>> SendEmail(string body, string subject, List<string> recipients, bool isHTML = false, bool successfulSubmissionMessage = false)
+        public async Task<OperationResult<string>> SendEmail(string body, string subject, List<string> recipients, bool isHTML = false, bool successfulSubmissionMessage = false, bool sendPrivate = false)
         {
             try
             {
@@ -40,7 +40,7 @@ namespace MediationPortal.Services.Services.Implementations
                         // Invalid addresses are only reported, never added. If none are valid, To
                         // stays empty and SendMailAsync throws, which gives the Exception result
                         // below.
-                        message.To.Add(item);
+                        if (sendPrivate) message.Bcc.Add(item); else message.To.Add(item);
                         // This is recorded before the send happens. If sending fails, the whole
                         // list is dropped and only the exception is returned.
                         additionalmessages.Add("Успешно изпратено до: " + item);

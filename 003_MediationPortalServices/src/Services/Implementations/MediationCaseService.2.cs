@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Linq;
 using AutoMapper;
 using MediationPortal.Services.Helpers;
-using MediationPortal.Services.Models.DictionaryModels;
 using MediationPortal.Services.Services.Interfaces;
 using MediationPortal.Services.Models.MediatorModels;
 using System.Data.Entity;

@@ -1,5 +1,4 @@
 using MediationPortal.Services.Helpers;
-using MediationPortal.Services.MediationCases;
 using MediationPortal.Services.Models;
 using MediationPortal.Services.Models.MediationCaseModels;
 using MediationPortal.Services.Models.MediatorModels;
@@ -14,11 +13,7 @@ using System.Data.SqlClient;
 using System.Data.Entity;
 using System.Data.Entity.Infrastructure;
 using System.Text;
-using static MediationPortal.Services.Helpers.PortalUtilities;
-using static MediationPortal.Services.Helpers.GeneralConstants;
 using System.Transactions;
-using static MediationPortal.Services.Helpers.EnumProvider;
-using MediationPortal.Services.Models.FilesModels;
 using System.Security.Claims;
 
 namespace MediationPortal.Services.Services.Implementations
@@ -196,6 +191,44 @@ namespace MediationPortal.Services.Services.Implementations
                     result.Message = "Промените по текста на таксите са запазени";
                     return result;
                 }
+            }
+            catch (Exception ex)
+            {
+                return OperationResult<MediationCaseForm>.Exception(ex);
+            }
+        }
+
+        /// <summary>
+        /// Gives a third person access to the case: the name is split into first and last name,
+        /// the description goes into the case log, and the person gets an access token of its own.
+        /// </summary>
+        public OperationResult<MediationCaseForm> GrantAccessToThirdParty(Guid caseGuid, string name, string description, string RepresentingUserId = null)
+        {
+            try
+            {
+                var mCase = db.tbl_Case.Find(caseGuid);
+                if (mCase == null)
+                {
+                    return OperationResult<MediationCaseForm>.Error("Процедурата не съществува");
+                }
+
+                var names = (name ?? string.Empty).Trim().Split(new[] { ' ' }, 2, StringSplitOptions.RemoveEmptyEntries);
+                db.tbl_CaseThirdPerson.Add(new tbl_CaseThirdPerson
+                {
+                    GUID = Guid.NewGuid(),
+                    CaseGUID = caseGuid,
+                    FirstName = names.Length > 0 ? names[0] : null,
+                    LastName = names.Length > 1 ? names[1] : null,
+                    RepresentingUserId = RepresentingUserId,
+                    AccessToken = Guid.NewGuid()
+                });
+
+                AddLog(caseGuid, BussinessNomenclatures.eCaseActionType.ThirdPartyAccessGrant, description);
+                db.SaveChanges();
+
+                var result = GetForm(caseGuid);
+                result.Message = "Достъпът е предоставен";
+                return result;
             }
             catch (Exception ex)
             {

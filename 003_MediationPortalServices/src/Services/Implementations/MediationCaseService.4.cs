@@ -1,7 +1,5 @@
 using AutoMapper;
 using MediationPortal.Services.Helpers;
-using MediationPortal.Services.Mapper;
-using MediationPortal.Services.Mapper.ExternalAPIModels;
 using MediationPortal.Services.Models;
 using MediationPortal.Services.Models.MediationCaseModels;
 using MediationPortal.Services.Models.MediatorModels;

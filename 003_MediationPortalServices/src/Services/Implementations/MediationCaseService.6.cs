@@ -2,11 +2,8 @@ using AutoMapper;
 using MediationPortal.RegisterData;
 using MediationPortal.Services.Helpers;
 using MediationPortal.Services.Models;
-using MediationPortal.Services.Models.ApplicantModels;
-using MediationPortal.Services.Models.CommonModel;
 using MediationPortal.Services.Models.MediationCaseModels;
 using MediationPortal.Services.Models.MediatorModels;
-using MediationPortal.Services.Models.RespondingPartyModels;
 using MediationPortal.Services.Services.Implementations;
 using MediationPortal.Services.Services.Interfaces;
 using Newtonsoft.Json;
@@ -17,7 +14,6 @@ using System.Data.Entity.Validation;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Threading.Tasks;
-using System.Web.Mvc;
 using System.Xml.Serialization;
 
 namespace MediationPortal.Services.Services.Implementations
@@ -292,7 +288,7 @@ namespace MediationPortal.Services.Services.Implementations
                 await _mailingService.SendEmail("Успешно приета покана за участие в онлайн медиация №:" + mCase.CaseNumber + ", като упълномощено лице на " + sideFullName, "Успешно приета покана за участие в онлайн медиация №:" + mCase.CaseNumber, new List<string> { representativeEmail });
                 await _mailingService.SendEmail("Упълномощеното от Вас лице " + representativeFullName + " прие поканата, която изпратихте до него за участие в онлайн медиация №:" + mCase.CaseNumber, "Упълномощеното лице прие покана за участие в онлайн медиация №:" + mCase.CaseNumber, new List<string> { emailSide });
 
-                return OperationResult<string>.Success("Успешна регистрация на упълномощено лице");
+                return OperationResult<string>.Success(message: "Успешна регистрация на упълномощено лице");
             }
             catch (Exception)
             {
@@ -333,7 +329,7 @@ namespace MediationPortal.Services.Services.Implementations
             db.SaveChanges();
             await _mailingService.SendEmail("Успешно отказахте участие като упълномощено лице на " + sideFullName + " в онлайн медиация №:" + mCase.CaseNumber, "Отказано участие като упълномощено лице в онлайн медиация №:" + mCase.CaseNumber, new List<string> { representativeEmail });
             await _mailingService.SendEmail("Упълномощеното от Вас лице " + representativeFullName + " отказа поканата, която изпратихте до него за участие в онлайн медиация №:" + mCase.CaseNumber, "Отказана покана от упълномощено лице в онлайн медиация №:" + mCase.CaseNumber, new List<string> { emailSide });
-            return OperationResult<string>.Success("Успешно отписване на упълномощено лице");
+            return OperationResult<string>.Success(message: "Успешно отписване на упълномощено лице");
         }
 
         public async Task<OperationResult<MediationCaseForm>> SendRefuseEmailForMediation(Guid caseGuid, Guid respondingPartyAccessToken)

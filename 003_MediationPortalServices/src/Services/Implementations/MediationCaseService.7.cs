@@ -1,21 +1,15 @@
 using AutoMapper;
 using MediationPortal.Services.Helpers;
-using MediationPortal.Services.Helpers.BussinessNomenclatures;
+using static MediationPortal.Services.Helpers.BussinessNomenclatures;
 using MediationPortal.Services.Models.MediationCaseModels;
-using MediationPortal.Services.Models.NomenclatureModels;
 using MediationPortal.Services.Services.Interfaces;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using System.Web.Mvc;
 using System.Data.Entity;
-using MediationPortal.Services.Services.Constants;
-using Environment = MediationPortal.Services.Helpers.Constants.Environment;
-using MediationPortal.Services.Models.NomenclaturItemModels;
 using MediationPortal.RegisterData;
 using System.Data.Entity.SqlServer;
-using MediationPortal.Services.Models.CaseFilterModels;
 using AutoMapper.QueryableExtensions;
 using System.Data.Entity.Core.Objects;
 

@@ -1,12 +1,6 @@
 using AutoMapper;
 using MediationPortal.RegisterData;
 using MediationPortal.Services.Helpers;
-using MediationPortal.Services.Models.CaseModels;
-using MediationPortal.Services.Models.CaseTypes;
-using MediationPortal.Services.Models.CaseTypes.Content;
-using MediationPortal.Services.Models.FamilyCaseModels;
-using MediationPortal.Services.Models.FamilyCaseTypes;
-using MediationPortal.Services.Models.FamilyCaseTypes.Content;
 using MediationPortal.Services.Models.MediationCaseModels;
 using MediationPortal.Services.Services.Interfaces;
 using System;
@@ -43,7 +37,7 @@ namespace MediationPortal.Services.Services.Implementations
             this._userManagementService = userManagementService;
         }
 
-        public OperationResult<MediationCaseForm> GetForm(Guid caseGuid, Guid? respondingPartyAccessToken)
+        public OperationResult<MediationCaseForm> GetForm(Guid caseGuid, Guid? respondingPartyAccessToken = null)
         {
             try
             {
@@ -253,7 +247,7 @@ namespace MediationPortal.Services.Services.Implementations
 
                 var content = new XMLHelper().DeserializeXML<MediationCaseForm>(formCase.FormXML);
 
-                return OperationResult<string>.Success(content.RespondingPartyContactInfo.Email != null ?
+                return OperationResult<string>.Success(resultObject: content.RespondingPartyContactInfo.Email != null ?
                     content.RespondingPartyContactInfo.Email :
                     content.RespondingPartyLegalEntity.EntityContactInfo.Email);
             }
@@ -291,7 +285,7 @@ namespace MediationPortal.Services.Services.Implementations
                     username = users.FirstOrDefault().UserName;
                 }
 
-                return OperationResult<string>.Success(username);
+                return OperationResult<string>.Success(resultObject: username);
             }
             catch (Exception ex)
             {

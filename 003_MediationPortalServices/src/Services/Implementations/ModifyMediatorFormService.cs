@@ -16,7 +16,6 @@ using System.Linq;
 using System.Security;
 using System.Text;
 using DocumentFormat.OpenXml.Office2010.Excel;
-using MediationPortal.Services.Helpers.Logging;
 
 namespace MediationPortal.Services.Services.Implementations
 {

@@ -179,6 +179,10 @@ namespace MediationPortal.Services.Services.Implementations
                 throw new BusinessException("Грешка при нанасяне на промени по обстоятелствата на организация", e);
             }
         }
+        internal override string ExecuteRemoveForm(Guid formGuid)
+        {
+            throw new NotSupportedException();
+        }
 
         /// <summary>
         /// Collects every problem instead of stopping at the first one, so the user sees all

@@ -10,7 +10,6 @@ using System.Collections.Generic;
 using System.Data.Entity;
 using System.Linq;
 using System.Web;
-using System.Web.Mvc;
 
 namespace MediationPortal.Services.Services.Implementations
 {

@@ -386,6 +386,10 @@ namespace MediationPortal.Services.Services.Implementations
                 throw new BusinessException("Грешка при вписването на медиатора в регистъра", ex);
             }
         }
+        internal override string ExecuteRemoveForm(Guid formGuid)
+        {
+            throw new NotSupportedException();
+        }
 
         /// <summary>
         /// Generates a new 11 character reg number from the current date and an ascending three-digit index
@@ -1044,7 +1048,7 @@ namespace MediationPortal.Services.Services.Implementations
             {
                 if (FormExist(id) == false)
                 {
-                    return OperationResult<MediatorPaymentInfoModel>.Error(errorMsg: "Заявлението не съществува");
+                    return OperationResult<MediatorPaymentInfoModel>.Error(errorMessage: "Заявлението не съществува");
                 }
 
                 var application = db.tbl_ApplicationForm.Where(x => x.GUID == id).FirstOrDefault();
@@ -1186,7 +1190,7 @@ namespace MediationPortal.Services.Services.Implementations
             }
             catch (Exception ex)
             {
-                return OperationResult<PaymentApplicationPublicInfo>.Error(errorMsg: "Възникна грешка при извличане на данни за плащане");
+                return OperationResult<PaymentApplicationPublicInfo>.Error(errorMessage: "Възникна грешка при извличане на данни за плащане");
             }
         }
 
@@ -1197,12 +1201,12 @@ namespace MediationPortal.Services.Services.Implementations
             {
                 if (!FormExist(formGuid))
                 {
-                    return OperationResult<RegisterMediatorForm>.Error(errorMsg: "Формата не съществува");
+                    return OperationResult<RegisterMediatorForm>.Error(errorMessage: "Формата не съществува");
                 }
                 var dbEntry = db.tbl_ApplicationForm.Find(formGuid);
                 if(dbEntry == null)
                 {
-                    return OperationResult<RegisterMediatorForm>.Error(errorMsg: "Несъществуващо заявление");
+                    return OperationResult<RegisterMediatorForm>.Error(errorMessage: "Несъществуващо заявление");
                 }
 
                 var xmlHelper = new XMLHelper();
@@ -1249,7 +1253,7 @@ namespace MediationPortal.Services.Services.Implementations
             }
             catch (Exception ex)
             {
-                return OperationResult<RegisterMediatorForm>.Error(errorMsg: "Възникна грешка при изпращане на сертификата");
+                return OperationResult<RegisterMediatorForm>.Error(errorMessage: "Възникна грешка при изпращане на сертификата");
             }
             
         }

@@ -188,6 +188,10 @@ namespace MediationPortal.Services.Services.Implementations
                 throw new BusinessException("Грешка при вписването на организация в регистъра", ex);
             }
         }
+        internal override string ExecuteRemoveForm(Guid formGuid)
+        {
+            throw new NotSupportedException();
+        }
 
         internal override OperationResult<RegisterOrganizationForm> ValidateForm(Guid formGuid)
         {

@@ -84,7 +84,7 @@ namespace MediationPortal.Services.Services.Implementations
         /// when the case has a non-primary tbl_CaseMediator row for it, and otherwise it is the
         /// plain user info.
         /// </summary>
-        public OperationResult<UserInfo> GetCurrentUserInfo(Guid? caseGuid, Guid? primaryMediatorGuid, string userId)
+        public OperationResult<UserInfo> GetCurrentUserInfo(Guid? caseGuid, Guid? primaryMediatorGuid = null, string userId = null)
         {
             try
             {
@@ -441,7 +441,7 @@ namespace MediationPortal.Services.Services.Implementations
         {
             string mediatorEGN = this.db.tbl_MediatorRevision.Where(x => x.MediatorGUID == id).Include(x => x.tbl_Person).FirstOrDefault().tbl_Person.EGN;
 
-            return OperationResult<string>.Success(this.db.AspNetUsers.Where(x => x.EGN == mediatorEGN).FirstOrDefault().Id);
+            return OperationResult<string>.Success(resultObject: this.db.AspNetUsers.Where(x => x.EGN == mediatorEGN).FirstOrDefault().Id);
         }
 
         public bool hasUserAttachments(string id)

@@ -8,7 +8,7 @@ namespace MediationPortal.Services.Services.Interfaces
     public interface IMailingService
     {
         bool IsValidEmail(string strIn);
-        Task<OperationResult<string>> SendEmail(string body, string subject, List<string> recipients, bool isHTML, bool successfulSubmissionMessage);
+        Task<OperationResult<string>> SendEmail(string body, string subject, List<string> recipients, bool isHTML = false, bool successfulSubmissionMessage = false, bool sendPrivate = false);
         /// <summary>
         /// The dictionary maps each recipient to their own content.
         /// </summary>

@@ -16,7 +16,7 @@ namespace MediationPortal.Services.Services.Interfaces
         /// respondingPartyAccessToken is nullable, so the form can be read both with and without a
         /// responding-party token.
         /// </summary>
-        OperationResult<MediationCaseForm> GetForm(Guid caseGuid, Guid? respondingPartyAccessToken);
+        OperationResult<MediationCaseForm> GetForm(Guid caseGuid, Guid? respondingPartyAccessToken = null);
         OperationResult<string> GetRespondingPartyEmail(Guid caseGuid, Guid? respondingPartyAccessToken);
         OperationResult<string> GetRespondingPartyUserName(Guid caseGuid, Guid? respondingPartyAccessToken);
         /// <summary>

@@ -17,7 +17,7 @@ namespace MediationPortal.Services.Services.Interfaces
         /// <summary>
         /// The case and primary mediator Guids are both nullable.
         /// </summary>
-        OperationResult<UserInfo> GetCurrentUserInfo(Guid? caseGuid, Guid? primaryMediatorGuid, string userId);
+        OperationResult<UserInfo> GetCurrentUserInfo(Guid? caseGuid, Guid? primaryMediatorGuid = null, string userId = null);
         /// <summary>
         /// These checks return a bool, not an OperationResult.
         /// </summary>
