@@ -1,7 +1,5 @@
 using MediationPortal.Services.Helpers;
 using System.Net.Http;
-using System.Web.Http;
-using System.Web.Http.Controllers;
 using System.Web.Mvc;
 using ActionFilterAttribute = System.Web.Mvc.ActionFilterAttribute;
 using HttpResponseMessage = System.Net.Http.HttpResponseMessage;

@@ -1,4 +1,3 @@
-using MediationPortal.Helpers;
 using MediationPortal.Web.Controllers;
 using System;
 using System.Web;

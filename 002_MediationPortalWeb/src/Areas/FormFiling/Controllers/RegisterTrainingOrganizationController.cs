@@ -12,15 +12,12 @@ using System.Xml.Serialization;
 using MediationPortal.Services.Helpers;
 using MediationPortal.Services.Models;
 using MediationPortal.Services.Models.FormFilingClasses;
-using MediationPortal.Services.Queries;
-using MediationPortal.Services.Queries.Interfaces;
 using MediationPortal.Services.Services.Interfaces;
 using MediationPortal.Web.App_Start;
 using MediationPortal.Web.Helpers;
 using MediationPortal.Web.Helpers.ActionFilters;
 using MediationPortal.Web.Models;
 using MediationPortal.Services.REGIXServices.Interfaces;
-using Reporting.BussinessNomenclatures;
 using MediationPortal.Services.Models.TrainingOrganizationModels;
 using MediationPortal.Services.Models.REGIXModels;
 

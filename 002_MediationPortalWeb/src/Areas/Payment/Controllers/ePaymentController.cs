@@ -6,7 +6,6 @@ using MediationPortal.Services.Services.Interfaces;
 using System.Data.Entity;
 using System.Web.Mvc;
 using System;
-using MediationPortal.Services.Services.Services;
 using System.Web;
 using System.Threading.Tasks;
 

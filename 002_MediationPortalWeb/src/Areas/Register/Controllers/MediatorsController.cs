@@ -1,4 +1,3 @@
-using MediationPortal.Services.Contracts;
 using MediationPortal.Services.Services.Interfaces;
 using System;
 using System.Web.Mvc;

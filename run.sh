@@ -1,0 +1,60 @@
+#!/usr/bin/env bash
+# The Mediation Portal's commands.
+#   ./run.sh build          build the solution (the site's assemblies go to 002_MediationPortalWeb/src/bin)
+#   ./run.sh start [PORT]   build, then serve the site on 127.0.0.1:PORT (8080) and print its address
+#   ./run.sh stop [PORT]    stop what start started
+#   ./run.sh test           build and run the tests (they start the site themselves)
+set -euo pipefail
+cd "$(dirname "$0")"
+ROOT="$PWD"
+SITE="$ROOT/002_MediationPortalWeb/src"
+RUNDIR="$ROOT/.run"
+
+build() {
+    dotnet build "$ROOT/MediationPortal.sln" -nologo -v q -clp:ErrorsOnly
+}
+
+start() {
+    local port="${1:-8080}"
+    local fcgi=$(( port + 1000 )) dir="$RUNDIR/$port"
+    mkdir -p "$dir"
+    stop "$port" || true
+    # Mono's ASP.NET server (the FastCGI one of the xsp family) behind nginx on loopback.
+    MONO_IOMAP=all nohup fastcgi-mono-server4 /applications=/:"$SITE" /socket=tcp:127.0.0.1:$fcgi \
+        > "$dir/site.log" 2>&1 &
+    echo $! > "$dir/site.pid"
+    sed -e "s#@PORT@#$port#g" -e "s#@FCGI@#$fcgi#g" -e "s#@DIR@#$dir#g" "$ROOT/nginx.conf.in" > "$dir/nginx.conf"
+    nginx -c "$dir/nginx.conf"
+    for _ in $(seq 1 60); do
+        if curl -s -o /dev/null "http://127.0.0.1:$port/Home/Index"; then break; fi
+        sleep 1
+    done
+    echo "Mediation Portal: http://127.0.0.1:$port/"
+}
+
+stop() {
+    local dir="$RUNDIR/${1:-8080}"
+    [ -f "$dir/nginx.pid" ] && kill "$(cat "$dir/nginx.pid")" 2>/dev/null || true
+    [ -f "$dir/site.pid" ] && kill "$(cat "$dir/site.pid")" 2>/dev/null || true
+    rm -f "$dir/nginx.pid" "$dir/site.pid"
+}
+
+runtests() {
+    build
+    local runner
+    runner=$(ls "${NUGET_PACKAGES:-$HOME/.nuget/packages}"/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe)
+    mkdir -p "$RUNDIR"
+    local rc=0
+    MONO_IOMAP=all mono "$runner" "$ROOT/tests/MediationPortal.Tests/bin/MediationPortal.Tests.dll" -noshadow \
+        -xml "$RUNDIR/tests.xml" || rc=$?
+    python3 -c 'import sys,xml.etree.ElementTree as E; a=E.parse(sys.argv[1]).getroot().find("assembly"); print("%s passed, %s failed" % (a.get("passed"), int(a.get("failed"))+int(a.get("errors","0"))))' "$RUNDIR/tests.xml" || true
+    return $rc
+}
+
+case "${1:-}" in
+    build) build ;;
+    start) build; start "${2:-8080}" ;;
+    stop) stop "${2:-8080}" ;;
+    test) runtests ;;
+    *) sed -n '2,6p' "$0"; exit 2 ;;
+esac
