@@ -167,12 +167,12 @@ namespace MediationPortal.Web.Areas.FormFiling.Controllers
 
                     if (currUser != null)
                     {
-                        SignInManager.SignIn(new ApplicationUser() { Id = currUser.Id, UserName = egn }, isPersistent: false, shouldLockout: false);
+                        SignInManager.SignIn(new ApplicationUser() { Id = currUser.Id, UserName = egn }, isPersistent: false, rememberBrowser: false);
                         return true;
                     }
                     else if (checkEmailAdress != null)
                     {
-                        SignInManager.SignIn(new ApplicationUser() { Id = checkEmailAdress.Id, UserName = egn }, isPersistent: false, shouldLockout: false);
+                        SignInManager.SignIn(new ApplicationUser() { Id = checkEmailAdress.Id, UserName = egn }, isPersistent: false, rememberBrowser: false);
                         return true;
                     }
                     else
@@ -193,7 +193,7 @@ namespace MediationPortal.Web.Areas.FormFiling.Controllers
                         {
                             UserManager.RemoveFromRoles(newUser.Id, UserManager.GetRoles(newUser.Id).ToArray());
                             UserManager.AddToRole(newUser.Id, "Потребител");
-                            SignInManager.SignIn(newUser, isPersistent: false, shouldLockout: false);
+                            SignInManager.SignIn(newUser, isPersistent: false, rememberBrowser: false);
                             return true;
                         }
 

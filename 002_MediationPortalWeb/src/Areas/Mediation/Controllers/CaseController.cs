@@ -4,6 +4,7 @@ using MediationPortal.Services.Models;
 using MediationPortal.Services.Models.MediationCaseModels;
 using MediationPortal.Services.Models.REGIXModels;
 using MediationPortal.Services.REGIXServices.Interfaces;
+using RepresentativePerson = MediationPortal.Services.Models.MediationCaseModels.RepresentativePerson;
 using MediationPortal.Web.Controllers;
 using MediationPortal.Web.Models;
 using Microsoft.AspNet.Identity;
