@@ -26,7 +26,7 @@ start() {
     sed -e "s#@PORT@#$port#g" -e "s#@FCGI@#$fcgi#g" -e "s#@DIR@#$dir#g" "$ROOT/nginx.conf.in" > "$dir/nginx.conf"
     nginx -c "$dir/nginx.conf"
     for _ in $(seq 1 60); do
-        if curl -s -o /dev/null "http://127.0.0.1:$port/Home/Index"; then break; fi
+        if curl -sf -o /dev/null "http://127.0.0.1:$port/Home/Index"; then break; fi
         sleep 1
     done
     echo "Mediation Portal: http://127.0.0.1:$port/"

@@ -1,16 +1,19 @@
 using System.Web;
 using System.Web.Mvc;
 using System.Web.Routing;
+using MediationPortal.Web.App_Start;
 
 namespace MediationPortal.Web
 {
     /// <summary>
-    /// The web application: registers the areas, the attribute routes and the default route.
+    /// The web application: sets the dependency resolver, registers the areas, the attribute routes and the default
+    /// route.
     /// </summary>
     public class MvcApplication : HttpApplication
     {
         protected void Application_Start()
         {
+            DependencyResolver.SetResolver(new DependencyConfig());
             AreaRegistration.RegisterAllAreas();
             RegisterRoutes(RouteTable.Routes);
         }
