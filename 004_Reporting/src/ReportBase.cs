@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
-using System.Data.Common;
+using System.Data.Entity;
 using System.Linq;
 using MediationPortal.RegisterData;
 
@@ -22,13 +22,10 @@ namespace Reporting.Models.Reports
             {
                 ReportDefinitionProperties = db.tbl_ReportDefinition.Single(r => r.ReportDefinitionID == reportDefinitionId);
                 ReportFilters = db.tbl_ReportDefinitionToReportFilterId
+                    .Include(f => f.tbl_ReportFilters)
                     .Where(f => f.ReportDefinitionID == reportDefinitionId)
                     .OrderBy(f => f.FilterOrderNumber)
                     .ToList();
-                foreach (var filter in ReportFilters)
-                {
-                    filter.tbl_ReportFilters = db.tbl_ReportFilters.Find(filter.ReportFilterID);
-                }
             }
         }
 

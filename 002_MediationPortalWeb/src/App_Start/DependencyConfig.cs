@@ -45,9 +45,10 @@ namespace MediationPortal.Web.App_Start
             {
                 return null;
             }
-            if (items != null)
+            var perRequest = items != null && !typeof(IController).IsAssignableFrom(concrete);
+            if (perRequest)
             {
-                // Marks the type as under construction, so a cycle gets null rather than recursing.
+                // Marks the service as under construction, so a cycle gets null rather than recursing.
                 items[key] = null;
             }
             var constructor = concrete.GetConstructors()
@@ -55,7 +56,7 @@ namespace MediationPortal.Web.App_Start
                 .OrderByDescending(c => c.GetParameters().Length)
                 .First();
             var instance = constructor.Invoke(constructor.GetParameters().Select(p => GetService(p.ParameterType)).ToArray());
-            if (items != null && !typeof(IController).IsAssignableFrom(concrete))
+            if (perRequest)
             {
                 items[key] = instance;
             }
