@@ -2,11 +2,12 @@ using System.Web;
 using System.Web.Mvc;
 using System.Web.Routing;
 using MediationPortal.Web.App_Start;
+using MediationPortal.Web.Helpers.ActionFilters;
 
 namespace MediationPortal.Web
 {
     /// <summary>
-    /// The web application: sets the dependency resolver, registers the areas, the attribute routes and the default
+    /// The web application: sets the dependency resolver, registers the areas, the global filters, the attribute routes and the default
     /// route.
     /// </summary>
     public class MvcApplication : HttpApplication
@@ -15,6 +16,10 @@ namespace MediationPortal.Web
         {
             DependencyResolver.SetResolver(new DependencyConfig());
             AreaRegistration.RegisterAllAreas();
+            // AppContextFilter first: ActivityTracker and AllowedAction read CustomAppContext.Current.
+            GlobalFilters.Filters.Add(new AppContextFilter());
+            GlobalFilters.Filters.Add(new ActivityTracker());
+            GlobalFilters.Filters.Add(new OperationResultExceptionFilter());
             RegisterRoutes(RouteTable.Routes);
         }
 

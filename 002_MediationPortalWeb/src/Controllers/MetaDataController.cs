@@ -4,7 +4,7 @@ using MediationPortal.Services.Services.Interfaces;
 
 namespace MediationPortal.Web.Controllers {
 
-    [Route("api/[controller]/[action]")]
+    [Route("api/MetaData/{action}")]
     public class MetaDataController : BaseController {
         private readonly IMetaDataService _metadataService;
 

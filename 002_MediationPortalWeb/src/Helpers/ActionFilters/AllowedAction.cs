@@ -42,7 +42,7 @@ namespace MediationPortal.Web.Helpers.ActionFilters
             if (!resutl.Any())
             {
                 filterContext.Result = new RedirectToRouteResult(
-                    new RouteValueDictionary { { "controller", "Home" }, { "action", "Error" } });
+                    new RouteValueDictionary { { "area", "" }, { "controller", "Home" }, { "action", "Error" } });
             }
 
             base.OnActionExecuting(filterContext);

@@ -8,7 +8,7 @@ namespace MediationPortal.Web.Helpers.ActionFilters
     public class OperationResultExceptionFilter : ActionFilterAttribute
     {
         /// <summary>
-        /// Logs the exception carried by an OperationResult&lt;T&gt; with Type Error that a
+        /// Logs the exception carried by an OperationResult&lt;T&gt; with Type Exception that a
         /// controller returns inside a JsonResult, even though the request itself completed.
         /// </summary>
         public override void OnActionExecuted(ActionExecutedContext filterContext)
@@ -23,7 +23,7 @@ namespace MediationPortal.Web.Helpers.ActionFilters
                 if (res.Data != null && res.Data.GetType().Name == "OperationResult`1")
                 {
                     var dataType = res.Data;
-                    if ((ResultType)dataType.GetType().GetProperty("Type").GetValue(dataType, null) == ResultType.Error)
+                    if ((ResultType)dataType.GetType().GetProperty("Type").GetValue(dataType, null) == ResultType.Exception)
                     {
                         var ex = (Exception)dataType.GetType().GetProperty("exception").GetValue(dataType, null);
                         try

@@ -100,7 +100,7 @@ namespace MediationPortal.Web.Areas.FormFiling.Controllers
             {
                 return RedirectToAction("Create", new { NotSigned = "1" });
             }
-            return View("/Home/Error");
+            return View("~/Views/Home/Error.cshtml");
         }
 
         [AllowAnonymous]

@@ -122,7 +122,7 @@ namespace MediationPortal.Web.Areas.FormFiling.Controllers
             }
             else
             {
-                return View("/Home/Error");
+                return View("~/Views/Home/Error.cshtml");
 
             }
 

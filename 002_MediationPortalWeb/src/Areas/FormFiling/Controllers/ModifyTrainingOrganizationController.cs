@@ -128,7 +128,7 @@ namespace MediationPortal.Web.Areas.FormFiling.Controllers
                 return RedirectToAction("Create", new { organizationTypeValue = "1" });
             }
 
-            return View("/Home/Error");
+            return View("~/Views/Home/Error.cshtml");
         }
 
         [AllowAnonymous]

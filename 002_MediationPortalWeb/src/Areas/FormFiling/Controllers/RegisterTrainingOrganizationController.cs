@@ -110,7 +110,7 @@ namespace MediationPortal.Web.Areas.FormFiling.Controllers
             {
                 return RedirectToAction("Create", new { param = "1" });
             }
-            return View("/Home/Error");
+            return View("~/Views/Home/Error.cshtml");
         }
 
         #endregion

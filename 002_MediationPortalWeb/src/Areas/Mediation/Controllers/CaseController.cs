@@ -94,7 +94,7 @@ namespace MediationPortal.Web.Areas.Mediation.Controllers
             }
             else
             {
-                return View("/Home/Error");
+                return View("~/Views/Home/Error.cshtml");
             }
         }
 
@@ -242,7 +242,7 @@ namespace MediationPortal.Web.Areas.Mediation.Controllers
             }
             else
             {
-                return View("/Home/Error");
+                return View("~/Views/Home/Error.cshtml");
             }
 
         }
