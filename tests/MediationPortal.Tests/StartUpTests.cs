@@ -16,6 +16,14 @@ namespace MediationPortal.Tests
         }
 
         [Fact]
+        public void UnknownControllerIsNotFound()
+        {
+            var response = site.Client.GetAsync("NoSuchController/Index").Result;
+
+            Assert.Equal(HttpStatusCode.NotFound, response.StatusCode);
+        }
+
+        [Fact]
         public void AreaActionAnswersWithItsViewInTheLayout()
         {
             var response = site.Client.GetAsync("Register/Mediators/Index").Result;
