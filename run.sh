@@ -1,7 +1,8 @@
 #!/usr/bin/env bash
 # The Mediation Portal's commands.
 #   ./run.sh build          build the solution (the site's assemblies go to 002_MediationPortalWeb/src/bin)
-#   ./run.sh start [PORT]   build, then serve the site on 127.0.0.1:PORT (8080) and print its address
+#   ./run.sh start [PORT]   build, start PostgreSQL (schema and seed when new), then serve the site on
+#                           127.0.0.1:PORT (8080) and print its address
 #   ./run.sh stop [PORT]    stop what start started
 #   ./run.sh test           build and run the tests (they start the site themselves)
 set -euo pipefail
@@ -14,11 +15,26 @@ build() {
     dotnet build "$ROOT/MediationPortal.sln" -nologo -v q -clp:ErrorsOnly
 }
 
+database() {
+    # PostgreSQL (Debian's cluster 15/main) with the portal's role and database; schema and seed when new.
+    pg_lsclusters -h | grep -q online || pg_ctlcluster 15 main start
+    local psql="runuser -u postgres -- psql -qAt -v ON_ERROR_STOP=1"
+    $psql -c "SELECT 1 FROM pg_roles WHERE rolname = 'mediationportal'" | grep -q 1 ||
+        $psql -c "CREATE ROLE mediationportal LOGIN PASSWORD 'mediationportal'"
+    if ! $psql -c "SELECT 1 FROM pg_database WHERE datname = 'mediationportal'" | grep -q 1; then
+        $psql -c "CREATE DATABASE mediationportal OWNER mediationportal ENCODING 'UTF8' TEMPLATE template0"
+        $psql -d mediationportal -c "CREATE EXTENSION citext"
+        PGPASSWORD=mediationportal PGOPTIONS="-c client_min_messages=warning" psql -qAt -v ON_ERROR_STOP=1 -h 127.0.0.1 -U mediationportal -d mediationportal \
+            -f "$ROOT/001_MediationPortalRegisterData/sql/schema.sql" -f "$ROOT/001_MediationPortalRegisterData/sql/seed.sql"
+    fi
+}
+
 start() {
     local port="${1:-8080}"
     local fcgi=$(( port + 1000 )) dir="$RUNDIR/$port"
     mkdir -p "$dir"
     stop "$port" || true
+    database
     # Mono's ASP.NET server (the FastCGI one of the xsp family) behind nginx on loopback.
     MONO_IOMAP=all nohup fastcgi-mono-server4 /applications=/:"$SITE" /socket=tcp:127.0.0.1:$fcgi \
         > "$dir/site.log" 2>&1 &
@@ -56,5 +72,5 @@ case "${1:-}" in
     start) build; start "${2:-8080}" ;;
     stop) stop "${2:-8080}" ;;
     test) runtests ;;
-    *) sed -n '2,6p' "$0"; exit 2 ;;
+    *) sed -n '2,7p' "$0"; exit 2 ;;
 esac

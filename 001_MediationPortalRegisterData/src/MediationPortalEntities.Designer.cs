@@ -12,7 +12,7 @@ namespace MediationPortal.RegisterData
     
         protected override void OnModelCreating(DbModelBuilder modelBuilder)
         {
-            throw new UnintentionalCodeFirstException();
+            MapModel(modelBuilder);
         }
     
         public virtual DbSet<log_DBContextLog> log_DBContextLog { get; set; }
