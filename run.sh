@@ -29,12 +29,40 @@ database() {
     fi
 }
 
+certificates() {
+    # Keys and certificates of the stand-ins, made once and never committed; the portal's copies go under
+    # the site's Content/cert.
+    local dir="$RUNDIR/standins"
+    mkdir -p "$dir" "$SITE/Content/cert/eAuthentication"
+    if [ ! -f "$dir/eauth.pfx" ]; then
+        openssl req -x509 -newkey rsa:2048 -nodes -days 3650 -subj "/CN=eAuth stand-in" \
+            -keyout "$dir/eauth.key" -out "$dir/eauth.crt" 2> /dev/null
+        openssl pkcs12 -export -in "$dir/eauth.crt" -inkey "$dir/eauth.key" -out "$dir/eauth.pfx" -passout pass:eauth \
+            -keypbe PBE-SHA1-3DES -certpbe PBE-SHA1-3DES -macalg sha1
+    fi
+    openssl x509 -in "$dir/eauth.crt" -outform der -out "$SITE/Content/cert/eAuthentication/bgEgovEAuthenticatorSigning.cer"
+}
+
+standins() {
+    # The outside systems' stand-ins (stubs/StandIns), one process for all, unless another start runs them.
+    local dir="$1"
+    curl -s -o /dev/null "http://127.0.0.1:8093/" && return 0
+    nohup mono "$ROOT/stubs/StandIns/bin/StandIns.exe" "$RUNDIR/standins" > "$dir/standins.log" 2>&1 &
+    echo $! > "$dir/standins.pid"
+    for _ in $(seq 1 30); do
+        curl -s -o /dev/null "http://127.0.0.1:8093/" && return 0
+        sleep 0.5
+    done
+}
+
 start() {
     local port="${1:-8080}"
     local fcgi=$(( port + 1000 )) dir="$RUNDIR/$port"
     mkdir -p "$dir"
     stop "$port" || true
     database
+    certificates
+    standins "$dir"
     # Mono's ASP.NET server (the FastCGI one of the xsp family) behind nginx on loopback.
     MONO_IOMAP=all nohup fastcgi-mono-server4 /applications=/:"$SITE" /socket=tcp:127.0.0.1:$fcgi \
         > "$dir/site.log" 2>&1 &
@@ -52,7 +80,8 @@ stop() {
     local dir="$RUNDIR/${1:-8080}"
     [ -f "$dir/nginx.pid" ] && kill "$(cat "$dir/nginx.pid")" 2>/dev/null || true
     [ -f "$dir/site.pid" ] && kill "$(cat "$dir/site.pid")" 2>/dev/null || true
-    rm -f "$dir/nginx.pid" "$dir/site.pid"
+    [ -f "$dir/standins.pid" ] && kill "$(cat "$dir/standins.pid")" 2>/dev/null || true
+    rm -f "$dir/nginx.pid" "$dir/site.pid" "$dir/standins.pid"
 }
 
 runtests() {

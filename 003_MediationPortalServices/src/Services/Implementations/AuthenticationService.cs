@@ -115,8 +115,8 @@ namespace MediationPortal.Services.Services.Implementations
         {
             try
             {
-                var certificate = new X509Certificate2();
-                certificate.Import(File.ReadAllBytes(AppDomain.CurrentDomain.BaseDirectory + "\\Content\\cert\\eAuthentication\\\\bgEgovEAuthenticatorSigning.cer"));
+                // Mono's X509Certificate2 is immutable (Import throws), so the bytes go to the constructor.
+                var certificate = new X509Certificate2(File.ReadAllBytes(AppDomain.CurrentDomain.BaseDirectory + "\\Content\\cert\\eAuthentication\\\\bgEgovEAuthenticatorSigning.cer"));
                 return certificate;
             }
             catch (Exception ex)

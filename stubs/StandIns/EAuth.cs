@@ -1,0 +1,106 @@
+// Stand-in for eAuth, the state's sign-in service (SAML 2.0, HTTP-POST binding): a page takes a full name, an
+// e-mail and an EGN and posts a signed Response to the address it was given. The signature is enveloped, written
+// with the ds prefix, and made with the key generated at setup, whose certificate the portal checks it against.
+using System;
+using System.IO;
+using System.Net;
+using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
+using System.Security.Cryptography.Xml;
+using System.Text;
+using System.Web;
+using System.Xml;
+
+namespace StandIns
+{
+    public class EAuth
+    {
+        private const string Protocol = "urn:oasis:names:tc:SAML:2.0:protocol";
+        private const string Assertion = "urn:oasis:names:tc:SAML:2.0:assertion";
+
+        private readonly X509Certificate2 certificate = new X509Certificate2(
+            Path.Combine(Program.DataDirectory, "eauth.pfx"), "eauth", X509KeyStorageFlags.Exportable);
+
+        public void Handle(HttpListenerContext context)
+        {
+            var request = context.Request;
+            if (request.HttpMethod == "POST")
+            {
+                var form = HttpUtility.ParseQueryString(Program.Body(request));
+                var response = Convert.ToBase64String(Encoding.UTF8.GetBytes(SignedResponse(form["fullName"], form["email"], form["egn"])));
+                Program.Reply(context, 200, "text/html",
+                    "<!DOCTYPE html><html><body onload=\"document.forms[0].submit()\"><form method=\"post\" action=\"" + HttpUtility.HtmlAttributeEncode(form["returnUrl"]) + "\">"
+                    + "<input type=\"hidden\" name=\"SAMLResponse\" value=\"" + response + "\" />"
+                    + "<input type=\"hidden\" name=\"RelayState\" value=\"" + HttpUtility.HtmlAttributeEncode(form["returnUrl"]) + "\" />"
+                    + "<noscript><button type=\"submit\">Продължи</button></noscript></form></body></html>");
+                return;
+            }
+            Program.Reply(context, 200, "text/html",
+                "<!DOCTYPE html><html><head><meta charset=\"utf-8\" /><title>Вход с електронна идентификация</title></head><body>"
+                + "<h1>Вход с електронна идентификация</h1><form method=\"post\">"
+                + "<input type=\"hidden\" name=\"returnUrl\" value=\"" + HttpUtility.HtmlAttributeEncode(request.QueryString["returnUrl"]) + "\" />"
+                + "<label>Име, презиме и фамилия <input name=\"fullName\" /></label> <label>Електронна поща <input name=\"email\" /></label>"
+                + " <label>ЕГН <input name=\"egn\" /></label> <button type=\"submit\">Вход</button></form></body></html>");
+        }
+
+        /// <summary>
+        /// A Response with one Assertion: the EGN as the subject's NameID, then the full name and the e-mail
+        /// as the first and second attribute statements.
+        /// </summary>
+        public string SignedResponse(string fullName, string email, string egn)
+        {
+            var doc = new XmlDocument { PreserveWhitespace = true };
+            var response = (XmlElement)doc.AppendChild(doc.CreateElement("saml2p", "Response", Protocol));
+            response.SetAttribute("ID", "_" + Guid.NewGuid().ToString("N"));
+            response.SetAttribute("Version", "2.0");
+            response.SetAttribute("IssueInstant", DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ssZ"));
+            var status = response.AppendChild(doc.CreateElement("saml2p", "Status", Protocol));
+            status.AppendChild(doc.CreateElement("saml2p", "StatusMessage", Protocol)).InnerText = "Успешна идентификация";
+            var assertion = response.AppendChild(doc.CreateElement("saml2", "Assertion", Assertion));
+            var subject = assertion.AppendChild(doc.CreateElement("saml2", "Subject", Assertion));
+            subject.AppendChild(doc.CreateElement("saml2", "NameID", Assertion)).InnerText = egn;
+            foreach (var text in new[] { fullName, email })
+            {
+                var statement = assertion.AppendChild(doc.CreateElement("saml2", "AttributeStatement", Assertion));
+                statement.AppendChild(doc.CreateElement("saml2", "AttributeValue", Assertion)).InnerText = text;
+            }
+
+            var signedXml = new SignedXml(doc) { SigningKey = certificate.PrivateKey };
+            signedXml.SignedInfo.CanonicalizationMethod = SignedXml.XmlDsigExcC14NTransformUrl;
+            signedXml.SignedInfo.SignatureMethod = SignedXml.XmlDsigRSASHA1Url;
+            var reference = new Reference("");
+            reference.AddTransform(new XmlDsigEnvelopedSignatureTransform());
+            reference.AddTransform(new XmlDsigExcC14NTransform());
+            signedXml.AddReference(reference);
+            signedXml.KeyInfo.AddClause(new KeyInfoX509Data(certificate));
+            signedXml.ComputeSignature();
+
+            // The portal looks the signature up by the name ds:Signature, so it is written with that prefix
+            // and its SignedInfo signed again as written.
+            var signature = (XmlElement)response.AppendChild(Prefixed(doc, signedXml.GetXml()));
+            var signedInfo = new XmlDocument { PreserveWhitespace = true };
+            signedInfo.LoadXml(signature.FirstChild.OuterXml);
+            var canonical = new XmlDsigExcC14NTransform();
+            canonical.LoadInput(signedInfo);
+            var bytes = ((MemoryStream)canonical.GetOutput(typeof(Stream))).ToArray();
+            var value = ((RSA)certificate.PrivateKey).SignData(bytes, HashAlgorithmName.SHA1, RSASignaturePadding.Pkcs1);
+            signature.GetElementsByTagName("ds:SignatureValue")[0].InnerText = Convert.ToBase64String(value);
+            return doc.OuterXml;
+        }
+
+        private static XmlNode Prefixed(XmlDocument doc, XmlNode node)
+        {
+            if (!(node is XmlElement)) return doc.ImportNode(node, true);
+            var copy = doc.CreateElement("ds", node.LocalName, node.NamespaceURI);
+            foreach (XmlAttribute attribute in node.Attributes)
+            {
+                if (attribute.Name != "xmlns") copy.SetAttribute(attribute.Name, attribute.Value);
+            }
+            foreach (XmlNode child in node.ChildNodes)
+            {
+                copy.AppendChild(Prefixed(doc, child));
+            }
+            return copy;
+        }
+    }
+}

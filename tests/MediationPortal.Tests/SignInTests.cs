@@ -1,0 +1,81 @@
+using System;
+using System.Net;
+using System.Net.Http;
+using System.Text;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace MediationPortal.Tests
+{
+    [Collection("Site")]
+    public class SignInTests
+    {
+        private readonly SiteFixture site;
+
+        public SignInTests(SiteFixture site)
+        {
+            this.site = site;
+        }
+
+        private static JToken Get(HttpClient client, string url)
+        {
+            return JObject.Parse(client.GetStringAsync(url).Result)["ResultData"];
+        }
+
+        [Fact]
+        public void NewCitizenSignsInAsApplicant()
+        {
+            var egn = SiteFixture.NewEgn();
+            var client = site.NewClient();
+            var response = site.PostSignIn(client, site.SamlResponse("Иван Петров Иванов", egn + "@example.bg", egn, "FormFiling/RegisterMediator/Create"), "FormFiling/RegisterMediator/Create");
+
+            Assert.Equal(HttpStatusCode.Redirect, response.StatusCode);
+            Assert.Equal("/FormFiling/RegisterMediator/Create/1", response.Headers.Location.OriginalString);
+            var user = Get(client, "UserManagement/GetCurrentUser");
+            Assert.Equal(egn, (string)user["EGN"]);
+            Assert.Equal("Петров", (string)user["MiddleName"]);
+            var actions = (JObject)Get(client, "UserManagement/GetAllowedActions");
+            Assert.NotNull(actions["CreateOwnMediatorRegistrationForm"]);
+            Assert.Null(actions["EmployeeApprove"]);
+        }
+
+        [Fact]
+        public void SigningInAgainFindsTheSameUserByEgnOrEmail()
+        {
+            var egn = SiteFixture.NewEgn();
+            var first = Get(site.SignIn("Мария Георгиева Петрова", egn + "@example.bg", egn), "UserManagement/GetCurrentUser");
+            var again = Get(site.SignIn("Мария Георгиева Петрова", "other" + egn + "@example.bg", egn, "Mediation/Case/Create"), "UserManagement/GetCurrentUser");
+            var byEmail = Get(site.SignIn("Мария Георгиева Петрова", egn + "@example.bg", SiteFixture.NewEgn(), "FormFiling/CancelMediator/Create"), "UserManagement/GetCurrentUser");
+
+            Assert.Equal((string)first["Id"], (string)again["Id"]);
+            Assert.Equal((string)first["Id"], (string)byEmail["Id"]);
+        }
+
+        [Fact]
+        public void BrokenSignatureOrShortNameSignsNobodyIn()
+        {
+            var egn = SiteFixture.NewEgn();
+            var signed = Encoding.UTF8.GetString(Convert.FromBase64String(site.SamlResponse("Петър Иванов Колев", egn + "@example.bg", egn, "")));
+            var forged = Convert.ToBase64String(Encoding.UTF8.GetBytes(signed.Replace(egn, "7001010011")));
+            var shortName = site.SamlResponse("Петър Колев", egn + "@example.bg", egn, "");
+
+            foreach (var response in new[] { forged, shortName })
+            {
+                var client = site.NewClient();
+                var answer = site.PostSignIn(client, response, "FormFiling/RegisterTrainingOrganization/Create");
+
+                Assert.Contains("<h1>Грешка</h1>", answer.Content.ReadAsStringAsync().Result);
+                Assert.Equal(0, (int)JObject.Parse(client.GetStringAsync("UserManagement/GetCurrentUser").Result)["Type"]);
+            }
+        }
+
+        [Fact]
+        public void SeededStaffUserSignsInWithStaffActions()
+        {
+            var client = site.SignIn("Георги Петров Стоянов", "employee@mediation.local", "7102020023", "FormFiling/ModifyMediator/Create");
+
+            Assert.Equal("Георги", (string)Get(client, "UserManagement/GetCurrentUser")["FirstName"]);
+            Assert.NotNull(Get(client, "UserManagement/GetAllowedActions")["EmployeeApprove"]);
+        }
+    }
+}
