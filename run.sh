@@ -41,13 +41,22 @@ certificates() {
             -keypbe PBE-SHA1-3DES -certpbe PBE-SHA1-3DES -macalg sha1
     fi
     openssl x509 -in "$dir/eauth.crt" -outform der -out "$SITE/Content/cert/eAuthentication/bgEgovEAuthenticatorSigning.cer"
+    if [ ! -f "$dir/smtp.pfx" ]; then
+        # The mail stand-in's certificate, for 127.0.0.1, added to Mono's trusted store so that the portal's
+        # SmtpClient accepts it.
+        openssl req -x509 -newkey rsa:2048 -nodes -days 3650 -subj "/CN=127.0.0.1" -addext "subjectAltName=IP:127.0.0.1" \
+            -keyout "$dir/smtp.key" -out "$dir/smtp.crt" 2> /dev/null
+        openssl pkcs12 -export -in "$dir/smtp.crt" -inkey "$dir/smtp.key" -out "$dir/smtp.pfx" -passout pass:smtp \
+            -keypbe PBE-SHA1-3DES -certpbe PBE-SHA1-3DES -macalg sha1
+        cert-sync --quiet --user "$dir/smtp.crt"
+    fi
 }
 
 standins() {
     # The outside systems' stand-ins (stubs/StandIns), one process for all, unless another start runs them.
     local dir="$1"
     curl -s -o /dev/null "http://127.0.0.1:8093/" && return 0
-    nohup mono "$ROOT/stubs/StandIns/bin/StandIns.exe" "$RUNDIR/standins" > "$dir/standins.log" 2>&1 &
+    nohup mono "$ROOT/stubs/StandIns/bin/StandIns.exe" "$RUNDIR/standins" "$SITE/Web.config" > "$dir/standins.log" 2>&1 &
     echo $! > "$dir/standins.pid"
     for _ in $(seq 1 30); do
         curl -s -o /dev/null "http://127.0.0.1:8093/" && return 0

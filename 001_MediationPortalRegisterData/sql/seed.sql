@@ -604,3 +604,58 @@ INSERT INTO "tbl_RequiredFormAttachmentType" ("GUID", "FormTypeGUID", "AttachedD
     ('1634708c-2ab7-5312-a9db-904a22153c92', '123c520a-e6f5-43bf-9bec-e617b9e68313', '684b54c1-f322-fb9e-2f02-ded5265cb326', FALSE),
     ('b683df42-7926-919c-5de5-b3ee313e5ba3', '34fe56bb-8b7a-4d0d-acfb-dd868e9c0c31', '684b54c1-f322-fb9e-2f02-ded5265cb326', FALSE),
     ('9f3b8e64-f11e-3d6c-ca75-917e11af4616', 'f9cf2d7f-fac2-493e-bd52-5ed37b581934', 'f88904fd-cb82-c9d8-2d63-db0cd811b9df', FALSE);
+INSERT INTO "tbl_Address" ("GUID", "CountryGUID", "DistrictGUID", "MunicipalityGUID", "SettlementGUID", "Address") VALUES
+    ('64e47ed5-0087-cf26-b1f9-366d58d7cd27', '9e215f1e-7812-4123-ac40-4ec0335b1739', 'd254455d-26d6-0aea-66f8-50740fc17aa3', '659da3ea-5b94-ecc6-8415-f3d58bc50b36', '089a2af8-361f-259b-d1d7-63da99f63d6d', 'ул. Граф Игнатиев 10'),
+    ('d888fc5f-aa49-6104-5ff8-d64713a74f6f', '9e215f1e-7812-4123-ac40-4ec0335b1739', 'ed9c9d1d-3ad4-db2e-95ae-38bc3c19ff65', '5b8873d4-434e-becb-3b5c-d811fa47f60b', '912f6242-d675-09c4-4e4a-5d8a76b062c6', 'бул. Марица 25'),
+    ('1f40965d-e1d8-b703-8ede-39710fb7cfbe', '9e215f1e-7812-4123-ac40-4ec0335b1739', 'd254455d-26d6-0aea-66f8-50740fc17aa3', '659da3ea-5b94-ecc6-8415-f3d58bc50b36', '089a2af8-361f-259b-d1d7-63da99f63d6d', 'ул. Шипка 1'),
+    ('0bbd0760-ffb7-6884-1b26-064640f34a60', '9e215f1e-7812-4123-ac40-4ec0335b1739', 'ed9c9d1d-3ad4-db2e-95ae-38bc3c19ff65', '5b8873d4-434e-becb-3b5c-d811fa47f60b', '912f6242-d675-09c4-4e4a-5d8a76b062c6', 'ул. Шипка 2'),
+    ('46065596-89cc-8b14-02d4-80fbcbbbe8a4', '9e215f1e-7812-4123-ac40-4ec0335b1739', '9f8c64f5-8d51-ed97-5010-7a16a9319eff', 'd3f12f39-0b14-5dad-6ddb-86510189e87d', '7e660645-c0fd-c194-6b31-206c0231b818', 'ул. Шипка 3');
+INSERT INTO "tbl_Contact" ("GUID", "LandlinePhone", "MobilePhone", "Fax", "Email") VALUES
+    ('05802363-209a-d57d-53ad-4685612a5f84', '02 987 6500', NULL, NULL, 'office0@mediation-training.bg'),
+    ('fc10d0ba-48b6-eba7-7cc4-902dbf7d44d5', '02 987 6501', NULL, NULL, 'office1@mediation-training.bg'),
+    ('f95c72b1-9bc7-5254-48c8-7d8672836622', NULL, '0888 12 34 50', NULL, 'mediator0@example.bg'),
+    ('e7b5350e-653e-b902-b37a-73dcf09ff161', NULL, '0888 12 34 51', NULL, 'mediator1@example.bg'),
+    ('72873ac7-0365-246e-8467-6574daeda192', NULL, '0888 12 34 52', NULL, 'mediator2@example.bg');
+INSERT INTO "tbl_Person" ("GUID", "FirstName", "MiddleName", "LastName", "EGN") VALUES
+    ('7175f530-9a4a-fe9f-918e-6b1830924144', 'Николай', 'Иванов', 'Димитров', '6501010010'),
+    ('27ade5f8-1e53-0b69-15ff-6f0e60f92f88', 'Светла', 'Петрова', 'Христова', '6602020020'),
+    ('a78e8ebf-4e4d-f01c-3b05-e919e9afc4be', 'Антон', 'Георгиев', 'Василев', '7803150047'),
+    ('00722065-eb64-c250-5f7a-2e827bb76a33', 'Десислава', 'Иванова', 'Колева', '8207220162'),
+    ('24384daf-080a-abd1-4f60-4689d519e92f', 'Борис', 'Стефанов', 'Петков', '7511304408');
+INSERT INTO "tbl_TrainingOrganization" ("GUID", "EIK", "RegistrationNumber", "DateCreated", "LastModified") VALUES
+    ('c039c6aa-6df7-0353-d7f9-99e97eb6a0a2', '131234567', 'ОО-001', '2025-03-15 10:00:00', NULL),
+    ('d448b959-3670-3db7-d092-3122172fb13c', '115987654', 'ОО-002', '2025-04-15 10:00:00', NULL);
+INSERT INTO "tbl_TrainingOrganizationRevision" ("GUID", "TrainingOrganizationGUID", "Name", "StatusGUID", "RegistrationAddressGUID", "MailingAddressGUID", "ContactGUID", "EffectiveFrom", "EffectiveTo", "IsActive", "BasedOnFormGUID") VALUES
+    ('ebb1bc74-7f55-f52d-4f73-604588245106', 'c039c6aa-6df7-0353-d7f9-99e97eb6a0a2', 'Център за медиация и обучение', '89fa5529-3934-421b-8635-636fe04e6624', '64e47ed5-0087-cf26-b1f9-366d58d7cd27', '64e47ed5-0087-cf26-b1f9-366d58d7cd27', '05802363-209a-d57d-53ad-4685612a5f84', '2025-03-15 10:00:00', NULL, TRUE, NULL),
+    ('de5b88b4-ea73-7339-d956-5cab331ee3cd', 'd448b959-3670-3db7-d092-3122172fb13c', 'Академия по медиация Пловдив', '89fa5529-3934-421b-8635-636fe04e6624', 'd888fc5f-aa49-6104-5ff8-d64713a74f6f', 'd888fc5f-aa49-6104-5ff8-d64713a74f6f', 'fc10d0ba-48b6-eba7-7cc4-902dbf7d44d5', '2025-04-15 10:00:00', NULL, TRUE, NULL);
+INSERT INTO "tbl_TrainingOrganizationRepresentative" ("GUID", "TrainingOrganizationRevisionGUID", "PersonGUID") VALUES
+    ('6feb6e08-8af9-5654-b8e3-fa1c92b1d32f', 'ebb1bc74-7f55-f52d-4f73-604588245106', '7175f530-9a4a-fe9f-918e-6b1830924144'),
+    ('9ab68a45-256b-d365-3e99-c3d14900bc9a', 'de5b88b4-ea73-7339-d956-5cab331ee3cd', '27ade5f8-1e53-0b69-15ff-6f0e60f92f88');
+INSERT INTO "tbl_Mediator" ("GUID", "RegistrationNumber", "DateCreated", "LastModified") VALUES
+    ('e1d393b6-88b3-dd98-7bee-5528671d4531', 'М-0001', '2025-05-01 09:00:00', NULL),
+    ('42f7c877-8f9e-4029-4555-ec3be77c9685', 'М-0002', '2025-06-01 09:00:00', NULL),
+    ('f841b1f2-cdf9-3d16-9bc9-a1341e6f81ae', 'М-0003', '2025-07-01 09:00:00', NULL);
+INSERT INTO "tbl_MediatorRevision" ("GUID", "MediatorGUID", "StatusGUID", "PersonGUID", "PermanentAddressGUID", "CurrentAddressGUID", "MailingAddressGUID", "ContactGUID", "TrainingOrganizationGUID", "EffectiveFrom", "EffectiveTo", "IsActive", "BasedOnFormGUID") VALUES
+    ('6c11d942-e4bf-1920-4a20-5c642edb30af', 'e1d393b6-88b3-dd98-7bee-5528671d4531', '28dcc564-7fdb-47c5-95fa-fd0e692e462f', 'a78e8ebf-4e4d-f01c-3b05-e919e9afc4be', '1f40965d-e1d8-b703-8ede-39710fb7cfbe', '1f40965d-e1d8-b703-8ede-39710fb7cfbe', '1f40965d-e1d8-b703-8ede-39710fb7cfbe', 'f95c72b1-9bc7-5254-48c8-7d8672836622', 'c039c6aa-6df7-0353-d7f9-99e97eb6a0a2', '2025-05-01 09:00:00', NULL, TRUE, NULL),
+    ('7b26e114-cc26-0aed-d1ba-dccefb260eca', '42f7c877-8f9e-4029-4555-ec3be77c9685', '28dcc564-7fdb-47c5-95fa-fd0e692e462f', '00722065-eb64-c250-5f7a-2e827bb76a33', '0bbd0760-ffb7-6884-1b26-064640f34a60', '0bbd0760-ffb7-6884-1b26-064640f34a60', '0bbd0760-ffb7-6884-1b26-064640f34a60', 'e7b5350e-653e-b902-b37a-73dcf09ff161', 'd448b959-3670-3db7-d092-3122172fb13c', '2025-06-01 09:00:00', NULL, TRUE, NULL),
+    ('20b1dd02-1a87-2391-389e-ee560e218c4b', 'f841b1f2-cdf9-3d16-9bc9-a1341e6f81ae', '28dcc564-7fdb-47c5-95fa-fd0e692e462f', '24384daf-080a-abd1-4f60-4689d519e92f', '46065596-89cc-8b14-02d4-80fbcbbbe8a4', '46065596-89cc-8b14-02d4-80fbcbbbe8a4', '46065596-89cc-8b14-02d4-80fbcbbbe8a4', '72873ac7-0365-246e-8467-6574daeda192', 'c039c6aa-6df7-0353-d7f9-99e97eb6a0a2', '2025-07-01 09:00:00', NULL, TRUE, NULL);
+INSERT INTO "tbl_MediatorCitizenship" ("GUID", "CitizenshipGUID", "MediatorRevisionGUID") VALUES
+    ('3407f923-4efc-e56f-0e1c-c3c890eeaf9c', '534dd323-1f5e-5a8d-62b0-9345469a13c7', '6c11d942-e4bf-1920-4a20-5c642edb30af'),
+    ('5d77f381-db2b-7c1e-74d3-04e517847143', '534dd323-1f5e-5a8d-62b0-9345469a13c7', '7b26e114-cc26-0aed-d1ba-dccefb260eca'),
+    ('a52370f3-72e1-4ec6-8037-5f8780ff1274', '534dd323-1f5e-5a8d-62b0-9345469a13c7', '20b1dd02-1a87-2391-389e-ee560e218c4b');
+INSERT INTO "tbl_MediatorSpecialization" ("GUID", "MediatorRevisionGUID", "SpecializationGUID") VALUES
+    ('9e37969f-0e3b-91c6-4409-7b34807a24c5', '6c11d942-e4bf-1920-4a20-5c642edb30af', '77435890-4d16-03df-b39c-4be90c9d4f56'),
+    ('66266f47-b05e-dda5-e27b-cda84dcdb39a', '7b26e114-cc26-0aed-d1ba-dccefb260eca', '83b664a2-3392-ec60-5e7f-379c80b87489'),
+    ('ed24fad6-6379-b6ee-3d91-a5523edaf692', '20b1dd02-1a87-2391-389e-ee560e218c4b', 'c539ee2d-9622-bdb3-d747-45de00801be0');
+INSERT INTO "tbl_MediatorForeignLanguage" ("GUID", "MediatorRevisionGUID", "ForeignLanuageGUID") VALUES
+    ('78dd1fc1-6175-deda-06e4-3b79383e4efb', '6c11d942-e4bf-1920-4a20-5c642edb30af', '1c674c72-33c4-b8d7-2850-fb5b8eb0f5c4'),
+    ('f053f254-9422-5972-6980-4ca16e654e53', '7b26e114-cc26-0aed-d1ba-dccefb260eca', '705c01f9-62db-ea80-4018-f113430bb02b'),
+    ('8729fc8c-e748-17f7-342b-e03b81fb30af', '20b1dd02-1a87-2391-389e-ee560e218c4b', 'd53868ff-86e5-0ced-55c6-399d9ab0b8f6');
+INSERT INTO "tbl_MediatorProfession" ("GUID", "MediatorRevisionGUID", "ProfessionGUID") VALUES
+    ('06f349e0-8b5a-2de2-ba3b-ac8b18419db1', '6c11d942-e4bf-1920-4a20-5c642edb30af', '41d5784c-fb78-1682-466c-a5e75c94e176'),
+    ('8e3dcd63-a9ad-b16c-7a31-9fe63217b326', '7b26e114-cc26-0aed-d1ba-dccefb260eca', '0deab11e-9d23-af03-dd1a-4d5cd8323acd'),
+    ('c578c0b8-39e1-5c7a-e103-3604ee819be2', '20b1dd02-1a87-2391-389e-ee560e218c4b', '54ebf18b-5eb4-4c3e-c9e3-c359034d971c');
+INSERT INTO "tbl_MediatorEducation" ("GUID", "MediatorRevisionGUID", "EducationDegreeGUID", "EducationFieldGUID", "ProfessionalDirectionGUID") VALUES
+    ('e0026f35-b5e6-3de8-bba1-d0eaec232dfa', '6c11d942-e4bf-1920-4a20-5c642edb30af', 'a732051a-efcc-93bd-3fb7-03de36e7add5', 'd1308a6c-8442-4446-cec8-3faf4c30c571', '2f789e44-28f2-a163-d034-782138ed4a8c'),
+    ('c519ef68-9b66-afa7-af44-11b33aa26928', '7b26e114-cc26-0aed-d1ba-dccefb260eca', 'a732051a-efcc-93bd-3fb7-03de36e7add5', 'd1308a6c-8442-4446-cec8-3faf4c30c571', '41fa464e-6527-9d09-a246-393790e8050f'),
+    ('26836079-0ed5-25fb-2df9-173ef4061018', '20b1dd02-1a87-2391-389e-ee560e218c4b', 'eb34c579-8cfd-779c-5aa0-1bce80749fce', 'd1308a6c-8442-4446-cec8-3faf4c30c571', 'e012c682-1414-d885-2eed-41c88378b000');

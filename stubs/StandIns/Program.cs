@@ -1,23 +1,34 @@
 using System;
+using System.Collections.Specialized;
 using System.IO;
 using System.Net;
 using System.Text;
 using System.Threading;
+using System.Xml;
 
 namespace StandIns
 {
     /// <summary>
-    /// Starts every stand-in on 127.0.0.1 and serves until killed. The argument is the folder with the keys
-    /// and certificates made at setup, where the stand-ins also keep what they store.
+    /// Starts every stand-in on 127.0.0.1 and serves until killed. The arguments are the folder with the keys
+    /// and certificates made at setup, where the stand-ins also keep what they store, and the portal's
+    /// Web.config, whose settings (shared secrets, credentials) they read.
     /// </summary>
     public static class Program
     {
         public static string DataDirectory { get; private set; }
+        public static NameValueCollection Settings { get; } = new NameValueCollection();
 
         public static void Main(string[] args)
         {
             DataDirectory = args[0];
+            foreach (XmlElement setting in XDocument(args[1]).SelectNodes("/configuration/appSettings/add"))
+            {
+                Settings[setting.GetAttribute("key")] = setting.GetAttribute("value");
+            }
+            Serve(8091, new Payments().Handle);
+            Serve(8092, new OpenData().Handle);
             Serve(8093, new EAuth().Handle);
+            new Smtp().Listen(2525);
             Console.WriteLine("stand-ins started");
             Thread.Sleep(Timeout.Infinite);
         }
@@ -31,25 +42,62 @@ namespace StandIns
             var listener = new HttpListener();
             listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
             listener.Start();
+            Accept(listener.GetContext, context =>
+            {
+                try
+                {
+                    handle(context);
+                }
+                catch (Exception ex)
+                {
+                    Console.Error.WriteLine(ex);
+                    Reply(context, 500, "text/plain", ex.Message);
+                }
+            });
+        }
+
+        /// <summary>
+        /// Takes each connection or request as it comes and handles it on a pool thread; a failure is written
+        /// to the error output.
+        /// </summary>
+        public static void Accept<T>(Func<T> next, Action<T> handle)
+        {
             new Thread(() =>
             {
                 while (true)
                 {
-                    var context = listener.GetContext();
+                    var item = next();
                     ThreadPool.QueueUserWorkItem(_ =>
                     {
                         try
                         {
-                            handle(context);
+                            handle(item);
                         }
                         catch (Exception ex)
                         {
                             Console.Error.WriteLine(ex);
-                            Reply(context, 500, "text/plain", ex.Message);
                         }
                     });
                 }
             }) { IsBackground = true }.Start();
+        }
+
+        private static XmlDocument XDocument(string path)
+        {
+            var doc = new XmlDocument();
+            doc.Load(path);
+            return doc;
+        }
+
+        /// <summary>
+        /// Writes the text to a new file in the named folder under the data folder and returns its path.
+        /// </summary>
+        public static string Store(string folder, string extension, string text)
+        {
+            var dir = Directory.CreateDirectory(Path.Combine(DataDirectory, folder)).FullName;
+            var path = Path.Combine(dir, DateTime.UtcNow.ToString("yyyyMMddHHmmssfff") + "-" + Guid.NewGuid().ToString("N") + extension);
+            File.WriteAllText(path, text, Encoding.UTF8);
+            return path;
         }
 
         public static string Body(HttpListenerRequest request)

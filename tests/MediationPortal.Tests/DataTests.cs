@@ -1,8 +1,6 @@
 using System;
 using System.Data.Entity;
-using System.IO;
 using System.Linq;
-using System.Web;
 using MediationPortal.RegisterData;
 using MediationPortal.Services.Helpers;
 using Xunit;
@@ -16,20 +14,6 @@ namespace MediationPortal.Tests
     [Collection("Site")]
     public class DataTests
     {
-        private static void Save(DbContext db)
-        {
-            // The context's audit reads the request's user.
-            HttpContext.Current = new HttpContext(new HttpRequest("", "http://127.0.0.1/", ""), new HttpResponse(TextWriter.Null));
-            try
-            {
-                db.SaveChanges();
-            }
-            finally
-            {
-                HttpContext.Current = null;
-            }
-        }
-
         [Fact]
         public void SavesEntityWithChildrenAndReadsItBackIgnoringCase()
         {
@@ -40,7 +24,7 @@ namespace MediationPortal.Tests
                 field.nom_ProfessionalDirection.Add(new nom_ProfessionalDirection { GUID = Guid.NewGuid(), Name = "Първо направление", IsActive = true });
                 field.nom_ProfessionalDirection.Add(new nom_ProfessionalDirection { GUID = Guid.NewGuid(), Name = "Второ направление", IsActive = true });
                 db.nom_EducationField.Add(field);
-                Save(db);
+                db.SaveChanges();
 
                 var read = db.nom_EducationField.AsNoTracking().Include(f => f.nom_ProfessionalDirection).Single(f => f.Name == "ТЕСТОВА ОБЛАСТ");
 
@@ -58,7 +42,7 @@ namespace MediationPortal.Tests
             using (db.Database.BeginTransaction())
             {
                 db.nom_ApplicationFormType.Add(new nom_ApplicationFormType { GUID = Guid.NewGuid(), Name = "Без номер", IsActive = true });
-                Save(db);
+                db.SaveChanges();
 
                 var ordered = db.nom_ApplicationFormType.OrderBy(t => t.ColumnOrderNumber).Select(t => t.ColumnOrderNumber).ToList();
                 var secondPage = db.nom_ApplicationFormType.OrderBy(t => t.ColumnOrderNumber).Skip(2).Take(2).Select(t => t.ColumnOrderNumber).ToList();

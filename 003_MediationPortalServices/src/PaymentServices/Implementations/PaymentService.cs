@@ -865,7 +865,7 @@ namespace MediationPortal.Services.PaymentServices.Implementations
                     {
                         // Only the request id, change time and status are stored, not the raw
                         // notification body.
-                        var responseForLogData = JsonConvert.SerializeObject(new { PaymentOrderId = response.ChangeTime, PaymentNo = response.Id, Status = response.Status });
+                        var responseForLogData = JsonConvert.SerializeObject(new { ChangeTime = response.ChangeTime, Id = response.Id, Status = response.Status });
                         LogPaymentRequest(null, responseForLogData, response.Id, paymentNotification.AISPaymentId);
 
                         var application = db.tbl_ApplicationForm.Find(paymentNotification.AISPaymentId);

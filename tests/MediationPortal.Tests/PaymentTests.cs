@@ -1,0 +1,73 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Security.Cryptography;
+using System.Text;
+using System.Threading;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace MediationPortal.Tests
+{
+    [Collection("Site")]
+    public class PaymentTests
+    {
+        private const string ClientId = "mediation-portal";
+        private const string Secret = "mediation-portal-secret";
+        private readonly SiteFixture site;
+
+        public PaymentTests(SiteFixture site)
+        {
+            this.site = site;
+        }
+
+        private static FormUrlEncodedContent Signed(string json, string clientIdName, string hmacName, string dataName, string secret = Secret)
+        {
+            var data = Convert.ToBase64String(Encoding.UTF8.GetBytes(json));
+            var hmac = Convert.ToBase64String(new HMACSHA256(Encoding.UTF8.GetBytes(secret)).ComputeHash(Encoding.UTF8.GetBytes(data)));
+            return new FormUrlEncodedContent(new Dictionary<string, string> { { clientIdName, ClientId }, { hmacName, hmac }, { dataName, data } });
+        }
+
+        private static bool IsPaid(HttpClient client, string form)
+        {
+            return (bool)Forms.Json(client, "FormFiling/RegisterMediator/GetFormData?id=" + form)["ResultData"]["IsPaid"];
+        }
+
+        [Fact]
+        public void FeeIsPaidOnlyThroughTheGatewayWhichNotifiesThePortal()
+        {
+            var egn = SiteFixture.NewEgn();
+            var email = egn + "@example.bg";
+            var client = site.SignIn("Тест Тестов Тестов", email, egn);
+            var form = Forms.Mediator(client, egn, email);
+            Assert.Equal(1, (int)Forms.Json(client, "FormFiling/RegisterMediator/SaveForm", new { form })["Type"]);
+            var guid = (string)form["GUID"];
+
+            var request = client.GetStringAsync("Payment/ePayment/SendPaymentRequest?applicationFormGuid=" + guid).Result;
+            var code = client.GetStringAsync("Payment/ePayment/GetAccessCode?paymentRequestId=" + request + "&applicationFormGuid=" + guid).Result;
+            var statuses = JObject.Parse(client.GetStringAsync("Payment/ePayment/GetPaymentsStatusById?requestIds=" + request).Result);
+            Assert.False(string.IsNullOrEmpty(code));
+            Assert.Equal("pending", (string)statuses["statuses"][0]["status"]);
+
+            var notice = "{\"Id\":\"" + request + "\",\"Status\":\"PAID\",\"ChangeTime\":\"2026-01-01T00:00:00\"}";
+            var forged = site.Client.PostAsync("Payment/ePayment/Notify", Signed(notice, "clientId", "hmac", "data", "wrong-secret")).Result.Content.ReadAsStringAsync().Result;
+            var refused = new HttpClient().PostAsync("http://127.0.0.1:8091/api/paymentRequest/setStatusPaid",
+                Signed("{\"PaymentRequestId\":\"" + request + "\",\"PaymentMethod\":1,\"PaymentDescription\":\"x\"}", "ClientId", "Hmac", "Data", "wrong-secret")).Result;
+            Assert.Equal("{\"result\":false}", forged);
+            Assert.Equal(HttpStatusCode.Unauthorized, refused.StatusCode);
+            Assert.False(IsPaid(client, guid));
+
+            var paid = new HttpClient().PostAsync("http://127.0.0.1:8091/api/paymentRequest/setStatusPaid",
+                Signed("{\"PaymentRequestId\":\"" + request + "\",\"PaymentMethod\":1,\"PaymentDescription\":\"Платено\"}", "ClientId", "Hmac", "Data")).Result;
+            Assert.Equal(HttpStatusCode.OK, paid.StatusCode);
+            for (var i = 0; i < 40 && !IsPaid(client, guid); i++) Thread.Sleep(500);
+            Assert.True(IsPaid(client, guid));
+
+            var mail = Path.Combine(SiteFixture.RepositoryRoot(), ".run", "standins", "mail");
+            Assert.Contains(Directory.GetFiles(mail), f => File.ReadAllText(f).Contains("To: " + email));
+        }
+    }
+}
