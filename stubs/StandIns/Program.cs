@@ -28,6 +28,7 @@ namespace StandIns
             Serve(8091, new Payments().Handle);
             Serve(8092, new OpenData().Handle);
             Serve(8093, new EAuth().Handle);
+            Serve(8094, new InternalRegistry().Handle);
             new Smtp().Listen(2525);
             Console.WriteLine("stand-ins started");
             Thread.Sleep(Timeout.Infinite);

@@ -13,6 +13,17 @@ namespace MediationPortal.Tests
     /// </summary>
     public static class Forms
     {
+        /// <summary>
+        /// Files a complete mediator registration up to the payment step and returns the form and the answer.
+        /// </summary>
+        public static JObject FileMediator(HttpClient client, string egn, string email, out JObject answer, string incomingNumber = null)
+        {
+            var form = Mediator(client, egn, email);
+            form["IncomingNumber"] = incomingNumber;
+            answer = Json(client, "FormFiling/RegisterMediator/PreregisterForm", new { form });
+            return form;
+        }
+
         public static JObject Json(HttpClient client, string url, object body = null)
         {
             var response = body == null ? client.GetAsync(url).Result

@@ -42,12 +42,12 @@ namespace MediationPortal.Tests
             var egn = SiteFixture.NewEgn();
             var email = egn + "@example.bg";
             var client = site.SignIn("Тест Тестов Тестов", email, egn);
-            var form = Forms.Mediator(client, egn, email);
-            Assert.Equal(1, (int)Forms.Json(client, "FormFiling/RegisterMediator/SaveForm", new { form })["Type"]);
-            var guid = (string)form["GUID"];
-
-            var request = client.GetStringAsync("Payment/ePayment/SendPaymentRequest?applicationFormGuid=" + guid).Result;
-            var code = client.GetStringAsync("Payment/ePayment/GetAccessCode?paymentRequestId=" + request + "&applicationFormGuid=" + guid).Result;
+            JObject filed;
+            var guid = (string)Forms.FileMediator(client, egn, email, out filed)["GUID"];
+            var payment = Forms.Json(client, "FormFiling/RegisterMediator/GetApplicationForPaymentInstructionsForm?id=" + guid)["ResultData"]["Payment"];
+            var request = (string)payment["PaymentCode"];
+            var code = (string)payment["AccessCode"];
+            Assert.Contains("очаква плащане", (string)filed["Message"]);
             var statuses = JObject.Parse(client.GetStringAsync("Payment/ePayment/GetPaymentsStatusById?requestIds=" + request).Result);
             Assert.False(string.IsNullOrEmpty(code));
             Assert.Equal("pending", (string)statuses["statuses"][0]["status"]);

@@ -236,6 +236,7 @@ namespace MediationPortal.Services.Configuration
             CreateMap<tbl_ContentManagementServicesRevision, PrivacyDeclarationVM>();
 
             CreateMap<tbl_ContentManagementServicesRevision, PublicService>();
+            CreateMap<tbl_ContentManagementServices, PublicService>();
 
             CreateMap<tbl_ContentManagementServices, ServicesViewModel>()
               .ForMember(x => x.Files, op => op.MapFrom(src => src.tbl_ContentManagementServicesAttachment.Select(z => z.AttachedDocumentGUID)));

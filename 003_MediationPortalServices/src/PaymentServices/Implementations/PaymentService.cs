@@ -687,8 +687,9 @@ namespace MediationPortal.Services.PaymentServices.Implementations
                 logPayment.PaymentServiceGUID = paymentServiceId;
                 logPayment.RequestData = requestData;
                 logPayment.ResponseData = responseData;
-                // This records the portal page being served, not the gateway endpoint.
-                logPayment.URL = HttpContext.Current.Request.Url.AbsoluteUri;
+                // This records the portal page being served, not the gateway endpoint. Mono goes on after an
+                // await without HttpContext.Current, and then there is no page to record.
+                logPayment.URL = HttpContext.Current?.Request.Url.AbsoluteUri;
                 logPayment.AcceptedPaymentRequestID = String.IsNullOrEmpty(paymentRequestID) ? null : paymentRequestID;
 
                 db.tbl_PaymentLog.Add(logPayment);
