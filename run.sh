@@ -44,7 +44,7 @@ certificates() {
     if [ ! -f "$dir/smtp.pfx" ]; then
         # The mail stand-in's certificate, for 127.0.0.1, added to Mono's trusted store so that the portal's
         # SmtpClient accepts it.
-        openssl req -x509 -newkey rsa:2048 -nodes -days 3650 -subj "/CN=127.0.0.1" -addext "subjectAltName=IP:127.0.0.1" \
+        openssl req -x509 -newkey rsa:2048 -nodes -days 3650 -subj "/CN=127.0.0.1/O=Mail stand-in $(date +%s%N)" -addext "subjectAltName=IP:127.0.0.1" \
             -keyout "$dir/smtp.key" -out "$dir/smtp.crt" 2> /dev/null
         openssl pkcs12 -export -in "$dir/smtp.crt" -inkey "$dir/smtp.key" -out "$dir/smtp.pfx" -passout pass:smtp \
             -keypbe PBE-SHA1-3DES -certpbe PBE-SHA1-3DES -macalg sha1
