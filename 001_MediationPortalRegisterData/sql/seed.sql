@@ -468,6 +468,8 @@ INSERT INTO "AspNetUsers" ("Id", "FirstName", "MiddleName", "LastName", "Email",
     ('d00f40a9-0462-3ecc-2fa7-fc6e136e0c0b', 'Анна', 'Тодорова', 'Илиева', 'cms@mediation.local', TRUE, NULL, 'cdb56f37-c33b-4867-5a25-1cdce004b60c', NULL, FALSE, FALSE, NULL, FALSE, 0, '7405050059', '7405050059', NULL, TRUE),
     ('2148f699-9fa4-0ba6-0b69-7c8a2ece56c5', 'Петър', 'Николов', 'Ангелов', 'support@mediation.local', TRUE, NULL, '59606ed6-ef7d-dc23-c4d9-13f6798c1408', NULL, FALSE, FALSE, NULL, FALSE, 0, '7506060060', '7506060060', NULL, TRUE),
     ('abb403ca-2822-691c-7819-8511ffa4b822', 'Ива', 'Стоянова', 'Маринова', 'reports@mediation.local', TRUE, NULL, 'a898863f-eb88-f8f8-ad48-652f9b95b043', NULL, FALSE, FALSE, NULL, FALSE, 0, '7607070072', '7607070072', NULL, TRUE);
+INSERT INTO "AspNetUsers" ("Id", "FirstName", "MiddleName", "LastName", "Email", "EmailConfirmed", "PasswordHash", "SecurityStamp", "PhoneNumber", "PhoneNumberConfirmed", "TwoFactorEnabled", "LockoutEndDateUtc", "LockoutEnabled", "AccessFailedCount", "UserName", "EGN", "EIK", "IsSignatureLogin") VALUES
+    ('9396b4e1-bf56-ac40-9b9f-b8bc14e2a394', 'Антон', 'Георгиев', 'Василев', 'mediator0@example.bg', TRUE, NULL, '5948c224-2758-11ba-fd00-1958208b2f3f', NULL, FALSE, FALSE, NULL, FALSE, 0, '7803150047', '7803150047', NULL, TRUE);
 INSERT INTO "AspNetUserRoles" ("UserId", "RoleId") VALUES
     ('18b2467f-1715-df61-57dc-6d2959e619f1', '770d2943-1b5c-4fb3-ade8-60dbd50611f1'),
     ('aeef6c1f-2ad0-f3f5-8883-3feb1762afb3', '0fa4dc91-eed1-43b1-bfb9-aa506b4adbaf'),
@@ -475,7 +477,8 @@ INSERT INTO "AspNetUserRoles" ("UserId", "RoleId") VALUES
     ('227fac8b-3477-358f-f064-121573b1f2f9', '9bdc369f-e049-4ab8-b0f0-687e98f17125'),
     ('d00f40a9-0462-3ecc-2fa7-fc6e136e0c0b', '01975cc5-a41f-11c1-e1cb-d41f700851c9'),
     ('2148f699-9fa4-0ba6-0b69-7c8a2ece56c5', 'a63f062b-a154-a1f3-efcb-947dc97e295e'),
-    ('abb403ca-2822-691c-7819-8511ffa4b822', '36d1d86e-369e-9b37-c3f8-9699a2fb7ba2');
+    ('abb403ca-2822-691c-7819-8511ffa4b822', '36d1d86e-369e-9b37-c3f8-9699a2fb7ba2'),
+    ('9396b4e1-bf56-ac40-9b9f-b8bc14e2a394', '55efbe20-56c0-4a40-bd5b-29c781401565');
 INSERT INTO "tbl_ContentManagementServices" ("GUID", "Name", "HTMLContent", "IsArchived", "LastModified", "UserId") VALUES
     ('58faa6fa-e61c-41b4-9a37-389a45fb4b82', 'Вписване на медиатор', '<p>Вписване на медиатор</p>', FALSE, '2026-01-01 00:00:00', NULL),
     ('0e9cd16f-c413-4eba-9c4b-41c33ba3cf7f', 'Промяна на обстоятелства на медиатор', '<p>Промяна на обстоятелства на медиатор</p>', FALSE, '2026-01-01 00:00:00', NULL),
@@ -519,8 +522,13 @@ INSERT INTO "nom_Section" ("GUID", "Name", "URL", "IsActive") VALUES
     ('2006a41b-6036-4603-b2af-cfafc5ad4381', 'Новини', 'news', TRUE);
 INSERT INTO "tbl_MenuDefinition" ("Id", "MenuLabel", "PageHeader", "URL", "Level", "ParentGUID", "SourceCodeViewPath", "IsGloballyVisible", "LastModificationUTC", "LinkInformation", "HTMLContent", "IsHidden", "RowNumber", "Icon", "Is_Active", "IsSystemPage") VALUES
     ('A1B2C3D4-0000-4000-8000-000000000001', 'Начало', 'Портал за медиация', '/', 1, 'A1B2C3D4-0000-4000-8000-000000000001', NULL, TRUE, '2026-01-01 00:00:00', NULL, '<p>Единен регистър на медиаторите и на организациите, обучаващи медиатори.</p>', FALSE, 1, NULL, TRUE, TRUE);
+INSERT INTO "tbl_MenuDefinition" ("Id", "MenuLabel", "PageHeader", "URL", "Level", "ParentGUID", "SourceCodeViewPath", "IsGloballyVisible", "LastModificationUTC", "LinkInformation", "HTMLContent", "IsHidden", "RowNumber", "Icon", "Is_Active", "IsSystemPage") VALUES
+    ('A1B2C3D4-0000-4000-8000-000000000002', 'За медиацията', 'Какво е медиация', '/mediation', 1, 'A1B2C3D4-0000-4000-8000-000000000002', NULL, TRUE, '2026-01-01 00:00:00', NULL, '<p>Медиацията е доброволна и поверителна процедура за извънсъдебно решаване на спорове.</p>', FALSE, 2, NULL, TRUE, FALSE);
 INSERT INTO "tbl_MenuDefinitionToRole" ("DefinitionID", "RoleId") VALUES
-    ('A1B2C3D4-0000-4000-8000-000000000001', '00000000-0000-0000-0000-000000000000');
+    ('A1B2C3D4-0000-4000-8000-000000000001', '00000000-0000-0000-0000-000000000000'),
+    ('A1B2C3D4-0000-4000-8000-000000000002', '00000000-0000-0000-0000-000000000000');
+INSERT INTO "tbl_Information" ("GUID", "Title", "IsActive", "DateCreated", "Author", "HTMLContent", "Description", "URL", "SectionGUID") VALUES
+    ('0e293b67-2e7a-ba21-cac3-9055e277b828', 'Регистърът на медиаторите е публичен', TRUE, '2026-02-01 10:00:00', 'Министерство на правосъдието', '<p>Всеки може да намери медиатор в Единния регистър.</p>', 'Търсене в регистъра на медиаторите', 'public-register', '2006a41b-6036-4603-b2af-cfafc5ad4381');
 INSERT INTO "nom_Country" ("GUID", "NutsCode", "Name") VALUES
     ('9e215f1e-7812-4123-ac40-4ec0335b1739', 'BG', 'България'),
     ('2b29d96a-e441-ddc6-d908-ef7f4c4eb8e1', 'DE', 'Германия'),
