@@ -667,3 +667,27 @@ INSERT INTO "tbl_MediatorEducation" ("GUID", "MediatorRevisionGUID", "EducationD
     ('e0026f35-b5e6-3de8-bba1-d0eaec232dfa', '6c11d942-e4bf-1920-4a20-5c642edb30af', 'a732051a-efcc-93bd-3fb7-03de36e7add5', 'd1308a6c-8442-4446-cec8-3faf4c30c571', '2f789e44-28f2-a163-d034-782138ed4a8c'),
     ('c519ef68-9b66-afa7-af44-11b33aa26928', '7b26e114-cc26-0aed-d1ba-dccefb260eca', 'a732051a-efcc-93bd-3fb7-03de36e7add5', 'd1308a6c-8442-4446-cec8-3faf4c30c571', '41fa464e-6527-9d09-a246-393790e8050f'),
     ('26836079-0ed5-25fb-2df9-173ef4061018', '20b1dd02-1a87-2391-389e-ee560e218c4b', 'eb34c579-8cfd-779c-5aa0-1bce80749fce', 'd1308a6c-8442-4446-cec8-3faf4c30c571', 'e012c682-1414-d885-2eed-41c88378b000');
+INSERT INTO "tbl_ReportCategory" ("ReportCategoryID", "ReportCategoryDescription", "ParentCategoryID") VALUES
+    (1, 'Регистър на медиаторите', NULL);
+INSERT INTO "tbl_ReportType" ("ReportTypeID", "ReportTypeName", "ReportTypeDescription") VALUES
+    (1, 'Таблична справка', 'Редове с колони');
+INSERT INTO "tbl_ReportDefinition" ("ReportDefinitionID", "ReferenceNumber", "ReportName", "ReportCategoryID", "PurposeDesc", "ReportTypeID", "StoredProcedureName", "ReportTableName") VALUES
+    (1, 'С-1', 'Медиатори по статус и област', 1, 'Вписаните медиатори с техния статус и областта на постоянния им адрес.', 1, 'rpt_mediators_by_status_and_district', NULL);
+INSERT INTO "tbl_ReportFilters" ("ReportFilterID", "FilterName", "FilterTitleName", "FilterParameterName", "TableName", "IdColumnName", "ValueColumnName") VALUES
+    (1, 'Status', 'Статус', 'Status', 'nom_MediatorStatus', 'GUID', 'Name'),
+    (2, 'District', 'Област', 'District', 'nom_District', 'GUID', 'Name');
+INSERT INTO "tbl_ReportDefinitionToReportFilterId" ("ID", "ReportDefinitionID", "ReportFilterID", "StoredProcedureFilterName", "DefaultFilterValue", "FilterType", "Format", "FilterOrderNumber", "TextUnderFilter", "IsNumericField", "SpecificSQLStatement", "IsHidden", "FilterDescription") VALUES
+    (1, 1, 1, 'p_status', NULL, 'dropdown', NULL, 1, NULL, FALSE, NULL, FALSE, 'Статус на медиатора'),
+    (2, 1, 2, 'p_district', NULL, 'dropdown', NULL, 2, NULL, FALSE, NULL, FALSE, 'Област на постоянния адрес');
+CREATE FUNCTION rpt_mediators_by_status_and_district(p_status text, p_district text)
+RETURNS TABLE ("Рег. номер" text, "Медиатор" text, "Статус" text, "Област" text) AS $$
+    SELECT m."RegistrationNumber"::text, (p."FirstName" || ' ' || p."MiddleName" || ' ' || p."LastName")::text, s."Name"::text, d."Name"::text
+    FROM "tbl_MediatorRevision" r
+    JOIN "tbl_Mediator" m ON m."GUID" = r."MediatorGUID"
+    JOIN "tbl_Person" p ON p."GUID" = r."PersonGUID"
+    JOIN "nom_MediatorStatus" s ON s."GUID" = r."StatusGUID"
+    JOIN "tbl_Address" a ON a."GUID" = r."PermanentAddressGUID"
+    LEFT JOIN "nom_District" d ON d."GUID" = a."DistrictGUID"
+    WHERE r."IsActive" AND (p_status IS NULL OR s."GUID"::text = lower(p_status)) AND (p_district IS NULL OR d."GUID"::text = lower(p_district))
+    ORDER BY m."RegistrationNumber"
+$$ LANGUAGE sql STABLE;
