@@ -24,6 +24,16 @@ namespace MediationPortal.Tests
             return form;
         }
 
+        /// <summary>
+        /// The ResultData of an OperationResult that must have succeeded.
+        /// </summary>
+        public static JToken Data(HttpClient client, string url, object body = null)
+        {
+            var result = Json(client, url, body);
+            Xunit.Assert.Equal(1, (int)result["Type"]);
+            return result["ResultData"];
+        }
+
         public static JObject Json(HttpClient client, string url, object body = null)
         {
             var response = body == null ? client.GetAsync(url).Result

@@ -18,43 +18,36 @@ namespace MediationPortal.Tests
             this.site = site;
         }
 
-        private JToken Data(HttpClient client, string url)
-        {
-            var result = Forms.Json(client, url);
-            Assert.Equal(1, (int)result["Type"]);
-            return result["ResultData"];
-        }
-
         [Fact]
         public void ContentPagesShowTheirSeededContent()
         {
-            Assert.Equal("Портал за медиация", (string)Data(site.Client, "Home/GetData")["Content"]["PageHeader"]);
-            Assert.Equal("Какво е медиация", (string)Data(site.Client, "Page/GetPageData?id=/mediation")["PageHeader"]);
-            Assert.Equal("public-register", (string)Data(site.Client, "PublicInformation/getInfosBySection?section=news&page=1")["Data"][0]["URL"]);
-            Assert.Contains("Единния регистър", (string)Data(site.Client, "PublicInformation/getInformationContent?section=news&info=public-register")["HTMLContent"]);
-            Assert.Contains(Data(site.Client, "ContentManagement/Menu/GetMenuDefinitions")["menus"], m => (string)m["URL"] == "/mediation");
-            Assert.Equal("Декларация за поверителност на медиатора", (string)Data(site.Client, "ContentManagement/Services/GetMediatorsPrivacyStatement")["PreviousName"]);
+            Assert.Equal("Портал за медиация", (string)Forms.Data(site.Client, "Home/GetData")["Content"]["PageHeader"]);
+            Assert.Equal("Какво е медиация", (string)Forms.Data(site.Client, "Page/GetPageData?id=/mediation")["PageHeader"]);
+            Assert.Contains(Forms.Data(site.Client, "PublicInformation/getInfosBySection?section=news&page=1")["Data"], i => (string)i["URL"] == "public-register");
+            Assert.Contains("Единния регистър", (string)Forms.Data(site.Client, "PublicInformation/getInformationContent?section=news&info=public-register")["HTMLContent"]);
+            Assert.Contains(Forms.Data(site.Client, "ContentManagement/Menu/GetMenuDefinitions")["menus"], m => (string)m["URL"] == "/mediation");
+            Assert.Equal("Декларация за поверителност на медиатора", (string)Forms.Data(site.Client, "ContentManagement/Services/GetMediatorsPrivacyStatement")["PreviousName"]);
         }
 
         [Fact]
         public void MediatorRegisterIsSearchedByAnyoneAndFullyByStaff()
         {
-            var page = Data(site.Client, "Register/Mediators/SearchMediators?page=2&perpage=2&" + Filters);
-            var byName = Data(site.Client, "Register/Mediators/SearchMediators?page=1&perpage=10&filters.FullName=" + WebUtility.UrlEncode("десислава") + "&" + Filters)["Data"];
+            var page = Forms.Data(site.Client, "Register/Mediators/SearchMediators?page=2&perpage=2&" + Filters);
+            var byName = Forms.Data(site.Client, "Register/Mediators/SearchMediators?page=1&perpage=10&filters.FullName=" + WebUtility.UrlEncode("десислава") + "&" + Filters)["Data"];
             var guid = (string)byName[0]["MediatorGUID"];
 
             Assert.True((int)page["Total"] >= 3);
             Assert.Single(page["Data"]);
             Assert.Equal("Колева", (string)byName.Single()["LastName"]);
-            Assert.Equal("М-0002", (string)Data(site.Client, "Register/Mediators/GetMediatorDetails?id=" + guid)["RegistrationNumber"]);
-            Assert.Contains(Data(site.Client, "Register/Mediators/GetMediatorStatuses"), s => (string)s["Value"] == "Вписан");
-            Assert.Contains(Data(site.Client, "Register/Mediators/GetOrganizations"), o => (string)o["Value"] == "Академия по медиация Пловдив");
+            Assert.Equal("М-0002", (string)Forms.Data(site.Client, "Register/Mediators/GetMediatorDetails?id=" + guid)["RegistrationNumber"]);
+            Assert.Contains(Forms.Data(site.Client, "Register/Mediators/GetMediatorStatuses"), s => (string)s["Value"] == "Вписан");
+            Assert.Contains(Forms.Data(site.Client, "Register/Mediators/GetOrganizations"), o => (string)o["Value"] == "Академия по медиация Пловдив");
             Assert.Contains("М-0002", site.Client.GetStringAsync("Register/Mediators/ExportMediatorsToJsonDATA").Result);
 
             var anonymous = site.NewClient().GetAsync("Register/Mediators/GetMediatorFullDetails?id=" + guid).Result;
             Assert.Equal("/Home/Error", anonymous.Headers.Location.OriginalString);
             var staff = site.SignIn("Георги Петров Стоянов", "employee@mediation.local", "7102020023");
-            Assert.Equal("Иванова", (string)Data(staff, "Register/Mediators/GetMediatorFullDetails?id=" + guid)[0]["MiddleName"]);
+            Assert.Equal("Иванова", (string)Forms.Data(staff, "Register/Mediators/GetMediatorFullDetails?id=" + guid)[0]["MiddleName"]);
             Assert.Equal("/Home/Error", staff.GetAsync("Register/Mediators/ExportMediatorsToCSV").Result.Headers.Location.OriginalString);
             var reports = site.SignIn("Ива Стоянова Маринова", "reports@mediation.local", "7607070072");
             Assert.Contains("М-0002,", reports.GetStringAsync("Register/Mediators/ExportMediatorsToCSV").Result);
@@ -63,27 +56,27 @@ namespace MediationPortal.Tests
         [Fact]
         public void OrganizationRegisterIsSearchedByAnyoneAndFullyByStaff()
         {
-            var found = Data(site.Client, "Register/TrainingOrganizations/SearchTrainingOrganizations?page=1&perpage=10&filters.OrgFullAddress.Address=&filters.EIK=131234567")["Data"].Single();
+            var found = Forms.Data(site.Client, "Register/TrainingOrganizations/SearchTrainingOrganizations?page=1&perpage=10&filters.OrgFullAddress.Address=&filters.EIK=131234567")["Data"].Single();
             var guid = (string)found["TrainingOrganizationGUID"];
 
             Assert.Equal("Център за медиация и обучение", (string)found["Name"]);
-            Assert.Equal("131234567", (string)Data(site.Client, "Register/TrainingOrganizations/GetTrainingOrganizationDetails?id=" + guid)["EIK"]);
+            Assert.Equal("131234567", (string)Forms.Data(site.Client, "Register/TrainingOrganizations/GetTrainingOrganizationDetails?id=" + guid)["EIK"]);
             Assert.Equal("/Home/Error", site.NewClient().GetAsync("Register/TrainingOrganizations/GetOrganizationsFullDetails?id=" + guid).Result.Headers.Location.OriginalString);
             var staff = site.SignIn("Георги Петров Стоянов", "employee@mediation.local", "7102020023");
-            Assert.Equal("131234567", (string)Data(staff, "Register/TrainingOrganizations/GetOrganizationsFullDetails?id=" + guid)[0]["EIK"]);
+            Assert.Equal("131234567", (string)Forms.Data(staff, "Register/TrainingOrganizations/GetOrganizationsFullDetails?id=" + guid)[0]["EIK"]);
         }
 
         [Fact]
         public void CurrentUserIsKnownWithRolesAndMediatorRecord()
         {
             var mediator = site.SignIn("Антон Георгиев Василев", "mediator0@example.bg", "7803150047");
-            var user = Data(mediator, "UserManagement/GetCurrentUserInfo");
-            var registered = Data(site.Client, "Register/Mediators/SearchMediators?page=1&perpage=10&filters.FullName=" + WebUtility.UrlEncode("антон") + "&" + Filters)["Data"][0];
+            var user = Forms.Data(mediator, "UserManagement/GetCurrentUserInfo");
+            var registered = Forms.Data(site.Client, "Register/Mediators/SearchMediators?page=1&perpage=10&filters.FullName=" + WebUtility.UrlEncode("антон") + "&" + Filters)["Data"][0];
 
             Assert.Equal("7803150047", (string)user["EGN"]);
-            Assert.Equal((string)user["Id"], (string)Data(mediator, "UserManagement/GetMediatorUserId?id=" + registered["MediatorGUID"]));
-            Assert.Contains("Потребител", Data(mediator, "UserManagement/GetUserRoles").Select(r => (string)r));
-            Assert.Equal("Антон", (string)Data(mediator, "UserManagement/GetUserInfo?id=" + user["Id"])["FirstName"]);
+            Assert.Equal((string)user["Id"], (string)Forms.Data(mediator, "UserManagement/GetMediatorUserId?id=" + registered["MediatorGUID"]));
+            Assert.Contains("Потребител", Forms.Data(mediator, "UserManagement/GetUserRoles").Select(r => (string)r));
+            Assert.Equal("Антон", (string)Forms.Data(mediator, "UserManagement/GetUserInfo?id=" + user["Id"])["FirstName"]);
             Assert.Equal(0, (int)Forms.Json(site.NewClient(), "UserManagement/GetCurrentUser")["Type"]);
         }
 
@@ -97,9 +90,9 @@ namespace MediationPortal.Tests
             var content = new MultipartFormDataContent { { file, "file", "training.txt" } };
             var guid = (string)JObject.Parse(client.PostAsync("AttachedDocument/UploadFile", content).Result.Content.ReadAsStringAsync().Result)["ResultData"];
 
-            Assert.Equal("training.txt", (string)Data(client, "AttachedDocument/GetAttachedDocumentDetails?attDocumentGUID=" + guid)["FileName"]);
+            Assert.Equal("training.txt", (string)Forms.Data(client, "AttachedDocument/GetAttachedDocumentDetails?attDocumentGUID=" + guid)["FileName"]);
             Assert.Equal(bytes, site.Client.GetByteArrayAsync("AttachedDocument/DownloadFile/" + guid).Result);
-            Assert.NotEmpty(Data(client, "AttachedDocument/GetAttachedDocumentTypes"));
+            Assert.NotEmpty(Forms.Data(client, "AttachedDocument/GetAttachedDocumentTypes"));
         }
     }
 }

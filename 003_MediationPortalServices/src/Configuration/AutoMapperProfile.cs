@@ -272,11 +272,11 @@ namespace MediationPortal.Services.Configuration
             // entity.
             CreateMap<Person, tbl_Person>();
 
-            // Id, ParentGUID and LastModificationUTC are ignored, so mapping onto an existing
-            // entity does not overwrite its key, its place in the tree, or its modification time.
+            // A new page keeps its Guid and its place in the tree, written in capitals as the
+            // menu rows are; LastModificationUTC is ignored.
             CreateMap<Models.ContentManagement.MenuDefinition, tbl_MenuDefinition>()
-              .ForMember(x => x.Id, op => op.Ignore())
-              .ForMember(x => x.ParentGUID, op => op.Ignore())
+              .ForMember(x => x.Id, op => op.MapFrom(src => src.Id.ToString().ToUpper()))
+              .ForMember(x => x.ParentGUID, op => op.MapFrom(src => src.ParentGUID.ToUpper()))
               .ForMember(x => x.LastModificationUTC, op => op.Ignore());
 
             // The nomenclature models are mapped both ways, so that service-layer and data-layer

@@ -1,0 +1,85 @@
+using System;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Text;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace MediationPortal.Tests
+{
+    [Collection("Site")]
+    public class AdministrationTests
+    {
+        private const string News = "2006a41b-6036-4603-b2af-cfafc5ad4381";
+        private readonly SiteFixture site;
+
+        public AdministrationTests(SiteFixture site)
+        {
+            this.site = site;
+        }
+
+        [Fact]
+        public void ApplicantSeesOwnApplicationsAndStaffFindsAll()
+        {
+            var egn = SiteFixture.NewEgn();
+            var citizen = site.SignIn("Тест Тестов Тестов", egn + "@example.bg", egn);
+            var form = Forms.Mediator(citizen, egn, egn + "@example.bg");
+            var number = (string)Forms.Data(citizen, "FormFiling/RegisterMediator/SaveForm", new { form })["InternalNumber"];
+            var staff = site.SignIn("Георги Петров Стоянов", "employee@mediation.local", "7102020023");
+            var all = Forms.Data(staff, "FormFiling/ApplicationForms/GetAllApplications?page=1&perpage=5&filters.InternalNumber=" + number);
+
+            Assert.Contains(Forms.Data(citizen, "FormFiling/ApplicationForms/GetMyApplications"), a => (string)a["InternalNumber"] == number);
+            Assert.Equal(1, (int)all["Total"]);
+            Assert.True((int)Forms.Data(staff, "FormFiling/ApplicationForms/GetAllApplications?page=1&perpage=1")["Total"] >= 1);
+            Assert.Equal(HttpStatusCode.OK, staff.GetAsync("FormFiling/ApplicationForms/AllApplications").Result.StatusCode);
+            Assert.Equal("/Home/Error", citizen.GetAsync("FormFiling/ApplicationForms/GetAllApplications?page=1&perpage=5").Result.Headers.Location.OriginalString);
+        }
+
+        [Fact]
+        public void ContentEditorsChangeWhatThePublicPagesShow()
+        {
+            var cms = site.SignIn("Анна Тодорова Илиева", "cms@mediation.local", "7405050059");
+            var url = "test-" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            var info = new { GUID = Guid.NewGuid(), Title = "Новина", IsActive = true, HTMLContent = "<p>Първи текст</p>", URL = url, SectionGUID = News, Files = new Guid[0] };
+            Forms.Data(cms, "ContentManagement/Information/SubmitInformation", new { info });
+            Forms.Data(cms, "ContentManagement/Information/SubmitInformation", new { info = new { info.GUID, Title = "Поправена новина", info.IsActive, HTMLContent = "<p>Втори текст</p>", info.URL, info.SectionGUID, info.Files } });
+            var duplicate = Forms.Json(cms, "ContentManagement/Information/SubmitInformation", new { info = new { GUID = Guid.NewGuid(), Title = "Друга", info.IsActive, info.URL, info.SectionGUID, info.Files } });
+            Assert.Equal("Поправена новина", (string)Forms.Data(site.Client, "PublicInformation/getInformationContent?section=news&info=" + url)["Title"]);
+            Assert.Equal(0, (int)duplicate["Type"]);
+
+            var id = Guid.NewGuid();
+            var page = new { Id = id, ParentGUID = id.ToString(), MenuLabel = "Страница", PageHeader = "Тестова страница", URL = "/" + url, Level = 1, HTMLContent = "<p>Съдържание</p>", IsGloballyVisible = true, Is_Active = true, AssignedToRoles = new[] { Guid.Empty.ToString() }, UploadedFiles = new string[0] };
+            Forms.Data(cms, "ContentManagement/Pages/SubmitPage", new { page });
+            Assert.Equal("Тестова страница", (string)Forms.Data(site.Client, "Page/GetPageData?id=/" + url)["PageHeader"]);
+
+            var service = "58faa6fa-e61c-41b4-9a37-389a45fb4b82";
+            Forms.Data(cms, "ContentManagement/Services/SubmitService", new { model = new { GUID = service, Name = "Вписване на медиатор", HTMLContent = "<p>" + url + "</p>", Files = new Guid[0] } });
+            Assert.Contains(url, (string)Forms.Data(cms, "ContentManagement/Services/GetServiceDetails?id=" + service)["HTMLContent"]);
+            Assert.Contains(Forms.Data(cms, "ContentManagement/Menu/GetRolesDropdown"), r => (string)r["text"] == "Потребител");
+            Assert.Equal("/Home/Error", site.SignIn("Георги Петров Стоянов", "employee@mediation.local", "7102020023").GetAsync("ContentManagement/Information/GetInformations").Result.Headers.Location.OriginalString);
+        }
+
+        [Fact]
+        public void SupportEditsAMediatorAndTemplatesAreReplaced()
+        {
+            var support = site.SignIn("Петър Николов Ангелов", "support@mediation.local", "7506060060");
+            var found = Forms.Data(support, "Administration/MediatorsForAdmins/SearchMediators?page=1&perpage=10&filters.EGN=7511304408&filters.MediatorFullAddress.Address=&filters.MediatorEducation.EducationDegreeGUID=00000000-0000-0000-0000-000000000000")["Data"].Single();
+            var mediator = (JObject)Forms.Data(support, "Administration/MediatorsForAdmins/GetMediatorFullDetails?id=" + found["MediatorGUID"]);
+            var phone = "0899 " + DateTime.Now.ToString("HHmmss");
+            mediator["ContactInfo"]["MobilePhone"] = phone;
+            Forms.Data(support, "Administration/MediatorsForAdmins/Save", new { mediator });
+            Assert.Contains(phone, site.Client.GetStringAsync("Register/Mediators/ExportMediatorsToJsonDATA").Result);
+
+            var cms = site.SignIn("Анна Тодорова Илиева", "cms@mediation.local", "7405050059");
+            var template = Forms.Data(cms, "Administration/DocumentTemplate/GetTemplateDocuments").First();
+            var bytes = Encoding.UTF8.GetBytes("нов шаблон " + phone);
+            var file = new ByteArrayContent(bytes);
+            file.Headers.ContentType = new System.Net.Http.Headers.MediaTypeHeaderValue("application/octet-stream");
+            Assert.Equal(1, (int)JObject.Parse(cms.PostAsync("Administration/DocumentTemplate/UploadFile?fileGuid=" + template["GUID"], new MultipartFormDataContent { { file, "file", "template.docx" } }).Result.Content.ReadAsStringAsync().Result)["Type"]);
+            Assert.Equal(bytes, site.Client.GetByteArrayAsync("AttachedDocument/DownloadFile/" + template["GUID"]).Result);
+            Assert.Equal(HttpStatusCode.OK, cms.GetAsync("Administration/Index/Index").Result.StatusCode);
+            Assert.Equal("/Home/Error", cms.GetAsync("Administration/MediatorsForAdmins/List").Result.Headers.Location.OriginalString);
+        }
+    }
+}
