@@ -50,6 +50,12 @@ certificates() {
             -keypbe PBE-SHA1-3DES -certpbe PBE-SHA1-3DES -macalg sha1
         cert-sync --quiet --user "$dir/smtp.crt"
     fi
+    # The client certificates the RegiX and eDelivery clients open, with the passwords their code gives.
+    mkdir -p "$SITE/Content/cert/regix" "$SITE/Content/cert/edelivery"
+    [ -f "$SITE/Content/cert/regix/SRV-MED_PK.pfx" ] || openssl pkcs12 -export -in "$dir/eauth.crt" -inkey "$dir/eauth.key" \
+        -out "$SITE/Content/cert/regix/SRV-MED_PK.pfx" -passout 'pass:<certificate-password>' -keypbe PBE-SHA1-3DES -certpbe PBE-SHA1-3DES -macalg sha1
+    [ -f "$SITE/Content/cert/edelivery/eDelivery-welvirix.pfx" ] || openssl pkcs12 -export -in "$dir/eauth.crt" -inkey "$dir/eauth.key" \
+        -out "$SITE/Content/cert/edelivery/eDelivery-welvirix.pfx" -passout pass:CERTIFICATE_PASSWORD -keypbe PBE-SHA1-3DES -certpbe PBE-SHA1-3DES -macalg sha1
 }
 
 standins() {

@@ -29,6 +29,8 @@ namespace StandIns
             Serve(8092, new OpenData().Handle);
             Serve(8093, new EAuth().Handle);
             Serve(8094, new InternalRegistry().Handle);
+            Serve(8095, new EDelivery().Handle);
+            Serve(8096, new Regix().Handle);
             new Smtp().Listen(2525);
             Console.WriteLine("stand-ins started");
             Thread.Sleep(Timeout.Infinite);

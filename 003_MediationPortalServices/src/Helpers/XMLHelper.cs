@@ -23,7 +23,9 @@ namespace MediationPortal.Services.Helpers
 
         public string SerializeToXML(object value)
         {
-            return SerializeToXMLNamespase(value, null);
+            // The text keeps the UTF-8 byte order mark that the encoder writes first; its callers
+            // strip it (RemoveXMLProlog, REGIXService.GetElement).
+            return Encoding.UTF8.GetString(Encoding.UTF8.GetPreamble()) + SerializeToXMLNamespase(value, null);
         }
 
         /// <summary>
@@ -48,7 +50,7 @@ namespace MediationPortal.Services.Helpers
 
         public string RemoveXMLProlog(string xml)
         {
-            return xml == null ? null : Regex.Replace(xml, @"^\s*<\?xml[^>]*\?>\s*", string.Empty);
+            return xml == null ? null : Regex.Replace(xml, @"^\uFEFF?\s*<\?xml[^>]*\?>\s*", string.Empty);
         }
 
         /// <summary>

@@ -34,9 +34,14 @@ namespace MediationPortal.Services.REGIXServices.Implementations
             client.ChannelFactory.Credentials.ClientCertificate.Certificate = GetProcCertificateByName("SRV-MED_PK");
             // The server's SSL certificate is validated by chain trust, and its revocation status
             // is not checked.
-            client.ClientCredentials.ServiceCertificate.SslCertificateAuthentication = new X509ServiceCertificateAuthentication();
-            client.ClientCredentials.ServiceCertificate.SslCertificateAuthentication.RevocationMode = X509RevocationMode.NoCheck;
-            client.ClientCredentials.ServiceCertificate.SslCertificateAuthentication.CertificateValidationMode = X509CertificateValidationMode.ChainTrust;
+            // Over plain HTTP there is no server certificate to check (Mono's WCF does not implement
+            // SslCertificateAuthentication either).
+            if (client.Endpoint.Address.Uri.Scheme == Uri.UriSchemeHttps)
+            {
+                client.ClientCredentials.ServiceCertificate.SslCertificateAuthentication = new X509ServiceCertificateAuthentication();
+                client.ClientCredentials.ServiceCertificate.SslCertificateAuthentication.RevocationMode = X509RevocationMode.NoCheck;
+                client.ClientCredentials.ServiceCertificate.SslCertificateAuthentication.CertificateValidationMode = X509CertificateValidationMode.ChainTrust;
+            }
 
             // This is a blocking call. Any fault or transport error propagates out of the method,
             // so no failure result is ever returned from here.
@@ -113,9 +118,14 @@ namespace MediationPortal.Services.REGIXServices.Implementations
             var client = new RegiXEntryPointClient("WSHttpBinding_IRegiXEntryPoint");
             client.ClientCredentials.ClientCertificate.Certificate = GetProcCertificateByName("SRV-MED_PK");
             client.ChannelFactory.Credentials.ClientCertificate.Certificate = GetProcCertificateByName("SRV-MED_PK");
-            client.ClientCredentials.ServiceCertificate.SslCertificateAuthentication = new X509ServiceCertificateAuthentication();
-            client.ClientCredentials.ServiceCertificate.SslCertificateAuthentication.RevocationMode = X509RevocationMode.NoCheck;
-            client.ClientCredentials.ServiceCertificate.SslCertificateAuthentication.CertificateValidationMode = X509CertificateValidationMode.ChainTrust;
+            // Over plain HTTP there is no server certificate to check (Mono's WCF does not implement
+            // SslCertificateAuthentication either).
+            if (client.Endpoint.Address.Uri.Scheme == Uri.UriSchemeHttps)
+            {
+                client.ClientCredentials.ServiceCertificate.SslCertificateAuthentication = new X509ServiceCertificateAuthentication();
+                client.ClientCredentials.ServiceCertificate.SslCertificateAuthentication.RevocationMode = X509RevocationMode.NoCheck;
+                client.ClientCredentials.ServiceCertificate.SslCertificateAuthentication.CertificateValidationMode = X509CertificateValidationMode.ChainTrust;
+            }
 
             var regixResult = client.ExecuteSynchronous(regixReq);
             ActualStateResponseV3 resp = new ActualStateResponseV3();
