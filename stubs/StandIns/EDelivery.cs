@@ -1,9 +1,9 @@
 // Stand-in for eDelivery, the state's secure delivery service (SOAP): a small register of the people with a
-// profile (by EGN), SendMessage keeping each message with its attachments under edelivery/ in the data folder
+// profile (by EGN: a few here and those listed in edelivery/profiles.txt of the data folder), SendMessage keeping each message with its attachments under edelivery/ in the data folder
 // and answering its id, and GetSentMessageStatus for those messages.
 using System;
 using System.Collections.Concurrent;
-using System.Collections.Generic;
+using System.Linq;
 using System.Net;
 using System.Threading;
 
@@ -14,7 +14,13 @@ namespace StandIns
         private const string Service = "https://edelivery.egov.bg/services/integration";
         private const string Contracts = "http://schemas.datacontract.org/2004/07/EDelivery.Common.DataContracts";
 
-        private static readonly HashSet<string> Profiles = new HashSet<string> { "7803150047", "8207220162", "7001010011", "6001010012" };
+        private static readonly string[] Known = { "7803150047", "8207220162", "7001010011" };
+
+        private static bool HasProfile(string egn)
+        {
+            var file = System.IO.Path.Combine(Program.DataDirectory, "edelivery", "profiles.txt");
+            return Known.Contains(egn) || (System.IO.File.Exists(file) && System.IO.File.ReadAllLines(file).Contains(egn));
+        }
 
         private readonly ConcurrentDictionary<int, DateTime> messages = new ConcurrentDictionary<int, DateTime>();
         private int lastId;
@@ -27,11 +33,11 @@ namespace StandIns
                 case "CheckPersonHasRegistration":
                     var egn = Soap.Text(request, "personId");
                     Soap.Reply(context, "<CheckPersonHasRegistrationResponse xmlns=\"" + Service + "\"><CheckPersonHasRegistrationResult xmlns:a=\"" + Contracts + "\">"
-                        + "<a:HasRegistration>" + (Profiles.Contains(egn) ? "true" : "false") + "</a:HasRegistration><a:PersonIdentificator>" + Soap.Escape(egn) + "</a:PersonIdentificator>"
+                        + "<a:HasRegistration>" + (HasProfile(egn) ? "true" : "false") + "</a:HasRegistration><a:PersonIdentificator>" + Soap.Escape(egn) + "</a:PersonIdentificator>"
                         + "</CheckPersonHasRegistrationResult></CheckPersonHasRegistrationResponse>");
                     break;
                 case "SendMessage":
-                    if (!Profiles.Contains(Soap.Text(request, "receiverUniqueIdentifier")))
+                    if (!HasProfile(Soap.Text(request, "receiverUniqueIdentifier")))
                     {
                         Program.Reply(context, 500, "text/xml", "<s:Envelope xmlns:s=\"http://schemas.xmlsoap.org/soap/envelope/\"><s:Body><s:Fault><faultcode>s:Client</faultcode><faultstring>Няма профил</faultstring></s:Fault></s:Body></s:Envelope>");
                         return;

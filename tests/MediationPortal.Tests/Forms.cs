@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Net;
 using System.Net.Http;
 using System.Text;
 using Newtonsoft.Json;
@@ -13,6 +14,43 @@ namespace MediationPortal.Tests
     /// </summary>
     public static class Forms
     {
+        /// <summary>
+        /// A gateway message: the JSON in Base64 with its HMAC-SHA256 under the given secret.
+        /// </summary>
+        public static FormUrlEncodedContent Signed(string json, string clientIdName, string hmacName, string dataName, string secret = "mediation-portal-secret")
+        {
+            var data = Convert.ToBase64String(Encoding.UTF8.GetBytes(json));
+            var hmac = Convert.ToBase64String(new System.Security.Cryptography.HMACSHA256(Encoding.UTF8.GetBytes(secret)).ComputeHash(Encoding.UTF8.GetBytes(data)));
+            return new FormUrlEncodedContent(new System.Collections.Generic.Dictionary<string, string> { { clientIdName, "mediation-portal" }, { hmacName, hmac }, { dataName, data } });
+        }
+
+        public static bool IsPaid(HttpClient client, string form)
+        {
+            return (bool)Json(client, "FormFiling/RegisterMediator/GetFormData?id=" + form)["ResultData"]["IsPaid"];
+        }
+
+        /// <summary>
+        /// Pays the form's fee at the gateway, as the payer would, and waits for the portal to hear of it.
+        /// </summary>
+        public static void Pay(HttpClient client, string form)
+        {
+            var request = (string)Json(client, "FormFiling/RegisterMediator/GetApplicationForPaymentInstructionsForm?id=" + form)["ResultData"]["Payment"]["PaymentCode"];
+            new HttpClient().PostAsync("http://127.0.0.1:8091/api/paymentRequest/setStatusPaid",
+                Signed("{\"PaymentRequestId\":\"" + request + "\",\"PaymentMethod\":1,\"PaymentDescription\":\"Платено\"}", "ClientId", "Hmac", "Data")).Wait();
+            for (var i = 0; i < 40 && !IsPaid(client, form); i++) System.Threading.Thread.Sleep(500);
+        }
+
+        /// <summary>
+        /// Takes a filed and paid mediator registration through the employee, the minister and the
+        /// execution, each by its staff user.
+        /// </summary>
+        public static void ApproveAndExecute(SiteFixture site, string controller, string form)
+        {
+            Data(site.SignIn("Георги Петров Стоянов", "employee@mediation.local", "7102020023"), "FormFiling/" + controller + "/EmployeeApproveForm?actionMessage=OK&formGuid=" + form);
+            Data(site.SignIn("Елена Димитрова Николова", "minister@mediation.local", "7203030035"), "FormFiling/" + controller + "/MinisterApproveForm?actionMessage=" + WebUtility.UrlEncode("Заповед № " + form.Substring(0, 8)) + "&certificateGuid=" + Guid.Empty + "&formGuid=" + form);
+            Data(site.SignIn("Стефан Колев Георгиев", "registers@mediation.local", "7304040047"), "FormFiling/" + controller + "/ExecuteForm?formGuid=" + form);
+        }
+
         /// <summary>
         /// Files a complete mediator registration up to the payment step and returns the form and the answer.
         /// </summary>
@@ -30,7 +68,7 @@ namespace MediationPortal.Tests
         public static JToken Data(HttpClient client, string url, object body = null)
         {
             var result = Json(client, url, body);
-            Xunit.Assert.Equal(1, (int)result["Type"]);
+            Xunit.Assert.True((int)result["Type"] == 1, url + ": " + result["Message"] + " " + result["AdditionalMessages"]);
             return result["ResultData"];
         }
 

@@ -15,25 +15,11 @@ namespace MediationPortal.Tests
     [Collection("Site")]
     public class PaymentTests
     {
-        private const string ClientId = "mediation-portal";
-        private const string Secret = "mediation-portal-secret";
         private readonly SiteFixture site;
 
         public PaymentTests(SiteFixture site)
         {
             this.site = site;
-        }
-
-        private static FormUrlEncodedContent Signed(string json, string clientIdName, string hmacName, string dataName, string secret = Secret)
-        {
-            var data = Convert.ToBase64String(Encoding.UTF8.GetBytes(json));
-            var hmac = Convert.ToBase64String(new HMACSHA256(Encoding.UTF8.GetBytes(secret)).ComputeHash(Encoding.UTF8.GetBytes(data)));
-            return new FormUrlEncodedContent(new Dictionary<string, string> { { clientIdName, ClientId }, { hmacName, hmac }, { dataName, data } });
-        }
-
-        private static bool IsPaid(HttpClient client, string form)
-        {
-            return (bool)Forms.Json(client, "FormFiling/RegisterMediator/GetFormData?id=" + form)["ResultData"]["IsPaid"];
         }
 
         [Fact]
@@ -53,18 +39,15 @@ namespace MediationPortal.Tests
             Assert.Equal("pending", (string)statuses["statuses"][0]["status"]);
 
             var notice = "{\"Id\":\"" + request + "\",\"Status\":\"PAID\",\"ChangeTime\":\"2026-01-01T00:00:00\"}";
-            var forged = site.Client.PostAsync("Payment/ePayment/Notify", Signed(notice, "clientId", "hmac", "data", "wrong-secret")).Result.Content.ReadAsStringAsync().Result;
+            var forged = site.Client.PostAsync("Payment/ePayment/Notify", Forms.Signed(notice, "clientId", "hmac", "data", "wrong-secret")).Result.Content.ReadAsStringAsync().Result;
             var refused = new HttpClient().PostAsync("http://127.0.0.1:8091/api/paymentRequest/setStatusPaid",
-                Signed("{\"PaymentRequestId\":\"" + request + "\",\"PaymentMethod\":1,\"PaymentDescription\":\"x\"}", "ClientId", "Hmac", "Data", "wrong-secret")).Result;
+                Forms.Signed("{\"PaymentRequestId\":\"" + request + "\",\"PaymentMethod\":1,\"PaymentDescription\":\"x\"}", "ClientId", "Hmac", "Data", "wrong-secret")).Result;
             Assert.Equal("{\"result\":false}", forged);
             Assert.Equal(HttpStatusCode.Unauthorized, refused.StatusCode);
-            Assert.False(IsPaid(client, guid));
+            Assert.False(Forms.IsPaid(client, guid));
 
-            var paid = new HttpClient().PostAsync("http://127.0.0.1:8091/api/paymentRequest/setStatusPaid",
-                Signed("{\"PaymentRequestId\":\"" + request + "\",\"PaymentMethod\":1,\"PaymentDescription\":\"Платено\"}", "ClientId", "Hmac", "Data")).Result;
-            Assert.Equal(HttpStatusCode.OK, paid.StatusCode);
-            for (var i = 0; i < 40 && !IsPaid(client, guid); i++) Thread.Sleep(500);
-            Assert.True(IsPaid(client, guid));
+            Forms.Pay(client, guid);
+            Assert.True(Forms.IsPaid(client, guid));
 
             var mail = Path.Combine(SiteFixture.RepositoryRoot(), ".run", "standins", "mail");
             Assert.Contains(Directory.GetFiles(mail), f => File.ReadAllText(f).Contains("To: " + email));

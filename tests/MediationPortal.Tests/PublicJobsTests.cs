@@ -32,12 +32,12 @@ namespace MediationPortal.Tests
         [Fact]
         public void MediatorRegisterIsSearchedByAnyoneAndFullyByStaff()
         {
-            var page = Forms.Data(site.Client, "Register/Mediators/SearchMediators?page=2&perpage=2&" + Filters);
+            var page = Forms.Data(site.Client, "Register/Mediators/SearchMediators?page=1&perpage=2&" + Filters);
             var byName = Forms.Data(site.Client, "Register/Mediators/SearchMediators?page=1&perpage=10&filters.FullName=" + WebUtility.UrlEncode("десислава") + "&" + Filters)["Data"];
             var guid = (string)byName[0]["MediatorGUID"];
 
             Assert.True((int)page["Total"] >= 3);
-            Assert.Single(page["Data"]);
+            Assert.Equal(2, page["Data"].Count());
             Assert.Equal("Колева", (string)byName.Single()["LastName"]);
             Assert.Equal("М-0002", (string)Forms.Data(site.Client, "Register/Mediators/GetMediatorDetails?id=" + guid)["RegistrationNumber"]);
             Assert.Contains(Forms.Data(site.Client, "Register/Mediators/GetMediatorStatuses"), s => (string)s["Value"] == "Вписан");

@@ -1,0 +1,107 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Text;
+using MediationPortal.Services.Helpers;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace MediationPortal.Tests
+{
+    [Collection("Site")]
+    public class MediatorFormTests
+    {
+        private const string Filters = "filters.MediatorFullAddress.Address=&filters.MediatorEducation.EducationDegreeGUID=00000000-0000-0000-0000-000000000000";
+        private readonly SiteFixture site;
+
+        public MediatorFormTests(SiteFixture site)
+        {
+            this.site = site;
+        }
+
+        private static string Stored(string folder)
+        {
+            return Path.Combine(SiteFixture.RepositoryRoot(), ".run", "standins", folder);
+        }
+
+        /// <summary>
+        /// The text of a stored message, whose body the client sends in Base64.
+        /// </summary>
+        private static string Body(string file)
+        {
+            var parts = File.ReadAllText(file).Split(new[] { "\r\n\r\n" }, 2, StringSplitOptions.None);
+            try
+            {
+                return Encoding.UTF8.GetString(Convert.FromBase64String(parts[1].Replace("\r\n", "")));
+            }
+            catch (FormatException)
+            {
+                return parts[1];
+            }
+        }
+
+        /// <summary>
+        /// Files, pays and takes a registration to the register; returns the form's id.
+        /// </summary>
+        private string Register(HttpClient citizen, string egn)
+        {
+            JObject answer;
+            var form = (string)Forms.FileMediator(citizen, egn, egn + "@example.bg", out answer)["GUID"];
+            Forms.Pay(citizen, form);
+            Forms.ApproveAndExecute(site, "RegisterMediator", form);
+            return form;
+        }
+
+        private string SendCertificate(HttpClient staff, string form)
+        {
+            var document = staff.GetByteArrayAsync("FormFiling/RegisterMediator/GenerateDocument?docGuid=8aaa6aaf-dcf3-46d4-8abb-7a96a4e923b8&formGuid=" + form).Result;
+            var file = new ByteArrayContent(document);
+            file.Headers.ContentType = new System.Net.Http.Headers.MediaTypeHeaderValue("application/vnd.openxmlformats-officedocument.wordprocessingml.document");
+            var certificate = (string)JObject.Parse(staff.PostAsync("AttachedDocument/UploadFile", new MultipartFormDataContent { { file, "file", "certificate.docx" } }).Result.Content.ReadAsStringAsync().Result)["ResultData"];
+            Assert.Equal("Успешно изпратено удостоверение", (string)Forms.Json(staff, "FormFiling/RegisterMediator/SendCertificate?formGuid=" + form + "&certificateGuid=" + certificate)["Message"]);
+            return certificate;
+        }
+
+        [Fact]
+        public void RegistrationGoesFromFilingToTheRegisterAndTheCertificateByMail()
+        {
+            var egn = SiteFixture.NewEgn();
+            var citizen = site.SignIn("Тест Тестов Тестов", egn + "@example.bg", egn);
+            var incomplete = Forms.Mediator(citizen, egn, egn + "@example.bg");
+            incomplete["Documents"] = new JArray();
+            var refused = Forms.Json(citizen, "FormFiling/RegisterMediator/PreregisterForm", new { form = incomplete });
+            Assert.Contains(refused["AdditionalMessages"], m => ((string)m).StartsWith("Прикачете"));
+
+            var form = Register(citizen, egn);
+            var staff = site.SignIn("Стефан Колев Георгиев", "registers@mediation.local", "7304040047");
+            var found = Forms.Data(staff, "Register/Mediators/SearchMediators?page=1&perpage=10&filters.EGN=" + egn + "&" + Filters)["Data"].Single();
+            Assert.Equal("Вписан", (string)found["StatusName"]);
+            Assert.Equal("Изпълнено", (string)Forms.Data(citizen, "FormFiling/RegisterMediator/GetFormData?id=" + form)["FormStatusName"]);
+            for (var i = 0; i < 20 && !Directory.GetFiles(Stored("opendata")).Any(f => File.ReadAllText(f).Contains((string)found["RegistrationNumber"])); i++) System.Threading.Thread.Sleep(500);
+            Assert.Contains(Directory.GetFiles(Stored("opendata")), f => File.ReadAllText(f).Contains((string)found["RegistrationNumber"]));
+
+            var certificate = SendCertificate(staff, form);
+            Assert.Contains(Directory.GetFiles(Stored("mail")), f => File.ReadAllText(f).Contains("To: " + egn + "@example.bg") && Body(f).Contains("certificateAccessToken=" + certificate));
+            var download = site.Client.GetAsync("FormFiling/RegisterMediator/DownloadMediatorCertificate?formGUID=" + form + "&certificateAccessToken=" + certificate).Result;
+            Assert.Equal(HttpStatusCode.OK, download.StatusCode);
+        }
+
+        [Fact]
+        public void CertificateGoesThroughEDeliveryToAPersonWithAProfile()
+        {
+            var egn = SiteFixture.NewEgn();
+            Directory.CreateDirectory(Stored("edelivery"));
+            File.AppendAllText(Path.Combine(Stored("edelivery"), "profiles.txt"), egn + "\n");
+            var form = Register(site.SignIn("Тест Тестов Тестов", egn + "@example.bg", egn), egn);
+
+            SendCertificate(site.SignIn("Стефан Колев Георгиев", "registers@mediation.local", "7304040047"), form);
+            using (var db = new MediationPortalEntitiesLoggable())
+            {
+                var message = db.tbl_ApplicationForm.Find(Guid.Parse(form)).EDeliveryMessageId;
+                Assert.Contains(Directory.GetFiles(Stored("edelivery")), f => f.EndsWith("-" + message + ".xml") && File.ReadAllText(f).Contains(egn));
+            }
+        }
+    }
+}
