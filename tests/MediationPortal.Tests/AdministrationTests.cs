@@ -71,6 +71,15 @@ namespace MediationPortal.Tests
             Forms.Data(support, "Administration/MediatorsForAdmins/Save", new { mediator });
             Assert.Contains(phone, site.Client.GetStringAsync("Register/Mediators/ExportMediatorsToJsonDATA").Result);
 
+            var egn = SiteFixture.NewEgn();
+            JObject filed;
+            var filing = Forms.FileMediator(site.SignIn("Тест Тестов Тестов", egn + "@example.bg", egn), egn, egn + "@example.bg", out filed);
+            var number = Forms.Data(site.SignIn("Мария Иванова Петрова", "admin@mediation.local", "7001010011"), "FormFiling/RegisterMediator/GetFormData?id=" + filing["GUID"])["IncomingNumber"];
+            mediator["IncomingNumber"] = "МП-1-01.01.2000";
+            Assert.Contains("Не е намерена преписка", (string)Forms.Json(support, "Administration/MediatorsForAdmins/SaveIncomingNumber", new { mediator })["Message"]);
+            mediator["IncomingNumber"] = number;
+            Assert.Equal((string)number, (string)Forms.Data(support, "Administration/MediatorsForAdmins/SaveIncomingNumber", new { mediator })["IncomingNumber"]);
+
             var cms = site.SignIn("Анна Тодорова Илиева", "cms@mediation.local", "7405050059");
             var template = Forms.Data(cms, "Administration/DocumentTemplate/GetTemplateDocuments").First();
             var bytes = Encoding.UTF8.GetBytes("нов шаблон " + phone);
