@@ -88,6 +88,54 @@ namespace MediationPortal.Tests
             Assert.Equal(HttpStatusCode.OK, download.StatusCode);
         }
 
+        /// <summary>
+        /// A mediator registered by a new citizen, whose client is returned; the mediator's id comes back.
+        /// </summary>
+        private string RegisteredMediator(out HttpClient citizen)
+        {
+            var egn = SiteFixture.NewEgn();
+            citizen = site.SignIn("Тест Тестов Тестов", egn + "@example.bg", egn);
+            Register(citizen, egn);
+            return (string)Forms.Data(site.Client, "Register/Mediators/SearchMediators?page=1&perpage=10&filters.EGN=" + egn + "&" + Filters)["Data"].Single()["MediatorGUID"];
+        }
+
+        private JObject ChangeOf(HttpClient citizen, string controller, string mediator)
+        {
+            var form = (JObject)Forms.Data(citizen, "FormFiling/" + controller + "/GetMediatorData?id=" + mediator);
+            form["GUID"] = Guid.NewGuid();
+            form["ModifiedMediatorGuid"] = mediator;
+            form["InternalNumber"] = null;
+            form["IncomingNumber"] = null;
+            form["Documents"] = Forms.Attachments(citizen, controller);
+            return form;
+        }
+
+        [Fact]
+        public void RegisteredMediatorIsModified()
+        {
+            HttpClient citizen;
+            var mediator = RegisteredMediator(out citizen);
+            var form = ChangeOf(citizen, "ModifyMediator", mediator);
+            var phone = "0877 " + DateTime.Now.ToString("HHmmss");
+            form["ContactInfo"]["MobilePhone"] = phone;
+
+            Forms.Data(citizen, "FormFiling/ModifyMediator/RegisterForm", new { form });
+            Forms.ApproveAndExecute(site, "ModifyMediator", (string)form["GUID"]);
+            Assert.Contains(phone, site.Client.GetStringAsync("Register/Mediators/ExportMediatorsToJsonDATA").Result);
+        }
+
+        [Fact]
+        public void RegisteredMediatorIsRemoved()
+        {
+            HttpClient citizen;
+            var mediator = RegisteredMediator(out citizen);
+            var form = ChangeOf(citizen, "CancelMediator", mediator);
+
+            Forms.Data(citizen, "FormFiling/CancelMediator/RegisterForm", new { form });
+            Forms.ApproveAndExecute(site, "CancelMediator", (string)form["GUID"]);
+            Assert.Equal("Отписан", (string)Forms.Data(site.Client, "Register/Mediators/GetMediatorDetails?id=" + mediator)["StatusName"]);
+        }
+
         [Fact]
         public void CertificateGoesThroughEDeliveryToAPersonWithAProfile()
         {

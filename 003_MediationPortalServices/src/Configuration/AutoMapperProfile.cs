@@ -80,7 +80,8 @@ namespace MediationPortal.Services.Configuration
                .ForMember(x => x.CurrentAddress, op => op.MapFrom(src => src.tbl_Address1))
                .ForMember(x => x.MailingAddress, op => op.MapFrom(src => src.tbl_Address2))
                .ForMember(x => x.TrainingOrganization, op => op.MapFrom(src => src.tbl_TrainingOrganization.tbl_TrainingOrganizationRevision.Where(z => z.IsActive).Select(z => z.Name).FirstOrDefault()))
-               .ForMember(x => x.Educations, op => op.MapFrom(src => src.tbl_MediatorEducation.ToList()));
+               .ForMember(x => x.Educations, op => op.MapFrom(src => src.tbl_MediatorEducation.ToList()))
+               .AfterMap((src, dest) => ListNames(src, dest));
 
             CreateMap<tbl_MediatorRevision, MediatorInfoModelView>()
                .ForMember(x => x.FirstName, op => op.MapFrom(src => src.tbl_Person.FirstName))
@@ -93,7 +94,8 @@ namespace MediationPortal.Services.Configuration
                .ForMember(x => x.CurrentAddress, op => op.MapFrom(src => src.tbl_Address1))
                .ForMember(x => x.MailingAddress, op => op.MapFrom(src => src.tbl_Address2))
                .ForMember(x => x.TrainingOrganization, op => op.MapFrom(src => src.tbl_TrainingOrganization.tbl_TrainingOrganizationRevision.Where(z => z.IsActive).Select(z => z.Name).FirstOrDefault()))
-               .ForMember(x => x.Educations, op => op.MapFrom(src => src.tbl_MediatorEducation.ToList()));
+               .ForMember(x => x.Educations, op => op.MapFrom(src => src.tbl_MediatorEducation.ToList()))
+               .AfterMap((src, dest) => ListNames(src, dest));
 
             CreateMap<tbl_MediatorRevision, MediatorListInfoModel>()
               .ForMember(x => x.FirstName, op => op.MapFrom(src => src.tbl_Person.FirstName))
@@ -118,7 +120,8 @@ namespace MediationPortal.Services.Configuration
               .ForMember(x => x.CurrentAddress, op => op.MapFrom(src => src.tbl_Address1))
               .ForMember(x => x.MailingAddress, op => op.MapFrom(src => src.tbl_Address2))
               .ForMember(x => x.RegistrationNumber, op => op.MapFrom(src => src.tbl_Mediator.RegistrationNumber))
-              .ForMember(x => x.IncomingNumber, op => op.MapFrom(src => src.tbl_ApplicationForm.IncomingNumber));
+              .ForMember(x => x.IncomingNumber, op => op.MapFrom(src => src.tbl_ApplicationForm.IncomingNumber))
+              .AfterMap((src, dest) => ListGuids(src, dest));
 
             CreateMap<AspNetUser, UserInfo>()
               .ForMember(x => x.RoleId, op => op.MapFrom(src => src.AspNetRoles.FirstOrDefault().Id));
@@ -131,7 +134,8 @@ namespace MediationPortal.Services.Configuration
               .ForMember(x => x.PermanentAddress, op => op.MapFrom(src => src.tbl_Address))
               .ForMember(x => x.CurrentAddress, op => op.MapFrom(src => src.tbl_Address1))
               .ForMember(x => x.MailingAddress, op => op.MapFrom(src => src.tbl_Address2))
-              .ForMember(x => x.Educations, op => op.MapFrom(src => src.tbl_MediatorEducation.ToList()));
+              .ForMember(x => x.Educations, op => op.MapFrom(src => src.tbl_MediatorEducation.ToList()))
+              .AfterMap((src, dest) => ListGuids(src, dest));
 
             CreateMap<tbl_MediatorRevision, CancelMediatorForm>()
               .ForMember(x => x.GUID, op => op.Ignore())
@@ -141,7 +145,8 @@ namespace MediationPortal.Services.Configuration
               .ForMember(x => x.PermanentAddress, op => op.MapFrom(src => src.tbl_Address))
               .ForMember(x => x.CurrentAddress, op => op.MapFrom(src => src.tbl_Address1))
               .ForMember(x => x.MailingAddress, op => op.MapFrom(src => src.tbl_Address2))
-              .ForMember(x => x.Educations, op => op.MapFrom(src => src.tbl_MediatorEducation.ToList()));
+              .ForMember(x => x.Educations, op => op.MapFrom(src => src.tbl_MediatorEducation.ToList()))
+              .AfterMap((src, dest) => ListGuids(src, dest));
 
           
 
@@ -266,7 +271,8 @@ namespace MediationPortal.Services.Configuration
               .ForMember(x => x.MailingAddress, op => op.MapFrom(src => src.tbl_Address2))
               .ForMember(x => x.RegistrationNumber, op => op.MapFrom(src => src.tbl_Mediator.RegistrationNumber))
               .ForMember(x => x.DateCreated, op => op.MapFrom(src => src.tbl_Mediator.DateCreated))
-              .ForMember(x => x.TrainingOrganization, op => op.MapFrom(src => src.tbl_TrainingOrganization.tbl_TrainingOrganizationRevision.Where(z => z.IsActive).Select(z => z.Name).FirstOrDefault()));
+              .ForMember(x => x.TrainingOrganization, op => op.MapFrom(src => src.tbl_TrainingOrganization.tbl_TrainingOrganizationRevision.Where(z => z.IsActive).Select(z => z.Name).FirstOrDefault()))
+              .AfterMap((src, dest) => ListNames(src, dest));
 
             // This is the reverse direction: the form's Person is mapped back onto the database
             // entity.
@@ -285,6 +291,30 @@ namespace MediationPortal.Services.Configuration
             CreateMap<MediationPortal.Services.Models.NomenclatureMetadataModel, MediationPortal.RegisterData.Models.NomenclatureMetadataServiceModel>();
             CreateMap<MediationPortal.RegisterData.Models.NomenclatureServiceModel, MediationPortal.Services.Models.NomenclatureModel>();
             CreateMap<MediationPortal.RegisterData.Models.NomenclatureMetadataServiceModel, MediationPortal.Services.Models.NomenclatureMetadataModel>();
+        }
+
+        /// <summary>
+        /// The list fields of the mediator models, rebuilt from the revision's join rows: names for the
+        /// models that show them, GUIDs for the ones that edit them.
+        /// </summary>
+        private static void ListNames(tbl_MediatorRevision src, dynamic dest)
+        {
+            dest.Citizenships = src.tbl_MediatorCitizenship.Select(x => x.nom_Citizenship.Name).ToList();
+            dest.Professions = src.tbl_MediatorProfession.Select(x => x.nom_Profession.Name).ToList();
+            dest.ForeignLanguages = src.tbl_MediatorForeignLanguage.Select(x => x.nom_ForeignLanguage.Name).ToList();
+            dest.Specializations = src.tbl_MediatorSpecialization.Select(x => x.nom_Specialization.Name).ToList();
+            dest.AdditionalQualifications = src.tbl_MediatorQualification.Select(x => x.Qualification).ToList();
+            dest.OrganizationMemberships = src.tbl_MediatorOrganizationMembership.Select(x => x.Name).ToList();
+        }
+
+        private static void ListGuids(tbl_MediatorRevision src, dynamic dest)
+        {
+            dest.Citizenships = src.tbl_MediatorCitizenship.Select(x => x.CitizenshipGUID).ToList();
+            dest.Professions = src.tbl_MediatorProfession.Select(x => x.ProfessionGUID).ToList();
+            dest.ForeignLanguages = src.tbl_MediatorForeignLanguage.Select(x => x.ForeignLanuageGUID).ToList();
+            dest.Specializations = src.tbl_MediatorSpecialization.Select(x => x.SpecializationGUID).ToList();
+            dest.AdditionalQualifications = src.tbl_MediatorQualification.Select(x => x.Qualification).ToList();
+            dest.OrganizationMemberships = src.tbl_MediatorOrganizationMembership.Select(x => x.Name).ToList();
         }
     }
 }
