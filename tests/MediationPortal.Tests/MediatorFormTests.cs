@@ -75,6 +75,8 @@ namespace MediationPortal.Tests
             Assert.Contains(refused["AdditionalMessages"], m => ((string)m).StartsWith("Прикачете"));
 
             var form = Register(citizen, egn);
+            Assert.Contains(Forms.Data(citizen, "FormFiling/RegisterMediator/GetApplicationFormLog?id=" + form), l => (string)l["ActionTypeName"] == "Execution");
+            Assert.Contains("<dd>" + egn + "</dd>", citizen.GetStringAsync("FormFiling/RegisterMediator/PrintForm/" + form).Result);
             var staff = site.SignIn("Стефан Колев Георгиев", "registers@mediation.local", "7304040047");
             var found = Forms.Data(staff, "Register/Mediators/SearchMediators?page=1&perpage=10&filters.EGN=" + egn + "&" + Filters)["Data"].Single();
             Assert.Equal("Вписан", (string)found["StatusName"]);
