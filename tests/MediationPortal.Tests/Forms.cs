@@ -24,20 +24,20 @@ namespace MediationPortal.Tests
             return new FormUrlEncodedContent(new System.Collections.Generic.Dictionary<string, string> { { clientIdName, "mediation-portal" }, { hmacName, hmac }, { dataName, data } });
         }
 
-        public static bool IsPaid(HttpClient client, string form)
+        public static bool IsPaid(HttpClient client, string form, string controller = "RegisterMediator")
         {
-            return (bool)Json(client, "FormFiling/RegisterMediator/GetFormData?id=" + form)["ResultData"]["IsPaid"];
+            return (bool)Json(client, "FormFiling/" + controller + "/GetFormData?id=" + form)["ResultData"]["IsPaid"];
         }
 
         /// <summary>
         /// Pays the form's fee at the gateway, as the payer would, and waits for the portal to hear of it.
         /// </summary>
-        public static void Pay(HttpClient client, string form)
+        public static void Pay(HttpClient client, string form, string controller = "RegisterMediator")
         {
-            var request = (string)Json(client, "FormFiling/RegisterMediator/GetApplicationForPaymentInstructionsForm?id=" + form)["ResultData"]["Payment"]["PaymentCode"];
+            var request = (string)Json(client, "FormFiling/" + controller + "/GetApplicationForPaymentInstructionsForm?id=" + form)["ResultData"]["Payment"]["PaymentCode"];
             new HttpClient().PostAsync("http://127.0.0.1:8091/api/paymentRequest/setStatusPaid",
                 Signed("{\"PaymentRequestId\":\"" + request + "\",\"PaymentMethod\":1,\"PaymentDescription\":\"Платено\"}", "ClientId", "Hmac", "Data")).Wait();
-            for (var i = 0; i < 40 && !IsPaid(client, form); i++) System.Threading.Thread.Sleep(500);
+            for (var i = 0; i < 40 && !IsPaid(client, form, controller); i++) System.Threading.Thread.Sleep(500);
         }
 
         /// <summary>
@@ -112,6 +112,43 @@ namespace MediationPortal.Tests
                 documents.Add(JObject.FromObject(new { GUID = (string)upload["ResultData"], AttachedDocumentTypeGUID = (string)type["AttachedDocumentTypeGUID"] }));
             }
             return documents;
+        }
+
+        /// <summary>
+        /// A valid EIK (nine digits with the register's check digit) that no test used before, most likely.
+        /// </summary>
+        public static string NewEik()
+        {
+            var digits = new Random().Next(10000000, 99999999).ToString();
+            int sum = 0, alternative = 0;
+            for (var i = 0; i < 8; i++)
+            {
+                sum += (digits[i] - '0') * (i + 1);
+                alternative += (digits[i] - '0') * (i + 3);
+            }
+            var check = sum % 11 != 10 ? sum % 11 : alternative % 11 % 10;
+            return digits + check;
+        }
+
+        /// <summary>
+        /// A complete registration form of a training organization.
+        /// </summary>
+        public static JObject Organization(HttpClient client, string eik, string name)
+        {
+            var address = Address(client, "Пловдив");
+            return JObject.FromObject(new
+            {
+                GUID = Guid.NewGuid(),
+                OrganizationName = name,
+                OrganizationEIK = eik,
+                CourtRegistration = "Фирмено дело " + eik,
+                TrainingOrganizationGUID = Guid.NewGuid(),
+                OrganizationRepresentatives = new[] { new { FirstName = "Тест", MiddleName = "Тестов", LastName = "Тестов", EGN = "" } },
+                RegistrationAddress = address,
+                MailingAddress = address,
+                OrganizationContact = new { LandlinePhone = "032 123 456", Email = eik + "@example.bg" },
+                Documents = Attachments(client, "RegisterTrainingOrganization")
+            });
         }
 
         /// <summary>

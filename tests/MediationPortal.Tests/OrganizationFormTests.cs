@@ -1,0 +1,92 @@
+using System;
+using System.Linq;
+using System.Net.Http;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace MediationPortal.Tests
+{
+    [Collection("Site")]
+    public class OrganizationFormTests
+    {
+        private readonly SiteFixture site;
+
+        public OrganizationFormTests(SiteFixture site)
+        {
+            this.site = site;
+        }
+
+        private JToken Registered(string eik)
+        {
+            return Forms.Data(site.Client, "Register/TrainingOrganizations/SearchTrainingOrganizations?page=1&perpage=10&filters.OrgFullAddress.Address=&filters.EIK=" + eik)["Data"].Single();
+        }
+
+        /// <summary>
+        /// A training organization registered by a new citizen, whose client is returned.
+        /// </summary>
+        private string Register(out HttpClient citizen, out string eik)
+        {
+            var egn = SiteFixture.NewEgn();
+            citizen = site.SignIn("Тест Тестов Тестов", egn + "@example.bg", egn);
+            eik = Forms.NewEik();
+            var form = Forms.Organization(citizen, eik, "Обучаваща организация " + eik);
+            Forms.Data(citizen, "FormFiling/RegisterTrainingOrganization/PreregisterForm", new { form });
+            Forms.Pay(citizen, (string)form["GUID"], "RegisterTrainingOrganization");
+            Forms.ApproveAndExecute(site, "RegisterTrainingOrganization", (string)form["GUID"]);
+            return (string)Registered(eik)["TrainingOrganizationGUID"];
+        }
+
+        private JObject ChangeOf(HttpClient citizen, string controller, string organization)
+        {
+            var form = (JObject)Forms.Data(citizen, "FormFiling/" + controller + "/GetOrganizationData?id=" + organization);
+            form["GUID"] = Guid.NewGuid();
+            form["InternalNumber"] = null;
+            form["IncomingNumber"] = null;
+            form["Documents"] = Forms.Attachments(citizen, controller);
+            return form;
+        }
+
+        [Fact]
+        public void OrganizationIsRegisteredFromFilingToTheRegister()
+        {
+            var egn = SiteFixture.NewEgn();
+            var citizen = site.SignIn("Тест Тестов Тестов", egn + "@example.bg", egn);
+            var invalid = Forms.Organization(citizen, "123456789", "Грешен ЕИК");
+            Assert.Contains(Forms.Json(citizen, "FormFiling/RegisterTrainingOrganization/PreregisterForm", new { form = invalid })["AdditionalMessages"], m => (string)m == "Въведете валиден ЕИК");
+
+            string eik;
+            Register(out citizen, out eik);
+            Assert.Equal("Одобрена", (string)Registered(eik)["StatusName"]);
+        }
+
+        [Fact]
+        public void RegisteredOrganizationIsModified()
+        {
+            HttpClient citizen;
+            string eik;
+            var organization = Register(out citizen, out eik);
+            var form = ChangeOf(citizen, "ModifyTrainingOrganization", organization);
+            form["ModifiedOrganizationGuid"] = organization;
+            form["OrganizationName"] = "Преименувана организация " + eik;
+
+            Forms.Data(citizen, "FormFiling/ModifyTrainingOrganization/RegisterForm", new { form });
+            Forms.ApproveAndExecute(site, "ModifyTrainingOrganization", (string)form["GUID"]);
+            Assert.Equal("Преименувана организация " + eik, (string)Registered(eik)["Name"]);
+        }
+
+        [Fact]
+        public void RegisteredOrganizationIsRemoved()
+        {
+            HttpClient citizen;
+            string eik;
+            var organization = Register(out citizen, out eik);
+            var form = ChangeOf(citizen, "CancelTrainingOrganization", organization);
+            form["CanceledOrganizationGuid"] = organization;
+            form["FormStatusGUID"] = "014cbe0a-64fb-4d89-be04-891d4e3006dd";
+
+            Forms.Data(citizen, "FormFiling/CancelTrainingOrganization/RegisterForm", new { form });
+            Forms.ApproveAndExecute(site, "CancelTrainingOrganization", (string)form["GUID"]);
+            Assert.Empty(Forms.Data(site.Client, "Register/TrainingOrganizations/SearchTrainingOrganizations?page=1&perpage=10&filters.OrgFullAddress.Address=&filters.EIK=" + eik)["Data"]);
+        }
+    }
+}
