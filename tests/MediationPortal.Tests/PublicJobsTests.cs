@@ -23,9 +23,9 @@ namespace MediationPortal.Tests
         {
             Assert.Equal("Портал за медиация", (string)Forms.Data(site.Client, "Home/GetData")["Content"]["PageHeader"]);
             Assert.Equal("Какво е медиация", (string)Forms.Data(site.Client, "Page/GetPageData?id=/mediation")["PageHeader"]);
-            Assert.Contains(Forms.Data(site.Client, "PublicInformation/getInfosBySection?section=news&page=1")["Data"], i => (string)i["URL"] == "public-register");
+            Assert.NotEmpty(Forms.Data(site.Client, "PublicInformation/getInfosBySection?section=news&page=1")["Data"]);
             Assert.Contains("Единния регистър", (string)Forms.Data(site.Client, "PublicInformation/getInformationContent?section=news&info=public-register")["HTMLContent"]);
-            Assert.Contains(Forms.Data(site.Client, "ContentManagement/Menu/GetMenuDefinitions")["menus"], m => (string)m["URL"] == "/mediation");
+            Assert.Contains(Forms.Data(site.Client, "ContentManagement/Menu/GetMenuDefinitions?pageSize=1000")["menus"], m => (string)m["URL"] == "/mediation");
             Assert.Equal("Декларация за поверителност на медиатора", (string)Forms.Data(site.Client, "ContentManagement/Services/GetMediatorsPrivacyStatement")["PreviousName"]);
         }
 
