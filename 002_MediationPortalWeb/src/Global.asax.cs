@@ -20,7 +20,23 @@ namespace MediationPortal.Web
             GlobalFilters.Filters.Add(new AppContextFilter());
             GlobalFilters.Filters.Add(new ActivityTracker());
             GlobalFilters.Filters.Add(new OperationResultExceptionFilter());
+            GlobalFilters.Filters.Add(new RequestContextFilter());
             RegisterRoutes(RouteTable.Routes);
+        }
+
+        /// <summary>
+        /// Mono runs the rest of an async action, and so its result, without HttpContext.Current, which the
+        /// view engine reads; the result gets the request's context back.
+        /// </summary>
+        private class RequestContextFilter : ActionFilterAttribute
+        {
+            public override void OnResultExecuting(ResultExecutingContext filterContext)
+            {
+                if (HttpContext.Current == null)
+                {
+                    HttpContext.Current = filterContext.HttpContext.ApplicationInstance.Context;
+                }
+            }
         }
 
         public static void RegisterRoutes(RouteCollection routes)

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Net;
 using System.Net.Http;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -32,11 +33,84 @@ namespace MediationPortal.Tests
                 RespondingPartyInfo = new { FirstName = "Петър", MiddleName = "Иванов", LastName = "Петров", EGN = "" },
                 RespondingPartyContactInfo = new { MobilePhone = "0888333444", Email = "party" + egn + "@example.bg" },
                 RespondingPartyMailingAddress = address,
+                ApplicantLegalEntity = new { EntityName = "", EntityContactInfo = new { Email = "" }, EntityAddress = new { Address = "" } },
+                RespondingPartyLegalEntity = new { EntityName = "", EntityContactInfo = new { Email = "" }, EntityAddress = new { Address = "" } },
                 SubjectDisputeGUID = (string)Forms.Data(applicant, "Mediation/Case/GetDisputeSubjects")[0]["Key"],
                 SubjectDisputeDescription = "Спор за общ имот",
                 CaseMediators = new object[0],
                 Documents = new object[0]
             });
+        }
+
+        private const string MediatorEgn = "7803150047";
+
+        private string PrimaryMediator()
+        {
+            return (string)Forms.Data(site.Client, "Register/Mediators/SearchMediators?page=1&perpage=10&filters.EGN=" + MediatorEgn + "&filters.MediatorFullAddress.Address=&filters.MediatorEducation.EducationDegreeGUID=00000000-0000-0000-0000-000000000000")["Data"].Single()["MediatorGUID"];
+        }
+
+        /// <summary>
+        /// A case filed by a new applicant, accepted by the mediator, joined by the responding party and
+        /// opened with both sides' signatures. Returns the case id and the three clients.
+        /// </summary>
+        private string OpenedCase(out HttpClient applicant, out HttpClient mediator, out HttpClient party)
+        {
+            var egn = SiteFixture.NewEgn();
+            applicant = site.SignIn("Иван Тестов Тестов", egn + "@example.bg", egn, "Mediation/Case/Create");
+            var form = Case(applicant, egn);
+            form["PrimaryMediatorGUID"] = PrimaryMediator();
+            Forms.Data(applicant, "Mediation/Case/RegisterForm", new { form });
+            var id = (string)form["GUID"];
+            mediator = site.SignIn("Антон Георгиев Василев", "mediator0@example.bg", MediatorEgn, "Mediation/Case/Create");
+            Forms.Data(mediator, "Mediation/Case/AgreeToMediate?formGuid=" + id);
+            Forms.Data(mediator, "Mediation/Case/SignPrivacyStatement?caseGuid=" + id + "&privacyStatementGUID=" + Forms.Data(site.Client, "ContentManagement/Services/GetMediatorsPrivacyStatement")["GUID"]);
+            var token = (string)Forms.Data(mediator, "Mediation/Case/GetFormData?id=" + id)["RespondingPartyAccessTokenGUID"];
+            Forms.Data(mediator, "Mediation/Case/SendRespondingPartyInvitation?caseGuid=" + id + "&respondingPartyAccessToken=" + token);
+
+            var partyEgn = SiteFixture.NewEgn();
+            party = site.NewClient();
+            var invitation = "Mediation/Case/RespondingPartyAuthentication?id=" + id + "&respondingPartyAccessToken=" + token;
+            site.PostSignIn(party, site.SamlResponse("Петър Иванов Петров", (string)form["RespondingPartyContactInfo"]["Email"], partyEgn, invitation), invitation);
+            Forms.Data(party, "Mediation/Case/SendConfirmationEmailForActiveMediation?caseGuid=" + id + "&respondingPartyAccessToken=" + token);
+            Assert.Equal(HttpStatusCode.OK, party.GetAsync("Mediation/Case/RegisterRespondingParty?id=" + id + "&respondingPartyAccessToken=" + token).Result.StatusCode);
+
+            Forms.Data(mediator, "Mediation/Case/SendProcedureInitializationAgreementToSides?caseGuid=" + id + "&agreementContent=" + WebUtility.UrlEncode("Споразумение за започване"));
+            Forms.Data(party, "Mediation/Case/SignAgreementForPocedureOpening?caseGuid=" + id);
+            Forms.Data(applicant, "Mediation/Case/SignAgreementForPocedureOpening?caseGuid=" + id);
+            return id;
+        }
+
+        [Fact]
+        public void RespondingPartyJoinsAndTheProcedureOpens()
+        {
+            HttpClient applicant, mediator, party;
+            var id = OpenedCase(out applicant, out mediator, out party);
+            var form = Forms.Data(applicant, "Mediation/Case/GetFormData?id=" + id);
+
+            Assert.Equal("Открита процедура", (string)form["CaseStatusName"]);
+            Assert.Equal((string)Forms.Data(party, "UserManagement/GetCurrentUser")["Id"], (string)form["RespondingPartyUserId"]);
+        }
+
+        [Fact]
+        public void CaseMeetingIsPlannedConfirmedAndEnded()
+        {
+            HttpClient applicant, mediator, party;
+            var id = OpenedCase(out applicant, out mediator, out party);
+            var participants = Forms.Data(mediator, "MediationCaseEvent/Event/GetCaseParticipants?caseGuid=" + id).Select(p => (string)p["Key"]).ToList();
+            var meeting = new { GUID = Guid.NewGuid(), CaseGuid = id, TypeGUID = "da7d6c25-196e-4cae-9e18-32527f04c120", StartDate = "2026-12-20T10:00:00", Duration = "60", Description = "Първа среща", CaseParticipants = new string[0] };
+            Assert.Contains("Моля добавете участници в събитието.", Forms.Json(mediator, "MediationCaseEvent/Event/SubmitEvent", new { model = meeting })["AdditionalMessages"].Select(m => (string)m));
+
+            var mediatorUser = (string)Forms.Data(mediator, "UserManagement/GetCurrentUser")["Id"];
+            Forms.Data(mediator, "MediationCaseEvent/Event/SubmitEvent", new { model = new { meeting.GUID, meeting.CaseGuid, meeting.TypeGUID, meeting.StartDate, meeting.Duration, meeting.Description, CaseParticipants = participants.Concat(new[] { mediatorUser }) } });
+            var partyUser = (string)Forms.Data(party, "UserManagement/GetCurrentUser")["Id"];
+            Assert.Equal("Първа среща", (string)Forms.Data(party, "MediationCaseEvent/Event/GetEventData?caseGuid=" + id + "&eventGuid=" + meeting.GUID + "&cred=" + partyUser)["Description"]);
+            Forms.Data(party, "MediationCaseEvent/Event/ConfirmEventParticipating?eventGuid=" + meeting.GUID + "&cred=" + partyUser);
+            Forms.Data(mediator, "MediationCaseEvent/Event/SaveEventNotes?eventGuid=" + meeting.GUID + "&notes=" + WebUtility.UrlEncode("Страните се съгласиха"));
+            Forms.Data(mediator, "MediationCaseEvent/Event/EndEvent?eventGuid=" + meeting.GUID);
+
+            var held = Forms.Data(mediator, "MediationCaseEvent/Event/GetCaseEvents?caseGuid=" + id).Single();
+            Assert.NotNull((DateTime?)held["EndDate"]);
+            Assert.True((int)held["ConfirmedParticipants"] >= 2);
         }
 
         [Fact]
@@ -47,7 +121,7 @@ namespace MediationPortal.Tests
             var form = Case(applicant, egn);
             Assert.Contains("Изберете медиатор", Forms.Json(applicant, "Mediation/Case/RegisterForm", new { form })["AdditionalMessages"].Select(m => (string)m));
 
-            form["PrimaryMediatorGUID"] = Forms.Data(site.Client, "Register/Mediators/SearchMediators?page=1&perpage=10&filters.EGN=7803150047&filters.MediatorFullAddress.Address=&filters.MediatorEducation.EducationDegreeGUID=00000000-0000-0000-0000-000000000000")["Data"].Single()["MediatorGUID"];
+            form["PrimaryMediatorGUID"] = PrimaryMediator();
             Assert.Equal("Подадено", (string)Forms.Data(applicant, "Mediation/Case/RegisterForm", new { form })["CaseStatusName"]);
             Assert.Contains(Forms.Data(applicant, "Mediation/Case/GetMyMediations"), c => (string)c["GUID"] == (string)form["GUID"]);
 

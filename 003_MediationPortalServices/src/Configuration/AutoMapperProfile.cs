@@ -233,7 +233,7 @@ namespace MediationPortal.Services.Configuration
             CreateMap<tbl_MenuDefinition, MenuPublicDefinition>();
 
             CreateMap<tbl_CaseEventParticipant, CaseEventParticipantViewModel>()
-              .ForMember(x => x.UserId, op => op.Ignore())
+              .ForMember(x => x.UserId, op => op.MapFrom(src => src.UserId == null ? (Guid?)null : Guid.Parse(src.UserId)))
               .ForMember(x => x.AccessToken, op => op.MapFrom(src => src.tbl_CaseThirdPerson != null ? (Guid?)src.tbl_CaseThirdPerson.AccessToken : null));
 
             CreateMap<nom_ProfessionalDirection, ProfessionalDirectionModel>();

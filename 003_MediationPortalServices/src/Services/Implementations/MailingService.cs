@@ -114,7 +114,9 @@ namespace MediationPortal.Services.Services.Implementations
                             // Messages go out one at a time. If one send throws, the earlier ones
                             // are already delivered, but the result is only the exception, without
                             // the report.
-                            await smtp.SendMailAsync(message);
+                            // One client sends every message in turn; Mono's refuses a second SendMailAsync while the
+                            // first is still winding down.
+                            smtp.Send(message);
                         }
                         else
                         {
@@ -157,7 +159,9 @@ namespace MediationPortal.Services.Services.Implementations
                         {
                             message.To.Add(item.Value);
                             additionalmessages.Add($"Успешно изпратено до: {item}");
-                            await smtp.SendMailAsync(message);
+                            // One client sends every message in turn; Mono's refuses a second SendMailAsync while the
+                            // first is still winding down.
+                            smtp.Send(message);
                         }
                         else
                         {
