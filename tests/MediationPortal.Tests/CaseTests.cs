@@ -53,16 +53,22 @@ namespace MediationPortal.Tests
         /// A case filed by a new applicant, accepted by the mediator, joined by the responding party and
         /// opened with both sides' signatures. Returns the case id and the three clients.
         /// </summary>
-        private string OpenedCase(out HttpClient applicant, out HttpClient mediator, out HttpClient party)
+        private JObject AcceptedCase(out HttpClient applicant, out HttpClient mediator)
         {
             var egn = SiteFixture.NewEgn();
             applicant = site.SignIn("Иван Тестов Тестов", egn + "@example.bg", egn, "Mediation/Case/Create");
             var form = Case(applicant, egn);
             form["PrimaryMediatorGUID"] = PrimaryMediator();
             Forms.Data(applicant, "Mediation/Case/RegisterForm", new { form });
-            var id = (string)form["GUID"];
             mediator = site.SignIn("Антон Георгиев Василев", "mediator0@example.bg", MediatorEgn, "Mediation/Case/Create");
-            Forms.Data(mediator, "Mediation/Case/AgreeToMediate?formGuid=" + id);
+            Forms.Data(mediator, "Mediation/Case/AgreeToMediate?formGuid=" + form["GUID"]);
+            return form;
+        }
+
+        private string OpenedCase(out HttpClient applicant, out HttpClient mediator, out HttpClient party)
+        {
+            var form = AcceptedCase(out applicant, out mediator);
+            var id = (string)form["GUID"];
             Forms.Data(mediator, "Mediation/Case/SignPrivacyStatement?caseGuid=" + id + "&privacyStatementGUID=" + Forms.Data(site.Client, "ContentManagement/Services/GetMediatorsPrivacyStatement")["GUID"]);
             var token = (string)Forms.Data(mediator, "Mediation/Case/GetFormData?id=" + id)["RespondingPartyAccessTokenGUID"];
             Forms.Data(mediator, "Mediation/Case/SendRespondingPartyInvitation?caseGuid=" + id + "&respondingPartyAccessToken=" + token);
@@ -89,6 +95,27 @@ namespace MediationPortal.Tests
 
             Assert.Equal("Открита процедура", (string)form["CaseStatusName"]);
             Assert.Equal((string)Forms.Data(party, "UserManagement/GetCurrentUser")["Id"], (string)form["RespondingPartyUserId"]);
+        }
+
+        [Fact]
+        public void RepresentativeIsSignedInAndConfirmed()
+        {
+            HttpClient applicant, mediator;
+            var id = (string)AcceptedCase(out applicant, out mediator)["GUID"];
+            var form = (JObject)Forms.Data(applicant, "Mediation/Case/GetFormData?id=" + id);
+            var egn = SiteFixture.NewEgn();
+            var cred = Guid.NewGuid().ToString();
+            form["ApplicantRepresentativePerson"] = JObject.FromObject(new { AccessToken = cred, FirstName = "Мария", MiddleName = "Петрова", LastName = "Илиева", EGN = "", Email = egn + "@example.bg", MobilePhone = "0888555666", FullAddress = Forms.Address(applicant, "Варна") });
+            Assert.Contains("Моля въведете ЕГН на упълномощеното лице.", Forms.Json(applicant, "Mediation/Case/SignInRepresentativeApplicant", new { form })["AdditionalMessages"].Select(m => (string)m));
+
+            form["ApplicantRepresentativePerson"]["EGN"] = egn;
+            Forms.Data(applicant, "Mediation/Case/SignInRepresentativeApplicant", new { form });
+            var representative = site.NewClient();
+            var link = "Mediation/Case/RepresentativePartyConfirmation?caseGuid=" + id + "&cred=" + cred;
+            Assert.Equal(HttpStatusCode.OK, site.PostSignIn(representative, site.SamlResponse("Мария Петрова Илиева", egn + "@example.bg", egn, link), link).StatusCode);
+            Forms.Data(representative, "Mediation/Case/ConfirmRepresentativePerson?caseGuid=" + id + "&cred=" + cred);
+
+            Assert.Equal((string)Forms.Data(representative, "UserManagement/GetCurrentUser")["Id"], (string)Forms.Data(applicant, "Mediation/Case/GetFormData?id=" + id)["RepresentativeApplicantUserId"]);
         }
 
         [Fact]
