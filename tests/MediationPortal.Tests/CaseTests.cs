@@ -98,6 +98,21 @@ namespace MediationPortal.Tests
         }
 
         [Fact]
+        public void AdditionalMediatorIsInvitedAndJoins()
+        {
+            HttpClient applicant, mediator;
+            var id = (string)AcceptedCase(out applicant, out mediator)["GUID"];
+            var additional = (string)Forms.Data(site.Client, "Register/Mediators/SearchMediators?page=1&perpage=10&filters.EGN=8207220162&filters.MediatorFullAddress.Address=&filters.MediatorEducation.EducationDegreeGUID=00000000-0000-0000-0000-000000000000")["Data"].Single()["MediatorGUID"];
+            Assert.Equal("Невалидно действие", (string)Forms.Json(mediator, "Mediation/Case/SendInvitationToAdditionalMediator?caseGuid=" + id + "&newMediatorGuid=" + PrimaryMediator())["Message"]);
+
+            Forms.Data(mediator, "Mediation/Case/SendInvitationToAdditionalMediator?caseGuid=" + id + "&newMediatorGuid=" + additional);
+            var invited = site.SignIn("Десислава Иванова Колева", "mediator1@example.bg", "8207220162", "Mediation/Case/Create");
+            Forms.Data(invited, "Mediation/Case/GrantAccessAdditionalMediator?caseGuid=" + id + "&newMediatorGuid=" + additional);
+
+            Assert.Contains(Forms.Data(applicant, "Mediation/Case/GetFormData?id=" + id)["CaseMediators"], m => (string)m["MediatorGUID"] == additional);
+        }
+
+        [Fact]
         public void RepresentativeIsSignedInAndConfirmed()
         {
             HttpClient applicant, mediator;
