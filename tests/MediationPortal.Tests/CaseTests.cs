@@ -147,12 +147,18 @@ namespace MediationPortal.Tests
             var partyUser = (string)Forms.Data(party, "UserManagement/GetCurrentUser")["Id"];
             Assert.Equal("Първа среща", (string)Forms.Data(party, "MediationCaseEvent/Event/GetEventData?caseGuid=" + id + "&eventGuid=" + meeting.GUID + "&cred=" + partyUser)["Description"]);
             Forms.Data(party, "MediationCaseEvent/Event/ConfirmEventParticipating?eventGuid=" + meeting.GUID + "&cred=" + partyUser);
+            Forms.Data(applicant, "MediationCaseEvent/Event/RejectEventParticipating?eventGuid=" + meeting.GUID + "&cred=" + Forms.Data(applicant, "UserManagement/GetCurrentUser")["Id"]);
+            var file = new StringContent("протокол");
+            file.Headers.ContentType = new System.Net.Http.Headers.MediaTypeHeaderValue("text/plain");
+            var upload = (string)JObject.Parse(mediator.PostAsync("AttachedDocument/UploadFile", new MultipartFormDataContent { { file, "file", "protocol.txt" } }).Result.Content.ReadAsStringAsync().Result)["ResultData"];
+            Forms.Data(mediator, "MediationCaseEvent/Event/UploadEventFile?eventGuid=" + meeting.GUID + "&fileGuid=" + upload);
             Forms.Data(mediator, "MediationCaseEvent/Event/SaveEventNotes?eventGuid=" + meeting.GUID + "&notes=" + WebUtility.UrlEncode("Страните се съгласиха"));
             Forms.Data(mediator, "MediationCaseEvent/Event/EndEvent?eventGuid=" + meeting.GUID);
 
             var held = Forms.Data(mediator, "MediationCaseEvent/Event/GetCaseEvents?caseGuid=" + id).Single();
             Assert.NotNull((DateTime?)held["EndDate"]);
-            Assert.True((int)held["ConfirmedParticipants"] >= 2);
+            Assert.Equal(2, (int)held["ConfirmedParticipants"]);
+            Assert.Equal("protocol.txt", (string)held["Documents"].Single()["FileName"]);
         }
 
         [Fact]
