@@ -139,6 +139,23 @@ namespace MediationPortal.Tests
         }
 
         [Fact]
+        public void ProcedureAskedForCorrectionIsCancelledOnlyAfterFourteenDays()
+        {
+            var egn = SiteFixture.NewEgn();
+            var citizen = site.SignIn("Тест Тестов Тестов", egn + "@example.bg", egn);
+            JObject answer;
+            var form = (string)Forms.FileMediator(citizen, egn, egn + "@example.bg", out answer)["GUID"];
+            Forms.Pay(citizen, form);
+            Assert.Contains("не е в статус", (string)Forms.Json(citizen, "FormFiling/RegisterMediator/CancelProcedure?formGuid=" + form + "&actionMessage=x")["Message"]);
+
+            Forms.Data(site.SignIn("Георги Петров Стоянов", "employee@mediation.local", "7102020023"), "FormFiling/RegisterMediator/RequestCorrectingForm?actionMessage=" + WebUtility.UrlEncode("Липсва диплома") + "&formGuid=" + form);
+            Assert.Equal("За корекция", (string)Forms.Data(citizen, "FormFiling/RegisterMediator/GetFormData?id=" + form)["FormStatusName"]);
+            var early = Forms.Json(citizen, "FormFiling/RegisterMediator/CancelProcedure?formGuid=" + form + "&actionMessage=" + WebUtility.UrlEncode("Отказвам се"));
+            Assert.Contains("до изтичане на 14 дневния срок", (string)early["Message"]);
+            Assert.Equal("За корекция", (string)Forms.Data(citizen, "FormFiling/RegisterMediator/GetFormData?id=" + form)["FormStatusName"]);
+        }
+
+        [Fact]
         public void CertificateGoesThroughEDeliveryToAPersonWithAProfile()
         {
             var egn = SiteFixture.NewEgn();

@@ -1343,11 +1343,13 @@ namespace MediationPortal.Services.Services.Implementations
                                            .FirstOrDefault();
 
                         // The information in the DB is Utc so specified Utc kind and then convert to the right time zone by id or name 
-                        TimeZoneInfo timeZone = TimeZoneInfo.FindSystemTimeZoneById("FLE Standard Time"); // Windows
+                        TimeZoneInfo timeZone = TimeZoneInfo.GetSystemTimeZones().Any(z => z.Id == "FLE Standard Time")
+                            ? TimeZoneInfo.FindSystemTimeZoneById("FLE Standard Time") // Windows
+                            : TimeZoneInfo.FindSystemTimeZoneById("Europe/Sofia");
                         // log.Timestamp is stored in UTC and is converted to the "FLE Standard
-                        // Time" zone so it can be compared with DateTime.Now. This assumes the
-                        // server clock runs in that same zone. The zone id is a Windows id and is
-                        // not found on other platforms.
+                        // Time" zone (Europe/Sofia where the Windows id is unknown) so it can be
+                        // compared with DateTime.Now. This assumes the server clock runs in that
+                        // same zone.
                         DateTime applicationDate = TimeZoneInfo.ConvertTimeFromUtc(log.Timestamp, timeZone);
 
                         var timeDiff = DateTime.Now - applicationDate;
