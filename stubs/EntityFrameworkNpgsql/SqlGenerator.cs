@@ -134,8 +134,7 @@ namespace EntityFrameworkNpgsql
                 case DbExpressionKind.Filter:
                 {
                     var filter = (DbFilterExpression)e;
-                    var s = Rel(filter.Input.Expression);
-                    if (s.Select != null || s.Limit != null || s.Offset != null || s.Distinct) s = Wrap(s);
+                    var s = Open(filter.Input.Expression);
                     s.Where.Add(In(filter.Input.VariableName, s.Element, () => Scalar(filter.Predicate)));
                     return s;
                 }
@@ -152,14 +151,14 @@ namespace EntityFrameworkNpgsql
                 case DbExpressionKind.Sort:
                 {
                     var sort = (DbSortExpression)e;
-                    var s = Ordered(sort.Input);
+                    var s = Open(sort.Input.Expression);
                     s.OrderBy = In(sort.Input.VariableName, s.Element, () => Keys(sort.SortOrder));
                     return s;
                 }
                 case DbExpressionKind.Skip:
                 {
                     var skip = (DbSkipExpression)e;
-                    var s = Ordered(skip.Input);
+                    var s = Open(skip.Input.Expression);
                     s.OrderBy = In(skip.Input.VariableName, s.Element, () => Keys(skip.SortOrder));
                     s.Offset = Scalar(skip.Count);
                     return s;
@@ -187,8 +186,7 @@ namespace EntityFrameworkNpgsql
                 case DbExpressionKind.GroupBy:
                 {
                     var group = (DbGroupByExpression)e;
-                    var s = Rel(group.Input.Expression);
-                    if (s.Select != null || s.Limit != null || s.Offset != null || s.Distinct) s = Wrap(s);
+                    var s = Open(group.Input.Expression);
                     var members = ((RowType)((CollectionType)e.ResultType.EdmType).TypeUsage.EdmType).Properties;
                     var columns = new List<string>();
                     var keys = In(group.Input.VariableName, s.Element, () => group.Keys.Select(Scalar).ToList());
@@ -268,9 +266,13 @@ namespace EntityFrameworkNpgsql
             }
         }
 
-        private Sel Ordered(DbExpressionBinding input)
+        /// <summary>
+        /// The input as a selection that can still take a WHERE, GROUP BY or ORDER BY: wrapped when it is
+        /// already projected, limited or distinct.
+        /// </summary>
+        private Sel Open(DbExpression input)
         {
-            var s = Rel(input.Expression);
+            var s = Rel(input);
             return s.Select != null || s.Limit != null || s.Offset != null || s.Distinct ? Wrap(s) : s;
         }
 

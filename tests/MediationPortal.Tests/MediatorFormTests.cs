@@ -21,11 +21,6 @@ namespace MediationPortal.Tests
             this.site = site;
         }
 
-        private static string Stored(string folder)
-        {
-            return Path.Combine(SiteFixture.RepositoryRoot(), ".run", "standins", folder);
-        }
-
         /// <summary>
         /// The text of a stored message, whose body the client sends in Base64.
         /// </summary>
@@ -81,11 +76,11 @@ namespace MediationPortal.Tests
             var found = Forms.Data(staff, "Register/Mediators/SearchMediators?page=1&perpage=10&filters.EGN=" + egn + "&" + Filters)["Data"].Single();
             Assert.Equal("Вписан", (string)found["StatusName"]);
             Assert.Equal("Изпълнено", (string)Forms.Data(citizen, "FormFiling/RegisterMediator/GetFormData?id=" + form)["FormStatusName"]);
-            for (var i = 0; i < 20 && !Directory.GetFiles(Stored("opendata")).Any(f => File.ReadAllText(f).Contains((string)found["RegistrationNumber"])); i++) System.Threading.Thread.Sleep(500);
-            Assert.Contains(Directory.GetFiles(Stored("opendata")), f => File.ReadAllText(f).Contains((string)found["RegistrationNumber"]));
+            for (var i = 0; i < 20 && !Directory.GetFiles(SiteFixture.Stored("opendata")).Any(f => File.ReadAllText(f).Contains((string)found["RegistrationNumber"])); i++) System.Threading.Thread.Sleep(500);
+            Assert.Contains(Directory.GetFiles(SiteFixture.Stored("opendata")), f => File.ReadAllText(f).Contains((string)found["RegistrationNumber"]));
 
             var certificate = SendCertificate(staff, form);
-            Assert.Contains(Directory.GetFiles(Stored("mail")), f => File.ReadAllText(f).Contains("To: " + egn + "@example.bg") && Body(f).Contains("certificateAccessToken=" + certificate));
+            Assert.Contains(Directory.GetFiles(SiteFixture.Stored("mail")), f => File.ReadAllText(f).Contains("To: " + egn + "@example.bg") && Body(f).Contains("certificateAccessToken=" + certificate));
             var download = site.Client.GetAsync("FormFiling/RegisterMediator/DownloadMediatorCertificate?formGUID=" + form + "&certificateAccessToken=" + certificate).Result;
             Assert.Equal(HttpStatusCode.OK, download.StatusCode);
         }
@@ -159,15 +154,15 @@ namespace MediationPortal.Tests
         public void CertificateGoesThroughEDeliveryToAPersonWithAProfile()
         {
             var egn = SiteFixture.NewEgn();
-            Directory.CreateDirectory(Stored("edelivery"));
-            File.AppendAllText(Path.Combine(Stored("edelivery"), "profiles.txt"), egn + "\n");
+            Directory.CreateDirectory(SiteFixture.Stored("edelivery"));
+            File.AppendAllText(Path.Combine(SiteFixture.Stored("edelivery"), "profiles.txt"), egn + "\n");
             var form = Register(site.SignIn("Тест Тестов Тестов", egn + "@example.bg", egn), egn);
 
             SendCertificate(site.SignIn("Стефан Колев Георгиев", "registers@mediation.local", "7304040047"), form);
             using (var db = new MediationPortalEntitiesLoggable())
             {
                 var message = db.tbl_ApplicationForm.Find(Guid.Parse(form)).EDeliveryMessageId;
-                Assert.Contains(Directory.GetFiles(Stored("edelivery")), f => f.EndsWith("-" + message + ".xml") && File.ReadAllText(f).Contains(egn));
+                Assert.Contains(Directory.GetFiles(SiteFixture.Stored("edelivery")), f => f.EndsWith("-" + message + ".xml") && File.ReadAllText(f).Contains(egn));
             }
         }
     }

@@ -49,7 +49,7 @@ namespace MediationPortal.Tests
             Forms.Pay(client, guid);
             Assert.True(Forms.IsPaid(client, guid));
 
-            var mail = Path.Combine(SiteFixture.RepositoryRoot(), ".run", "standins", "mail");
+            var mail = SiteFixture.Stored("mail");
             Assert.Contains(Directory.GetFiles(mail), f => File.ReadAllText(f).Contains("To: " + email));
         }
     }
