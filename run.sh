@@ -41,6 +41,12 @@ certificates() {
             -keypbe PBE-SHA1-3DES -certpbe PBE-SHA1-3DES -macalg sha1
     fi
     openssl x509 -in "$dir/eauth.crt" -outform der -out "$SITE/Content/cert/eAuthentication/bgEgovEAuthenticatorSigning.cer"
+    # The portal's own key, which signs its AuthnRequest (eAuth.pfx, with the password the code gives); the
+    # eAuth stand-in checks the request against portal.crt.
+    [ -f "$dir/portal.crt" ] || openssl req -x509 -newkey rsa:2048 -nodes -days 3650 -subj "/CN=Mediation Portal" \
+        -keyout "$dir/portal.key" -out "$dir/portal.crt" 2> /dev/null
+    openssl pkcs12 -export -in "$dir/portal.crt" -inkey "$dir/portal.key" -out "$SITE/Content/cert/eAuthentication/eAuth.pfx" \
+        -passout pass:CERTIFICATE_PASSWORD -keypbe PBE-SHA1-3DES -certpbe PBE-SHA1-3DES -macalg sha1
     if [ ! -f "$dir/smtp.pfx" ]; then
         # The mail stand-in's certificate, for 127.0.0.1, added to Mono's trusted store so that the portal's
         # SmtpClient accepts it.

@@ -1,6 +1,7 @@
-// Stand-in for eAuth, the state's sign-in service (SAML 2.0, HTTP-POST binding): a page takes a full name, an
-// e-mail and an EGN and posts a signed Response to the address it was given. The signature is enveloped, written
-// with the ds prefix, and made with the key generated at setup, whose certificate the portal checks it against.
+// Stand-in for eAuth, the state's sign-in service (SAML 2.0, HTTP-POST binding): it takes the portal's signed
+// AuthnRequest, a page takes a full name, an e-mail and an EGN, and it posts a signed Response to the request's
+// AssertionConsumerServiceURL. The Response's signature is enveloped, written with the ds prefix, and made with
+// the key generated at setup, whose certificate the portal checks it against.
 using System;
 using System.IO;
 using System.Net;
@@ -21,26 +22,56 @@ namespace StandIns
         private readonly X509Certificate2 certificate = new X509Certificate2(
             Path.Combine(Program.DataDirectory, "eauth.pfx"), "eauth", X509KeyStorageFlags.Exportable);
 
+        private readonly X509Certificate2 portal = new X509Certificate2(Path.Combine(Program.DataDirectory, "portal.crt"));
+
+        /// <summary>
+        /// Takes the portal's signed AuthnRequest, shows the page that asks who signs in (carrying the request),
+        /// and, once that is posted, posts the signed Response to the request's AssertionConsumerServiceURL.
+        /// A missing request, or one whose signature the portal's certificate does not verify, is refused.
+        /// </summary>
         public void Handle(HttpListenerContext context)
         {
-            var request = context.Request;
-            if (request.HttpMethod == "POST")
+            var form = HttpUtility.ParseQueryString(context.Request.HttpMethod == "POST" ? Program.Body(context.Request) : "");
+            var assertionConsumer = AssertionConsumer(form["SAMLRequest"]);
+            if (assertionConsumer == null)
             {
-                var form = HttpUtility.ParseQueryString(Program.Body(request));
+                Program.Reply(context, 400, "text/plain", "Невалидна заявка за вход: липсва или подписът ѝ не е на портала.");
+                return;
+            }
+            var samlRequest = HttpUtility.HtmlAttributeEncode(form["SAMLRequest"]);
+            if (form["egn"] != null)
+            {
                 var response = Convert.ToBase64String(Encoding.UTF8.GetBytes(SignedResponse(form["fullName"], form["email"], form["egn"])));
                 Program.Reply(context, 200, "text/html",
-                    "<!DOCTYPE html><html><body onload=\"document.forms[0].submit()\"><form method=\"post\" action=\"" + HttpUtility.HtmlAttributeEncode(form["returnUrl"]) + "\">"
+                    "<!DOCTYPE html><html><body onload=\"document.forms[0].submit()\"><form method=\"post\" action=\"" + HttpUtility.HtmlAttributeEncode(assertionConsumer) + "\">"
                     + "<input type=\"hidden\" name=\"SAMLResponse\" value=\"" + response + "\" />"
-                    + "<input type=\"hidden\" name=\"RelayState\" value=\"" + HttpUtility.HtmlAttributeEncode(form["returnUrl"]) + "\" />"
+                    + "<input type=\"hidden\" name=\"RelayState\" value=\"" + HttpUtility.HtmlAttributeEncode(form["RelayState"]) + "\" />"
                     + "<noscript><button type=\"submit\">Продължи</button></noscript></form></body></html>");
                 return;
             }
             Program.Reply(context, 200, "text/html",
                 "<!DOCTYPE html><html><head><meta charset=\"utf-8\" /><title>Вход с електронна идентификация</title></head><body>"
                 + "<h1>Вход с електронна идентификация</h1><form method=\"post\">"
-                + "<input type=\"hidden\" name=\"returnUrl\" value=\"" + HttpUtility.HtmlAttributeEncode(request.QueryString["returnUrl"]) + "\" />"
+                + "<input type=\"hidden\" name=\"SAMLRequest\" value=\"" + samlRequest + "\" />"
+                + "<input type=\"hidden\" name=\"RelayState\" value=\"" + HttpUtility.HtmlAttributeEncode(form["RelayState"]) + "\" />"
                 + "<label>Име, презиме и фамилия <input name=\"fullName\" /></label> <label>Електронна поща <input name=\"email\" /></label>"
                 + " <label>ЕГН <input name=\"egn\" /></label> <button type=\"submit\">Вход</button></form></body></html>");
+        }
+
+        /// <summary>
+        /// The request's AssertionConsumerServiceURL, or null where there is no request or its enveloped
+        /// signature does not verify with the portal's certificate.
+        /// </summary>
+        private string AssertionConsumer(string samlRequest)
+        {
+            if (string.IsNullOrEmpty(samlRequest)) return null;
+            var doc = new XmlDocument { PreserveWhitespace = true };
+            doc.LoadXml(Encoding.UTF8.GetString(Convert.FromBase64String(samlRequest)));
+            var signature = doc.GetElementsByTagName("Signature", SignedXml.XmlDsigNamespaceUrl);
+            if (signature.Count != 1) return null;
+            var signedXml = new SignedXml(doc);
+            signedXml.LoadXml((XmlElement)signature[0]);
+            return signedXml.CheckSignature(portal, true) ? doc.DocumentElement.GetAttribute("AssertionConsumerServiceURL") : null;
         }
 
         /// <summary>

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Net;
 using System.Net.Http;
 using System.Text;
@@ -55,18 +56,25 @@ namespace MediationPortal.Tests
         public void BrokenSignatureOrShortNameSignsNobodyIn()
         {
             var egn = SiteFixture.NewEgn();
-            var signed = Encoding.UTF8.GetString(Convert.FromBase64String(site.SamlResponse("Петър Иванов Колев", egn + "@example.bg", egn, "")));
+            var page = "FormFiling/RegisterTrainingOrganization/Create";
+            var signed = Encoding.UTF8.GetString(Convert.FromBase64String(site.SamlResponse("Петър Иванов Колев", egn + "@example.bg", egn, page)));
             var forged = Convert.ToBase64String(Encoding.UTF8.GetBytes(signed.Replace(egn, "7001010011")));
-            var shortName = site.SamlResponse("Петър Колев", egn + "@example.bg", egn, "");
+            var shortName = site.SamlResponse("Петър Колев", egn + "@example.bg", egn, page);
 
             foreach (var response in new[] { forged, shortName })
             {
                 var client = site.NewClient();
-                var answer = site.PostSignIn(client, response, "FormFiling/RegisterTrainingOrganization/Create");
+                var answer = site.PostSignIn(client, response, page);
 
                 Assert.Contains("<h1>Грешка</h1>", answer.Content.ReadAsStringAsync().Result);
                 Assert.Equal(0, (int)JObject.Parse(client.GetStringAsync("UserManagement/GetCurrentUser").Result)["Type"]);
             }
+
+            // eAuth refuses a request whose signed content was altered (here its return address).
+            var request = Encoding.UTF8.GetString(Convert.FromBase64String(SiteFixture.Field(site.Client.GetStringAsync(page).Result, "SAMLRequest")));
+            var altered = Convert.ToBase64String(Encoding.UTF8.GetBytes(request.Replace("RegisterTrainingOrganization", "RegisterMediator")));
+            var refused = new HttpClient().PostAsync("http://127.0.0.1:8093/", new FormUrlEncodedContent(new Dictionary<string, string> { { "SAMLRequest", altered }, { "egn", egn } })).Result;
+            Assert.Equal(HttpStatusCode.BadRequest, refused.StatusCode);
         }
 
         [Fact]

@@ -16,6 +16,14 @@ namespace MediationPortal.Tests
         }
 
         [Fact]
+        public void RootAddressShowsTheHomePage()
+        {
+            var body = site.Client.GetStringAsync("").Result;
+
+            Assert.Contains("<h1>Портал за медиация</h1>", body);
+        }
+
+        [Fact]
         public void UnknownControllerIsNotFound()
         {
             var response = site.Client.GetAsync("NoSuchController/Index").Result;
