@@ -494,22 +494,31 @@ namespace EntityFrameworkNpgsql
                 case "StartsWith": return "(strpos(lower(" + a[0] + "), lower(" + a[1] + ")) = 1)";
                 case "EndsWith": return "(right(lower(" + a[0] + "), char_length(" + a[1] + ")) = lower(" + a[1] + "))";
                 case "IndexOf": return "strpos(lower(" + a[1] + "), lower(" + a[0] + "))";
-                case "ToUpper": return "upper(" + a[0] + ")";
-                case "ToLower": return "lower(" + a[0] + ")";
-                case "Trim": return "btrim(" + a[0] + ")";
-                case "LTrim": return "ltrim(" + a[0] + ")";
-                case "RTrim": return "rtrim(" + a[0] + ")";
+                case "ToUpper": return Citext("upper(" + a[0] + ")");
+                case "ToLower": return Citext("lower(" + a[0] + ")");
+                case "Trim": return Citext("btrim(" + a[0] + ")");
+                case "LTrim": return Citext("ltrim(" + a[0] + ")");
+                case "RTrim": return Citext("rtrim(" + a[0] + ")");
                 case "Length": return "char_length(" + a[0] + ")";
-                case "Substring": return "substr(" + string.Join(", ", a) + ")";
-                case "Left": return "left(" + a[0] + ", " + a[1] + ")";
-                case "Right": return "right(" + a[0] + ", " + a[1] + ")";
-                case "Replace": return "replace(" + string.Join(", ", a) + ")";
-                case "Concat": return "(" + a[0] + " || " + a[1] + ")";
+                case "Substring": return Citext("substr(" + string.Join(", ", a) + ")");
+                case "Left": return Citext("left(" + a[0] + ", " + a[1] + ")");
+                case "Right": return Citext("right(" + a[0] + ", " + a[1] + ")");
+                case "Replace": return Citext("replace(" + string.Join(", ", a) + ")");
+                case "Concat": return Citext("(" + a[0] + " || " + a[1] + ")");
                 case "NewGuid": return "gen_random_uuid()";
                 case "CurrentDateTime": return "LOCALTIMESTAMP";
                 case "Abs": return "abs(" + a[0] + ")";
                 default: throw new NotSupportedException("Function " + e.Function.FullName);
             }
+        }
+
+        /// <summary>
+        /// PostgreSQL's string functions answer text; the result is cast back to citext so that a
+        /// comparison with it still ignores case, as SQL Server's does.
+        /// </summary>
+        private static string Citext(string sql)
+        {
+            return "CAST(" + sql + " AS citext)";
         }
 
         private string Aggregate(DbAggregate aggregate)

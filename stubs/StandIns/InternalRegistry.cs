@@ -1,9 +1,12 @@
 // Stand-in for the ministry's internal document registry (REST/JSON): it issues bearer tokens for the
 // credentials from the portal's settings, keeps correspondents and incoming documents, gives each document a
 // registration number of its own, and answers the country and settlement look-ups from a small register.
+// Correspondents and documents are kept as files under the data folder (registry/), so that numbers go on
+// from where they stopped and earlier ones are still found after a restart.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Net;
 using System.Web;
@@ -18,6 +21,18 @@ namespace StandIns
         private readonly ConcurrentDictionary<int, Dictionary<string, object>> correspondents = new ConcurrentDictionary<int, Dictionary<string, object>>();
         private readonly ConcurrentDictionary<int, Dictionary<string, object>> documents = new ConcurrentDictionary<int, Dictionary<string, object>>();
         private int lastId;
+        private readonly string folder = Directory.CreateDirectory(Path.Combine(Program.DataDirectory, "registry")).FullName;
+
+        public InternalRegistry()
+        {
+            foreach (var file in Directory.GetFiles(folder, "*.json"))
+            {
+                var name = Path.GetFileNameWithoutExtension(file).Split('-');
+                var id = int.Parse(name[1]);
+                (name[0] == "document" ? documents : correspondents)[id] = (Dictionary<string, object>)json.DeserializeObject(File.ReadAllText(file));
+                lastId = Math.Max(lastId, id);
+            }
+        }
 
         private static readonly Dictionary<string, object> Countries = new Dictionary<string, object>
         {
@@ -68,6 +83,7 @@ namespace StandIns
             {
                 var correspondent = (Dictionary<string, object>)json.DeserializeObject(Program.Body(request));
                 var id = New(correspondents, correspondent);
+                Save("correspondent", id, correspondent);
                 Reply(context, new { id, message = "Кореспондентът е създаден" });
             }
             else if (path == "/api/correspondents")
@@ -81,6 +97,7 @@ namespace StandIns
                 var id = New(documents, document);
                 document["RegUri"] = "МП-" + (9000 + id) + "-" + DateTime.Now.ToString("dd.MM.yyyy");
                 document["RegDate"] = DateTime.Now;
+                Save("document", id, document);
                 Reply(context, new { createdDocumentIds = new[] { id } });
             }
             else if (path == "/api/docs/byRegUri")
@@ -118,6 +135,11 @@ namespace StandIns
             var id = System.Threading.Interlocked.Increment(ref lastId);
             store[id] = item;
             return id;
+        }
+
+        private void Save(string kind, int id, Dictionary<string, object> item)
+        {
+            File.WriteAllText(Path.Combine(folder, kind + "-" + id + ".json"), json.Serialize(item));
         }
 
         private void Reply(HttpListenerContext context, object answer)

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
@@ -107,9 +108,15 @@ namespace MediationPortal.Tests
 
             Forms.Data(mediator, "Mediation/Case/SendInvitationToAdditionalMediator?caseGuid=" + id + "&newMediatorGuid=" + additional);
             var invited = site.SignIn("Десислава Иванова Колева", "mediator1@example.bg", "8207220162", "Mediation/Case/Create");
+            var reason = "Зает до " + id;
+            Forms.Json(invited, "Mediation/Case/AdditionalMediatorRefuseToMediate?caseGuid=" + id + "&message=" + WebUtility.UrlEncode(reason));
+            Assert.Contains(Directory.GetFiles(SiteFixture.Stored("mail")), f => File.ReadAllText(f).Contains("To: mediator0@example.bg") && SiteFixture.MailBody(f).Contains(reason));
             Forms.Data(invited, "Mediation/Case/GrantAccessAdditionalMediator?caseGuid=" + id + "&newMediatorGuid=" + additional);
 
             Assert.Contains(Forms.Data(applicant, "Mediation/Case/GetFormData?id=" + id)["CaseMediators"], m => (string)m["MediatorGUID"] == additional);
+            var log = Forms.Data(applicant, "Mediation/Case/GetCaseFormLog?id=" + id).Select(l => (string)l["Message"]).ToList();
+            Assert.Contains(reason, log);
+            Assert.Contains("Успешно вписан допълнителен медиатор", log);
         }
 
         [Fact]
@@ -143,11 +150,14 @@ namespace MediationPortal.Tests
             Assert.Contains("Моля добавете участници в събитието.", Forms.Json(mediator, "MediationCaseEvent/Event/SubmitEvent", new { model = meeting })["AdditionalMessages"].Select(m => (string)m));
 
             var mediatorUser = (string)Forms.Data(mediator, "UserManagement/GetCurrentUser")["Id"];
-            Forms.Data(mediator, "MediationCaseEvent/Event/SubmitEvent", new { model = new { meeting.GUID, meeting.CaseGuid, meeting.TypeGUID, meeting.StartDate, meeting.Duration, meeting.Description, CaseParticipants = participants.Concat(new[] { mediatorUser }) } });
+            var thirdPerson = new { GUID = Guid.NewGuid(), FirstName = "Вещо", LastName = "Лице", Email = "third" + meeting.GUID + "@example.bg", MobilePhone = "0888000111" };
+            Forms.Data(mediator, "MediationCaseEvent/Event/SubmitEvent", new { model = new { meeting.GUID, meeting.CaseGuid, meeting.TypeGUID, meeting.StartDate, meeting.Duration, meeting.Description, CaseParticipants = participants.Concat(new[] { mediatorUser }), CaseThirdPerson = new[] { thirdPerson } } });
             var partyUser = (string)Forms.Data(party, "UserManagement/GetCurrentUser")["Id"];
             Assert.Equal("Първа среща", (string)Forms.Data(party, "MediationCaseEvent/Event/GetEventData?caseGuid=" + id + "&eventGuid=" + meeting.GUID + "&cred=" + partyUser)["Description"]);
             Forms.Data(party, "MediationCaseEvent/Event/ConfirmEventParticipating?eventGuid=" + meeting.GUID + "&cred=" + partyUser);
             Forms.Data(applicant, "MediationCaseEvent/Event/RejectEventParticipating?eventGuid=" + meeting.GUID + "&cred=" + Forms.Data(applicant, "UserManagement/GetCurrentUser")["Id"]);
+            var invitation = SiteFixture.MailBody(Directory.GetFiles(SiteFixture.Stored("mail")).Single(f => File.ReadAllText(f).Contains("To: " + thirdPerson.Email)));
+            Forms.Data(site.Client, "MediationCaseEvent/Event/RejectEventParticipating?eventGuid=" + meeting.GUID + "&cred=" + System.Text.RegularExpressions.Regex.Match(invitation, "cred=([0-9a-f-]{36})").Groups[1].Value);
             var file = new StringContent("протокол");
             file.Headers.ContentType = new System.Net.Http.Headers.MediaTypeHeaderValue("text/plain");
             var upload = (string)JObject.Parse(mediator.PostAsync("AttachedDocument/UploadFile", new MultipartFormDataContent { { file, "file", "protocol.txt" } }).Result.Content.ReadAsStringAsync().Result)["ResultData"];
@@ -171,7 +181,9 @@ namespace MediationPortal.Tests
 
             form["PrimaryMediatorGUID"] = PrimaryMediator();
             Assert.Equal("Подадено", (string)Forms.Data(applicant, "Mediation/Case/RegisterForm", new { form })["CaseStatusName"]);
-            Assert.Contains(Forms.Data(applicant, "Mediation/Case/GetMyMediations"), c => (string)c["GUID"] == (string)form["GUID"]);
+            var listed = Forms.Data(applicant, "Mediation/Case/GetMyMediations").Single(c => (string)c["GUID"] == (string)form["GUID"]);
+            Assert.Equal((string)form["SubjectDisputeGUID"], (string)listed["SubjectDisputeGUID"]);
+            Assert.Equal("Антон Георгиев Василев", (string)listed["MediatorName"]);
 
             var mediator = site.SignIn("Антон Георгиев Василев", "mediator0@example.bg", "7803150047", "Mediation/Case/Create");
             Assert.Equal("Започната", (string)Forms.Data(mediator, "Mediation/Case/AgreeToMediate?formGuid=" + form["GUID"])["CaseStatusName"]);

@@ -41,12 +41,20 @@ namespace MediationPortal.Tests
         }
 
         /// <summary>
-        /// Takes a filed and paid mediator registration through the employee, the minister and the
-        /// execution, each by its staff user.
+        /// Takes a filed and paid form through the employee (who approves it as it is, or with the
+        /// modifications given), the minister and the execution, each by its staff user.
         /// </summary>
-        public static void ApproveAndExecute(SiteFixture site, string controller, string form)
+        public static void ApproveAndExecute(SiteFixture site, string controller, string form, JObject modified = null)
         {
-            Data(site.SignIn("Георги Петров Стоянов", "employee@mediation.local", "7102020023"), "FormFiling/" + controller + "/EmployeeApproveForm?actionMessage=OK&formGuid=" + form);
+            var employee = site.SignIn("Георги Петров Стоянов", "employee@mediation.local", "7102020023");
+            if (modified == null)
+            {
+                Data(employee, "FormFiling/" + controller + "/EmployeeApproveForm?actionMessage=OK&formGuid=" + form);
+            }
+            else
+            {
+                Data(employee, "FormFiling/" + controller + "/EmployeeApproveFormWithModifications", new { form = modified, actionMessage = "Поправено от служителя" });
+            }
             Data(site.SignIn("Елена Димитрова Николова", "minister@mediation.local", "7203030035"), "FormFiling/" + controller + "/MinisterApproveForm?actionMessage=" + WebUtility.UrlEncode("Заповед № " + form.Substring(0, 8)) + "&certificateGuid=" + Guid.Empty + "&formGuid=" + form);
             Data(site.SignIn("Стефан Колев Георгиев", "registers@mediation.local", "7304040047"), "FormFiling/" + controller + "/ExecuteForm?formGuid=" + form);
         }

@@ -22,30 +22,21 @@ namespace MediationPortal.Tests
         }
 
         /// <summary>
-        /// The text of a stored message, whose body the client sends in Base64.
-        /// </summary>
-        private static string Body(string file)
-        {
-            var parts = File.ReadAllText(file).Split(new[] { "\r\n\r\n" }, 2, StringSplitOptions.None);
-            try
-            {
-                return Encoding.UTF8.GetString(Convert.FromBase64String(parts[1].Replace("\r\n", "")));
-            }
-            catch (FormatException)
-            {
-                return parts[1];
-            }
-        }
-
-        /// <summary>
         /// Files, pays and takes a registration to the register; returns the form's id.
         /// </summary>
-        private string Register(HttpClient citizen, string egn)
+        private string Register(HttpClient citizen, string egn, string employeesPhone = null)
         {
             JObject answer;
-            var form = (string)Forms.FileMediator(citizen, egn, egn + "@example.bg", out answer)["GUID"];
+            var filed = Forms.FileMediator(citizen, egn, egn + "@example.bg", out answer);
+            var form = (string)filed["GUID"];
             Forms.Pay(citizen, form);
-            Forms.ApproveAndExecute(site, "RegisterMediator", form);
+            JObject modified = null;
+            if (employeesPhone != null)
+            {
+                modified = (JObject)Forms.Data(citizen, "FormFiling/RegisterMediator/GetFormData?id=" + form);
+                modified["ContactInfo"]["MobilePhone"] = employeesPhone;
+            }
+            Forms.ApproveAndExecute(site, "RegisterMediator", form, modified);
             return form;
         }
 
@@ -69,18 +60,19 @@ namespace MediationPortal.Tests
             var refused = Forms.Json(citizen, "FormFiling/RegisterMediator/PreregisterForm", new { form = incomplete });
             Assert.Contains(refused["AdditionalMessages"], m => ((string)m).StartsWith("Прикачете"));
 
-            var form = Register(citizen, egn);
+            var form = Register(citizen, egn, "0877 111 222");
             Assert.Contains(Forms.Data(citizen, "FormFiling/RegisterMediator/GetApplicationFormLog?id=" + form), l => (string)l["ActionTypeName"] == "Execution");
+            Assert.Equal("0877 111 222", (string)Forms.Data(citizen, "FormFiling/RegisterMediator/GetFormData?id=" + form)["ContactInfo"]["MobilePhone"]);
             Assert.Contains("<dd>" + egn + "</dd>", citizen.GetStringAsync("FormFiling/RegisterMediator/PrintForm/" + form).Result);
             var staff = site.SignIn("Стефан Колев Георгиев", "registers@mediation.local", "7304040047");
             var found = Forms.Data(staff, "Register/Mediators/SearchMediators?page=1&perpage=10&filters.EGN=" + egn + "&" + Filters)["Data"].Single();
             Assert.Equal("Вписан", (string)found["StatusName"]);
             Assert.Equal("Изпълнено", (string)Forms.Data(citizen, "FormFiling/RegisterMediator/GetFormData?id=" + form)["FormStatusName"]);
             for (var i = 0; i < 20 && !Directory.GetFiles(SiteFixture.Stored("opendata")).Any(f => File.ReadAllText(f).Contains((string)found["RegistrationNumber"])); i++) System.Threading.Thread.Sleep(500);
-            Assert.Contains(Directory.GetFiles(SiteFixture.Stored("opendata")), f => File.ReadAllText(f).Contains((string)found["RegistrationNumber"]));
+            Assert.Contains(Directory.GetFiles(SiteFixture.Stored("opendata")), f => File.ReadAllText(f).Contains("\"MinisterOrder\":\"Заповед № " + form.Substring(0, 8) + "\""));
 
             var certificate = SendCertificate(staff, form);
-            Assert.Contains(Directory.GetFiles(SiteFixture.Stored("mail")), f => File.ReadAllText(f).Contains("To: " + egn + "@example.bg") && Body(f).Contains("certificateAccessToken=" + certificate));
+            Assert.Contains(Directory.GetFiles(SiteFixture.Stored("mail")), f => File.ReadAllText(f).Contains("To: " + egn + "@example.bg") && SiteFixture.MailBody(f).Contains("certificateAccessToken=" + certificate));
             var download = site.Client.GetAsync("FormFiling/RegisterMediator/DownloadMediatorCertificate?formGUID=" + form + "&certificateAccessToken=" + certificate).Result;
             Assert.Equal(HttpStatusCode.OK, download.StatusCode);
         }

@@ -1,4 +1,6 @@
 using System;
+using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using System.Net.Http;
 using Newtonsoft.Json.Linq;
@@ -32,8 +34,20 @@ namespace MediationPortal.Tests
             var form = Forms.Organization(citizen, eik, "Обучаваща организация " + eik);
             Forms.Data(citizen, "FormFiling/RegisterTrainingOrganization/PreregisterForm", new { form });
             Forms.Pay(citizen, (string)form["GUID"], "RegisterTrainingOrganization");
+            foreach (var reviewer in Reviewers())
+            {
+                Assert.Equal(eik, (string)Forms.Data(reviewer, "FormFiling/RegisterTrainingOrganization/GetFormData?id=" + form["GUID"])["OrganizationEIK"]);
+            }
             Forms.ApproveAndExecute(site, "RegisterTrainingOrganization", (string)form["GUID"]);
             return (string)Registered(eik)["TrainingOrganizationGUID"];
+        }
+
+        /// <summary>
+        /// The reviewing employee and the minister, who load a form before they approve it.
+        /// </summary>
+        private HttpClient[] Reviewers()
+        {
+            return new[] { site.SignIn("Георги Петров Стоянов", "employee@mediation.local", "7102020023"), site.SignIn("Елена Димитрова Николова", "minister@mediation.local", "7203030035") };
         }
 
         private JObject ChangeOf(HttpClient citizen, string controller, string organization)
@@ -55,8 +69,17 @@ namespace MediationPortal.Tests
             Assert.Contains(Forms.Json(citizen, "FormFiling/RegisterTrainingOrganization/PreregisterForm", new { form = invalid })["AdditionalMessages"], m => (string)m == "Въведете валиден ЕИК");
 
             string eik;
-            Register(out citizen, out eik);
+            var organization = Register(out citizen, out eik);
             Assert.Equal("Одобрена", (string)Registered(eik)["StatusName"]);
+            Assert.Equal("Фирмено дело " + eik, (string)Forms.Data(site.Client, "Register/TrainingOrganizations/GetTrainingOrganizationDetails?id=" + organization)["CourtRegistration"]);
+            Assert.Contains("\"CourtRegistration\":\"Фирмено дело " + eik + "\",\"MinisterOrder\":\"Заповед № ", site.Client.GetStringAsync("Register/TrainingOrganizations/ExportTrainingOrganizationsToJsonDATA").Result);
+
+            var form = (string)Forms.Data(site.Client, "Register/TrainingOrganizations/GetTrainingOrganizationDetails?id=" + organization)["BasedOnFormGUID"];
+            var document = Reviewers()[0].GetByteArrayAsync("FormFiling/RegisterTrainingOrganization/GenerateDocument?docGuid=8234db34-de59-4947-a51f-71b4c813cf88&formGuid=" + form).Result;
+            using (var docx = new ZipArchive(new MemoryStream(document)))
+            {
+                Assert.Contains("организация Обучаваща организация " + eik + ", ЕИК " + eik, new StreamReader(docx.GetEntry("word/document.xml").Open()).ReadToEnd());
+            }
         }
 
         [Fact]
@@ -68,10 +91,17 @@ namespace MediationPortal.Tests
             var form = ChangeOf(citizen, "ModifyTrainingOrganization", organization);
             form["ModifiedOrganizationGuid"] = organization;
             form["OrganizationName"] = "Преименувана организация " + eik;
+            Assert.Equal("Фирмено дело " + eik, (string)form["CourtRegistration"]);
 
             Forms.Data(citizen, "FormFiling/ModifyTrainingOrganization/RegisterForm", new { form });
-            Forms.ApproveAndExecute(site, "ModifyTrainingOrganization", (string)form["GUID"]);
+            var modified = (JObject)form.DeepClone();
+            modified["OrganizationContact"]["LandlinePhone"] = "032 999 999";
+            Forms.ApproveAndExecute(site, "ModifyTrainingOrganization", (string)form["GUID"], modified);
             Assert.Equal("Преименувана организация " + eik, (string)Registered(eik)["Name"]);
+            foreach (var reviewer in Reviewers())
+            {
+                Assert.Equal("032 123 456", (string)Forms.Data(reviewer, "FormFiling/ModifyTrainingOrganization/GetFormRevision?id=" + form["GUID"])["OrganizationContact"]["LandlinePhone"]);
+            }
         }
 
         [Fact]

@@ -37,6 +37,8 @@ namespace MediationPortal.Tests
             var statuses = JObject.Parse(client.GetStringAsync("Payment/ePayment/GetPaymentsStatusById?requestIds=" + request).Result);
             Assert.False(string.IsNullOrEmpty(code));
             Assert.Equal("pending", (string)statuses["statuses"][0]["status"]);
+            Assert.Equal("{\"PaymentRequestId\":\"" + request + "\"}", Encoding.UTF8.GetString(Convert.FromBase64String((string)payment["order"]["Data"])));
+            Assert.Contains("\"OKURL\":\"http://127.0.0.1:8080/Payment/ePayment/Successfull\"", Encoding.UTF8.GetString(Convert.FromBase64String((string)payment["vpos"]["Data"])));
 
             var notice = "{\"Id\":\"" + request + "\",\"Status\":\"PAID\",\"ChangeTime\":\"2026-01-01T00:00:00\"}";
             var forged = site.Client.PostAsync("Payment/ePayment/Notify", Forms.Signed(notice, "clientId", "hmac", "data", "wrong-secret")).Result.Content.ReadAsStringAsync().Result;

@@ -50,7 +50,9 @@ namespace MediationPortal.Tests
             Assert.Equal("Иванова", (string)Forms.Data(staff, "Register/Mediators/GetMediatorFullDetails?id=" + guid)[0]["MiddleName"]);
             Assert.Equal("/Home/Error", staff.GetAsync("Register/Mediators/ExportMediatorsToCSV").Result.Headers.Location.OriginalString);
             var reports = site.SignIn("Ива Стоянова Маринова", "reports@mediation.local", "7607070072");
-            Assert.Contains("М-0002,", reports.GetStringAsync("Register/Mediators/ExportMediatorsToCSV").Result);
+            var csv = reports.GetStringAsync("Register/Mediators/ExportMediatorsToCSV").Result;
+            Assert.Contains("М-0002,", csv);
+            Assert.Contains("Пловдив, ул. Шипка 2", csv);
         }
 
         [Fact]
@@ -77,6 +79,7 @@ namespace MediationPortal.Tests
             Assert.Equal((string)user["Id"], (string)Forms.Data(mediator, "UserManagement/GetMediatorUserId?id=" + registered["MediatorGUID"]));
             Assert.Contains("Потребител", Forms.Data(mediator, "UserManagement/GetUserRoles").Select(r => (string)r));
             Assert.Equal("Антон", (string)Forms.Data(mediator, "UserManagement/GetUserInfo?id=" + user["Id"])["FirstName"]);
+            Assert.Contains(Forms.Data(mediator, "ContentManagement/Menu/GetMenuDefinitions?isGloballyVisible=true")["menus"], m => (string)m["URL"] == "/mediation");
             Assert.Equal(0, (int)Forms.Json(site.NewClient(), "UserManagement/GetCurrentUser")["Type"]);
         }
 

@@ -1,5 +1,6 @@
 using AutoMapper;
 using MediationPortal.RegisterData;
+using MediationPortal.Services.Helpers;
 using MediationPortal.Services.Models;
 using MediationPortal.Services.Models.ContentManagement;
 using MediationPortal.Services.Models.FormFilingClasses;
@@ -26,24 +27,38 @@ namespace MediationPortal.Services.Configuration
                .ForMember(x => x.StatusName, op => op.MapFrom(src => src.nom_TrainingOrganizationStatus.Name))
                .ForMember(x => x.DateCreated, op => op.MapFrom(src => src.tbl_TrainingOrganization.DateCreated))
                .ForMember(x => x.RegistrationNumber, op => op.MapFrom(src => src.tbl_TrainingOrganization.RegistrationNumber))
-               .ForMember(x => x.Contact, op => op.MapFrom(src => src.tbl_Contact))
+               .ForMember(x => x.Contact, op => op.MapFrom(src => src.tbl_Contact ?? new tbl_Contact()))
                .ForMember(x => x.EIK, op => op.MapFrom(src => src.tbl_TrainingOrganization.EIK))
-               .ForMember(x => x.RegistrationAddress, op => op.MapFrom(src => src.tbl_Address))
-               .ForMember(x => x.MailingAddress, op => op.MapFrom(src => src.tbl_Address1))
-               .ForMember(x => x.Representatives, op => op.MapFrom(src => src.tbl_TrainingOrganizationRepresentative.Select(z => z.tbl_Person)));
+               .ForMember(x => x.RegistrationAddress, op => op.MapFrom(src => src.tbl_Address ?? new tbl_Address()))
+               .ForMember(x => x.MailingAddress, op => op.MapFrom(src => src.tbl_Address1 ?? new tbl_Address()))
+               .ForMember(x => x.Representatives, op => op.MapFrom(src => src.tbl_TrainingOrganizationRepresentative.Select(z => z.tbl_Person)))
+               .ForMember(x => x.MinisterOrder, op => op.MapFrom(src => MinisterOrder(src.tbl_ApplicationForm, src.BasedOnFormGUID)))
+               .ForMember(x => x.CourtRegistration, op => op.MapFrom(src => CourtRegistration(src.tbl_ApplicationForm)));
 
             CreateMap<tbl_TrainingOrganizationRevision, TrainingOrganizationInfoModelView>()
                .ForMember(x => x.StatusName, op => op.MapFrom(src => src.nom_TrainingOrganizationStatus.Name))
                .ForMember(x => x.DateCreated, op => op.MapFrom(src => src.tbl_TrainingOrganization.DateCreated))
                .ForMember(x => x.RegistrationNumber, op => op.MapFrom(src => src.tbl_TrainingOrganization.RegistrationNumber))
-               .ForMember(x => x.Contact, op => op.MapFrom(src => src.tbl_Contact))
+               .ForMember(x => x.Contact, op => op.MapFrom(src => src.tbl_Contact ?? new tbl_Contact()))
                .ForMember(x => x.EIK, op => op.MapFrom(src => src.tbl_TrainingOrganization.EIK))
-               .ForMember(x => x.RegistrationAddress, op => op.MapFrom(src => src.tbl_Address))
-               .ForMember(x => x.MailingAddress, op => op.MapFrom(src => src.tbl_Address1));
+               .ForMember(x => x.RegistrationAddress, op => op.MapFrom(src => src.tbl_Address ?? new tbl_Address()))
+               .ForMember(x => x.MailingAddress, op => op.MapFrom(src => src.tbl_Address1 ?? new tbl_Address()))
+               .ForMember(x => x.MinisterOrder, op => op.MapFrom(src => MinisterOrder(src.tbl_ApplicationForm, src.BasedOnFormGUID)))
+               .ForMember(x => x.CourtRegistration, op => op.MapFrom(src => CourtRegistration(src.tbl_ApplicationForm)));
 
+            // The export also gives each address as one line.
             CreateMap<tbl_TrainingOrganizationRevision, TrainingOrganizationExportModel>()
-               .ForMember(x => x.Contact, op => op.MapFrom(src => src.tbl_Contact))
-               .ForMember(x => x.EIK, op => op.MapFrom(src => src.tbl_TrainingOrganization.EIK));
+               .ForMember(x => x.Contact, op => op.MapFrom(src => src.tbl_Contact ?? new tbl_Contact()))
+               .ForMember(x => x.EIK, op => op.MapFrom(src => src.tbl_TrainingOrganization.EIK))
+               .ForMember(x => x.RegistrationAddress, op => op.MapFrom(src => src.tbl_Address ?? new tbl_Address()))
+               .ForMember(x => x.MailingAddress, op => op.MapFrom(src => src.tbl_Address1 ?? new tbl_Address()))
+               .ForMember(x => x.MinisterOrder, op => op.MapFrom(src => MinisterOrder(src.tbl_ApplicationForm, src.BasedOnFormGUID)))
+               .ForMember(x => x.CourtRegistration, op => op.MapFrom(src => CourtRegistration(src.tbl_ApplicationForm)))
+               .AfterMap((src, dest) =>
+               {
+                   dest.FullRegistrationAddress = AddressLine(dest.RegistrationAddress);
+                   dest.FullMailingAddress = AddressLine(dest.MailingAddress);
+               });
 
 
             CreateMap<tbl_Address, FullAddressVM>()
@@ -58,10 +73,13 @@ namespace MediationPortal.Services.Configuration
                .ForMember(x => x.UserName, op => op.MapFrom(src => src.AspNetUser.FirstName + " " + src.AspNetUser.MiddleName + " " + src.AspNetUser.LastName));
 
 
-            // The applicant name is built from the form's applicant user, not from the person record.
-            // Missing parts leave doubled spaces.
+            // The applicant name is built from the form's applicant user, not from the person record;
+            // ApplicantNameApplication is the name the form itself gives. Missing parts leave doubled
+            // spaces. A draft has no registration date.
             CreateMap<tbl_ApplicationForm, ApplicationFormIndexItem>()
                .ForMember(x => x.ApplicantName, op => op.MapFrom(src => src.AspNetUser.FirstName + " " + src.AspNetUser.MiddleName + " " + src.AspNetUser.LastName))
+               .ForMember(x => x.ApplicantNameApplication, op => op.MapFrom(src => ApplicantNameApplication(src)))
+               .ForMember(x => x.DateRegistered, op => op.MapFrom(src => src.log_ApplicationFormLog.Where(z => z.ActionTypeGUID == BussinessNomenclatures.eApplicationFormActionType.Register).Select(z => (DateTime?)z.Timestamp).Min()))
                .ForMember(x => x.FormTypeName, op => op.MapFrom(src => src.nom_ApplicationFormType.Name))
                .ForMember(x => x.FormStatusName, op => op.MapFrom(src => src.nom_ApplicationFormStatus.Name))
                .ForMember(x => x.Documents, op => op.Ignore());
@@ -75,10 +93,11 @@ namespace MediationPortal.Services.Configuration
                .ForMember(x => x.StatusName, op => op.MapFrom(src => src.nom_MediatorStatus.Name))
                .ForMember(x => x.RegistrationNumber, op => op.MapFrom(src => src.tbl_Mediator.RegistrationNumber))
                .ForMember(x => x.DateCreated, op => op.MapFrom(src => src.tbl_Mediator.DateCreated))
-               .ForMember(x => x.MediatorContacts, op => op.MapFrom(src => src.tbl_Contact))
+               .ForMember(x => x.MediatorContacts, op => op.MapFrom(src => src.tbl_Contact ?? new tbl_Contact()))
                .ForMember(x => x.PermanentAddress, op => op.MapFrom(src => src.tbl_Address))
-               .ForMember(x => x.CurrentAddress, op => op.MapFrom(src => src.tbl_Address1))
-               .ForMember(x => x.MailingAddress, op => op.MapFrom(src => src.tbl_Address2))
+               .ForMember(x => x.CurrentAddress, op => op.MapFrom(src => src.tbl_Address1 ?? new tbl_Address()))
+               .ForMember(x => x.MailingAddress, op => op.MapFrom(src => src.tbl_Address2 ?? new tbl_Address()))
+               .ForMember(x => x.MinisterOrder, op => op.MapFrom(src => MinisterOrder(src.tbl_ApplicationForm, src.BasedOnFormGUID)))
                .ForMember(x => x.TrainingOrganization, op => op.MapFrom(src => src.tbl_TrainingOrganization.tbl_TrainingOrganizationRevision.Where(z => z.IsActive).Select(z => z.Name).FirstOrDefault()))
                .ForMember(x => x.Educations, op => op.MapFrom(src => src.tbl_MediatorEducation.ToList()))
                .AfterMap((src, dest) => ListNames(src, dest));
@@ -89,10 +108,11 @@ namespace MediationPortal.Services.Configuration
                .ForMember(x => x.StatusName, op => op.MapFrom(src => src.nom_MediatorStatus.Name))
                .ForMember(x => x.RegistrationNumber, op => op.MapFrom(src => src.tbl_Mediator.RegistrationNumber))
                .ForMember(x => x.DateCreated, op => op.MapFrom(src => src.tbl_Mediator.DateCreated))
-               .ForMember(x => x.MediatorContacts, op => op.MapFrom(src => src.tbl_Contact))
+               .ForMember(x => x.MediatorContacts, op => op.MapFrom(src => src.tbl_Contact ?? new tbl_Contact()))
                .ForMember(x => x.PermanentAddress, op => op.MapFrom(src => src.tbl_Address))
-               .ForMember(x => x.CurrentAddress, op => op.MapFrom(src => src.tbl_Address1))
-               .ForMember(x => x.MailingAddress, op => op.MapFrom(src => src.tbl_Address2))
+               .ForMember(x => x.CurrentAddress, op => op.MapFrom(src => src.tbl_Address1 ?? new tbl_Address()))
+               .ForMember(x => x.MailingAddress, op => op.MapFrom(src => src.tbl_Address2 ?? new tbl_Address()))
+               .ForMember(x => x.MinisterOrder, op => op.MapFrom(src => MinisterOrder(src.tbl_ApplicationForm, src.BasedOnFormGUID)))
                .ForMember(x => x.TrainingOrganization, op => op.MapFrom(src => src.tbl_TrainingOrganization.tbl_TrainingOrganizationRevision.Where(z => z.IsActive).Select(z => z.Name).FirstOrDefault()))
                .ForMember(x => x.Educations, op => op.MapFrom(src => src.tbl_MediatorEducation.ToList()))
                .AfterMap((src, dest) => ListNames(src, dest));
@@ -110,17 +130,18 @@ namespace MediationPortal.Services.Configuration
             .ForMember(x => x.StatusName, op => op.MapFrom(src => src.nom_MediatorStatus.Name))
             .ForMember(x => x.RegistrationNumber, op => op.MapFrom(src => src.tbl_Mediator.RegistrationNumber))
             .ForMember(x => x.DateCreated, op => op.MapFrom(src => src.tbl_Mediator.DateCreated))
-            .ForMember(x => x.IncomingNumber, op => op.MapFrom(src => src.tbl_ApplicationForm.IncomingNumber));
+            .ForMember(x => x.IncomingNumber, op => op.MapFrom(src => IncomingNumber(src)));
 
             CreateMap<tbl_MediatorRevision, MediatorAdminModel>()
               .ForMember(x => x.PersonInfo, op => op.MapFrom(src => src.tbl_Person))
               .ForMember(x => x.ContactInfo, op => op.MapFrom(src => src.tbl_Contact))
               .ForMember(x => x.Educations, op => op.MapFrom(src => src.tbl_MediatorEducation.ToList()))
-              .ForMember(x => x.PermanentAddress, op => op.MapFrom(src => src.tbl_Address))
-              .ForMember(x => x.CurrentAddress, op => op.MapFrom(src => src.tbl_Address1))
-              .ForMember(x => x.MailingAddress, op => op.MapFrom(src => src.tbl_Address2))
+              .ForMember(x => x.PermanentAddress, op => op.MapFrom(src => src.tbl_Address ?? new tbl_Address()))
+              .ForMember(x => x.CurrentAddress, op => op.MapFrom(src => src.tbl_Address1 ?? new tbl_Address()))
+              .ForMember(x => x.MailingAddress, op => op.MapFrom(src => src.tbl_Address2 ?? new tbl_Address()))
               .ForMember(x => x.RegistrationNumber, op => op.MapFrom(src => src.tbl_Mediator.RegistrationNumber))
-              .ForMember(x => x.IncomingNumber, op => op.MapFrom(src => src.tbl_ApplicationForm.IncomingNumber))
+              .ForMember(x => x.MinisterOrder, op => op.MapFrom(src => MinisterOrder(src.tbl_ApplicationForm, src.BasedOnFormGUID)))
+              .ForMember(x => x.IncomingNumber, op => op.MapFrom(src => IncomingNumber(src)))
               .AfterMap((src, dest) => ListGuids(src, dest));
 
             CreateMap<AspNetUser, UserInfo>()
@@ -192,9 +213,10 @@ namespace MediationPortal.Services.Configuration
                .ForMember(x => x.Documents, op => op.Ignore())
                .ForMember(x => x.OrganizationName, op => op.MapFrom(src => src.Name))
                .ForMember(x => x.OrganizationEIK, op => op.MapFrom(src => src.tbl_TrainingOrganization.EIK))
-               .ForMember(x => x.OrganizationContact, op => op.MapFrom(src => src.tbl_Contact))
-               .ForMember(x => x.RegistrationAddress, op => op.MapFrom(src => src.tbl_Address))
-               .ForMember(x => x.MailingAddress, op => op.MapFrom(src => src.tbl_Address1))
+               .ForMember(x => x.OrganizationContact, op => op.MapFrom(src => src.tbl_Contact ?? new tbl_Contact()))
+               .ForMember(x => x.RegistrationAddress, op => op.MapFrom(src => src.tbl_Address ?? new tbl_Address()))
+               .ForMember(x => x.MailingAddress, op => op.MapFrom(src => src.tbl_Address1 ?? new tbl_Address()))
+               .ForMember(x => x.CourtRegistration, op => op.MapFrom(src => CourtRegistration(src.tbl_ApplicationForm)))
                .ForMember(x => x.OrganizationRepresentatives, op => op.MapFrom(src => src.tbl_TrainingOrganizationRepresentative.Select(z => z.tbl_Person)));
 
             CreateMap<tbl_TrainingOrganizationRevision, CancelOrganizationForm>()
@@ -202,15 +224,19 @@ namespace MediationPortal.Services.Configuration
                .ForMember(x => x.Documents, op => op.Ignore())
                .ForMember(x => x.OrganizationName, op => op.MapFrom(src => src.Name))
                .ForMember(x => x.OrganizationEIK, op => op.MapFrom(src => src.tbl_TrainingOrganization.EIK))
-               .ForMember(x => x.OrganizationContact, op => op.MapFrom(src => src.tbl_Contact))
-               .ForMember(x => x.RegistrationAddress, op => op.MapFrom(src => src.tbl_Address))
-               .ForMember(x => x.MailingAddress, op => op.MapFrom(src => src.tbl_Address1))
+               .ForMember(x => x.OrganizationContact, op => op.MapFrom(src => src.tbl_Contact ?? new tbl_Contact()))
+               .ForMember(x => x.RegistrationAddress, op => op.MapFrom(src => src.tbl_Address ?? new tbl_Address()))
+               .ForMember(x => x.MailingAddress, op => op.MapFrom(src => src.tbl_Address1 ?? new tbl_Address()))
+               .ForMember(x => x.CourtRegistration, op => op.MapFrom(src => CourtRegistration(src.tbl_ApplicationForm)))
                .ForMember(x => x.OrganizationRepresentatives, op => op.MapFrom(src => src.tbl_TrainingOrganizationRepresentative.Select(z => z.tbl_Person)));
 
             CreateMap<tbl_CaseMediator, CaseMediator>();
 
+            // The subject of the dispute is kept in the case's XML; the mediator is the primary one.
             CreateMap<tbl_Case, MediationCaseFormVM>()
-              .ForMember(x => x.CaseStatusName, op => op.MapFrom(src => src.nom_CaseStatus.Name));
+              .ForMember(x => x.CaseStatusName, op => op.MapFrom(src => src.nom_CaseStatus.Name))
+              .ForMember(x => x.SubjectDisputeGUID, op => op.MapFrom(src => new XMLHelper().DeserializeXML<MediationCaseForm>(src.FormXML).SubjectDisputeGUID))
+              .ForMember(x => x.MediatorName, op => op.MapFrom(src => src.tbl_CaseMediator.Where(z => z.IsPrimary).SelectMany(z => z.tbl_Mediator.tbl_MediatorRevision).Where(z => z.IsActive).Select(z => z.tbl_Person.FirstName + " " + z.tbl_Person.MiddleName + " " + z.tbl_Person.LastName).FirstOrDefault()));
 
             CreateMap<tbl_CaseEvent, CaseEventViewModel>()
               .ForMember(x => x.Documents, op => op.MapFrom(src => src.tbl_CaseEventAttachement.Select(z => z.tbl_AttachedDocument)))
@@ -246,10 +272,9 @@ namespace MediationPortal.Services.Configuration
             CreateMap<tbl_ContentManagementServices, ServicesViewModel>()
               .ForMember(x => x.Files, op => op.MapFrom(src => src.tbl_ContentManagementServicesAttachment.Select(z => z.AttachedDocumentGUID)));
 
-            // The previous values come from the newest archived revision of the service.
-            CreateMap<tbl_ContentManagementServices, PrivacyDeclarationVM>().ForMember(x => x.PreviousName,
-                op => op.MapFrom(src => src.tbl_ContentManagementServicesRevision.OrderByDescending(z => z.Timestamp).Select(z => z.PreviousName).FirstOrDefault()))
-              .ForMember(x => x.PreviousHTMLContent, op => op.MapFrom(src => src.tbl_ContentManagementServicesRevision.OrderByDescending(z => z.Timestamp).Select(z => z.PreviousHTMLContent).FirstOrDefault()))
+            // The declaration as it stands now: its current title and content.
+            CreateMap<tbl_ContentManagementServices, PrivacyDeclarationVM>().ForMember(x => x.PreviousName, op => op.MapFrom(src => src.Name))
+              .ForMember(x => x.PreviousHTMLContent, op => op.MapFrom(src => src.HTMLContent))
               .ForMember(x => x.Timestamp, op => op.MapFrom(src => src.LastModified));
 
             CreateMap<nom_Section, Section>();
@@ -272,18 +297,23 @@ namespace MediationPortal.Services.Configuration
               .ForMember(x => x.RegistrationNumber, op => op.MapFrom(src => src.tbl_Mediator.RegistrationNumber))
               .ForMember(x => x.DateCreated, op => op.MapFrom(src => src.tbl_Mediator.DateCreated))
               .ForMember(x => x.TrainingOrganization, op => op.MapFrom(src => src.tbl_TrainingOrganization.tbl_TrainingOrganizationRevision.Where(z => z.IsActive).Select(z => z.Name).FirstOrDefault()))
-              .AfterMap((src, dest) => ListNames(src, dest));
+              .ForMember(x => x.MinisterOrder, op => op.MapFrom(src => MinisterOrder(src.tbl_ApplicationForm, src.BasedOnFormGUID)))
+              .AfterMap((src, dest) =>
+              {
+                  ListNames(src, dest);
+                  dest.FullMailingAddress = dest.MailingAddress == null ? null : AddressLine(dest.MailingAddress);
+              });
 
             // This is the reverse direction: the form's Person is mapped back onto the database
             // entity.
             CreateMap<Person, tbl_Person>();
 
             // A new page keeps its Guid and its place in the tree, written in capitals as the
-            // menu rows are; LastModificationUTC is ignored.
+            // menu rows are, and is stamped with its creation time.
             CreateMap<Models.ContentManagement.MenuDefinition, tbl_MenuDefinition>()
               .ForMember(x => x.Id, op => op.MapFrom(src => src.Id.ToString().ToUpper()))
               .ForMember(x => x.ParentGUID, op => op.MapFrom(src => src.ParentGUID.ToUpper()))
-              .ForMember(x => x.LastModificationUTC, op => op.Ignore());
+              .ForMember(x => x.LastModificationUTC, op => op.MapFrom(src => DateTime.UtcNow));
 
             // The nomenclature models are mapped both ways, so that service-layer and data-layer
             // shapes can be converted in either direction.
@@ -305,6 +335,105 @@ namespace MediationPortal.Services.Configuration
             dest.Specializations = src.tbl_MediatorSpecialization.Select(x => x.nom_Specialization.Name).ToList();
             dest.AdditionalQualifications = src.tbl_MediatorQualification.Select(x => x.Qualification).ToList();
             dest.OrganizationMemberships = src.tbl_MediatorOrganizationMembership.Select(x => x.Name).ToList();
+        }
+
+        /// <summary>
+        /// The minister's order: the message of the minister's approval in the log of the form the
+        /// revision is based on.
+        /// </summary>
+        private static string MinisterOrder(tbl_ApplicationForm form, Guid? basedOnFormGuid)
+        {
+            return form == null ? null : form.log_ApplicationFormLog
+                .Where(x => x.ApplicationFormGUID == basedOnFormGuid && x.ActionTypeGUID == BussinessNomenclatures.eApplicationFormActionType.MinisterApproval)
+                .Select(x => x.Message).FirstOrDefault();
+        }
+
+        /// <summary>
+        /// The court registration is no column of the revision: it is read from the XML of the form
+        /// the revision is based on, with the form class of its type ("" without a form).
+        /// </summary>
+        private static string CourtRegistration(tbl_ApplicationForm form)
+        {
+            if (form == null)
+            {
+                return "";
+            }
+            var xml = new XMLHelper();
+            if (form.FormTypeGUID == BussinessNomenclatures.eApplicationFormType.RegisterOrganizationForm)
+            {
+                return xml.DeserializeXML<RegisterOrganizationForm>(form.FormXML).CourtRegistration;
+            }
+            if (form.FormTypeGUID == BussinessNomenclatures.eApplicationFormType.ModifyOrganizationForm)
+            {
+                return xml.DeserializeXML<ModifyOrganizationForm>(form.FormXML).CourtRegistration;
+            }
+            if (form.FormTypeGUID == BussinessNomenclatures.eApplicationFormType.RemoveOrganizationForm)
+            {
+                return xml.DeserializeXML<CancelOrganizationForm>(form.FormXML).CourtRegistration;
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// The applicant as the form names it: the person of a mediator form, the organization of an
+        /// organization form.
+        /// </summary>
+        private static string ApplicantNameApplication(tbl_ApplicationForm src)
+        {
+            if (src.FormXML == null)
+            {
+                return null;
+            }
+            var xml = new XMLHelper();
+            Person person = null;
+            if (src.FormTypeGUID == BussinessNomenclatures.eApplicationFormType.RegisterMediatorForm)
+            {
+                person = xml.DeserializeXML<RegisterMediatorForm>(src.FormXML).PersonInfo;
+            }
+            else if (src.FormTypeGUID == BussinessNomenclatures.eApplicationFormType.ModifyMediatorForm)
+            {
+                person = xml.DeserializeXML<ModifyMediatorForm>(src.FormXML).PersonInfo;
+            }
+            else if (src.FormTypeGUID == BussinessNomenclatures.eApplicationFormType.RemoveMediatorForm)
+            {
+                person = xml.DeserializeXML<CancelMediatorForm>(src.FormXML).PersonInfo;
+            }
+            else if (src.FormTypeGUID == BussinessNomenclatures.eApplicationFormType.RegisterOrganizationForm)
+            {
+                return xml.DeserializeXML<RegisterOrganizationForm>(src.FormXML).OrganizationName;
+            }
+            else if (src.FormTypeGUID == BussinessNomenclatures.eApplicationFormType.ModifyOrganizationForm)
+            {
+                return xml.DeserializeXML<ModifyOrganizationForm>(src.FormXML).OrganizationName;
+            }
+            else if (src.FormTypeGUID == BussinessNomenclatures.eApplicationFormType.RemoveOrganizationForm)
+            {
+                return xml.DeserializeXML<CancelOrganizationForm>(src.FormXML).OrganizationName;
+            }
+            return person == null ? null : person.FirstName + " " + person.MiddleName + " " + person.LastName;
+        }
+
+        /// <summary>
+        /// The incoming number of the registration form that the mediator's earliest revision is
+        /// based on, which the administration binds to a registry document.
+        /// </summary>
+        private static string IncomingNumber(tbl_MediatorRevision src)
+        {
+            var form = src.tbl_Mediator.tbl_MediatorRevision.OrderBy(x => x.EffectiveFrom).Select(x => x.tbl_ApplicationForm).FirstOrDefault();
+            return form != null && form.FormTypeGUID == BussinessNomenclatures.eApplicationFormType.RegisterMediatorForm ? form.IncomingNumber : null;
+        }
+
+        /// <summary>
+        /// An address as one line: the country, the district, municipality and settlement that are
+        /// given, then the street address.
+        /// </summary>
+        private static string AddressLine(FullAddressVM address)
+        {
+            return address.CountryName
+                + (!String.IsNullOrEmpty(address.DistrictName) ? ", " + address.DistrictName : "")
+                + (!String.IsNullOrEmpty(address.MunicipalityName) ? ", " + address.MunicipalityName : "")
+                + (!String.IsNullOrEmpty(address.SettlementName) ? ", " + address.SettlementName : "")
+                + ", " + address.Address;
         }
 
         private static void ListGuids(tbl_MediatorRevision src, dynamic dest)

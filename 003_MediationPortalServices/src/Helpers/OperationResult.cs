@@ -68,6 +68,7 @@ namespace MediationPortal.Services.Helpers
         public T ResultData { get; set; }
 
         [IgnoreDataMember]
+        [System.Web.Script.Serialization.ScriptIgnore]
         public Exception exception { get; set; }
     }
 }

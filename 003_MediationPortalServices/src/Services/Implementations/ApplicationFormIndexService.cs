@@ -97,9 +97,9 @@ namespace MediationPortal.Services.Services.Implementations
             {
                 query = query.Where(c);
             }
+            query = query.Where(x => x.FormStatusGUID != BussinessNomenclatures.eApplicationFormStatus.Draft);
 
             var dataItems = query
-                .Where(x=>x.FormStatusGUID != BussinessNomenclatures.eApplicationFormStatus.Draft)
                 .OrderByDescending(x => x.DateCreated)
                 .Include(x=>x.AspNetUser)
                 .Include(x=>x.log_ApplicationFormLog)

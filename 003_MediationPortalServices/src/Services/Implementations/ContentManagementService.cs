@@ -244,8 +244,8 @@ namespace MediationPortal.Services.Services.Implementations
 
                 if (valid.Type == ResultType.Success)
                 {
-                    // page.Id.ToString() gives lower case, so this lookup matches rows whose Id
-                    // was stored in lower case.
+                    // page.Id.ToString() gives lower case; the comparison ignores case, so this
+                    // lookup also matches the Id stored in capitals.
                     var menu = db.tbl_MenuDefinition.FirstOrDefault(x => x.Id == page.Id.ToString());
 
                     if (menu == null)

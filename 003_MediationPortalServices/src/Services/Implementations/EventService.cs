@@ -791,7 +791,7 @@ namespace MediationPortal.Services.Services.Implementations
                 }
                 else if (determineCred == false)
                 {
-                    ep = eventParticipants.FirstOrDefault(x => x.tbl_CaseThirdPerson.AccessToken == cred);
+                    ep = eventParticipants.Where(x => x.tbl_CaseThirdPerson != null).FirstOrDefault(x => x.tbl_CaseThirdPerson.AccessToken == cred);
                     if (ep.IsParticipating != null)
                     {
                         return OperationResult<CaseEventViewModel>.Error("Грешка");

@@ -455,7 +455,7 @@ namespace MediationPortal.Services.Services.Implementations
                     .Append("Причина за отказ:")
                     .AppendLine()
                     .Append(message);
-                OperationResult<String> result = await NotifyMediatorByMail(Case.PrimaryMediatorGuid.ToString(), emailMessage.ToString());
+                OperationResult<String> result = await NotifyMediatorByMail(_userManagementService.GetMediatorUserId((Guid)Case.PrimaryMediatorGuid).ResultData, emailMessage.ToString());
                 AddLog(caseGuid, eCaseActionType.RefuseToMediate, message);
                 db.SaveChanges();
                 return OperationResult<string>.Success("", result.ResultData);

@@ -328,6 +328,7 @@ namespace MediationPortal.Services.Services.Implementations
 
                 string successMsg = "Успешно вписан допълнителен медиатор";
                 AddLog(caseGuid, eCaseActionType.AgreeToMediate, successMsg);
+                db.SaveChanges();
                 return OperationResult<string>.Success(successMsg, successMsg);
             }
             catch (Exception ex)
@@ -363,6 +364,7 @@ namespace MediationPortal.Services.Services.Implementations
                 var sent =  await _mailingService.SendEmail(body.ToString(), "Покана за онлайн медиация", new List<string> { mailRecipient }, sendPrivate:true);
                 
                 AddLog(caseGuid, eCaseActionType.AdditionalMediatorAccessGrant);
+                db.SaveChanges();
                 return sent;
             }
             catch (Exception ex)

@@ -1098,9 +1098,9 @@ namespace MediationPortal.Services.Services.Implementations
                         currentApplication.Payment.vpos = vposData;
                     }
                     var xmlData = _paymentService.GetPaymentOrderData(currentApplication.Payment.PaymentCode);
-                    if (vposData != null)
+                    if (xmlData != null)
                     {
-                        currentApplication.Payment.order = vposData;
+                        currentApplication.Payment.order = xmlData;
                     }
                 }
 

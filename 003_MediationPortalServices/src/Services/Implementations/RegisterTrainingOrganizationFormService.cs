@@ -628,9 +628,9 @@ namespace MediationPortal.Services.Services.Implementations
 
                     var order2 = _paymentService.GetPaymentOrderData(formData.Payment.PaymentCode);
 
-                    if (order != null)
+                    if (order2 != null)
                     {
-                        formData.Payment.order = order;
+                        formData.Payment.order = order2;
                     }
                 }
 
