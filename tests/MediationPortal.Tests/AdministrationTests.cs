@@ -65,6 +65,7 @@ namespace MediationPortal.Tests
             Assert.Equal("Тестова страница", (string)Forms.Data(site.Client, "Page/GetPageData?id=/" + url)["PageHeader"]);
             Forms.Data(cms, "ContentManagement/Pages/SubmitPage", new { page = new { page.Id, page.ParentGUID, page.MenuLabel, PageHeader = "Поправена страница", page.URL, page.Level, page.HTMLContent, page.IsGloballyVisible, page.Is_Active, page.AssignedToRoles, UploadedFiles = new[] { file } } });
             Assert.Equal("Поправена страница", (string)Forms.Data(cms, "ContentManagement/Pages/GetPageData?id=" + id)["PageHeader"]);
+            Assert.Contains(page.HTMLContent, cms.GetStringAsync("ContentManagement/Pages/GetPage?id=/" + url).Result);
             Assert.Equal("/" + url, (string)Forms.Data(cms, "ContentManagement/Menu/GetSingleMenuDefinitions?id=" + id)["url"]);
             Forms.Data(cms, "ContentManagement/Pages/DeletePageFile?pageGuid=" + id + "&attachmentGuid=" + file);
             Assert.Empty(Forms.Data(cms, "ContentManagement/Pages/GetPageData?id=" + id)["UploadedFiles"]);
