@@ -18,11 +18,6 @@ namespace MediationPortal.Tests
             this.site = site;
         }
 
-        private static JToken Get(HttpClient client, string url)
-        {
-            return JObject.Parse(client.GetStringAsync(url).Result)["ResultData"];
-        }
-
         [Fact]
         public void NewCitizenSignsInAsApplicant()
         {
@@ -32,10 +27,10 @@ namespace MediationPortal.Tests
 
             Assert.Equal(HttpStatusCode.Redirect, response.StatusCode);
             Assert.Equal("/FormFiling/RegisterMediator/Create/1", response.Headers.Location.OriginalString);
-            var user = Get(client, "UserManagement/GetCurrentUser");
+            var user = Forms.Data(client, "UserManagement/GetCurrentUser");
             Assert.Equal(egn, (string)user["EGN"]);
             Assert.Equal("Петров", (string)user["MiddleName"]);
-            var actions = (JObject)Get(client, "UserManagement/GetAllowedActions");
+            var actions = (JObject)Forms.Data(client, "UserManagement/GetAllowedActions");
             Assert.NotNull(actions["CreateOwnMediatorRegistrationForm"]);
             Assert.Null(actions["EmployeeApprove"]);
         }
@@ -44,9 +39,9 @@ namespace MediationPortal.Tests
         public void SigningInAgainFindsTheSameUserByEgnOrEmail()
         {
             var egn = SiteFixture.NewEgn();
-            var first = Get(site.SignIn("Мария Георгиева Петрова", egn + "@example.bg", egn), "UserManagement/GetCurrentUser");
-            var again = Get(site.SignIn("Мария Георгиева Петрова", "other" + egn + "@example.bg", egn, "Mediation/Case/Create"), "UserManagement/GetCurrentUser");
-            var byEmail = Get(site.SignIn("Мария Георгиева Петрова", egn + "@example.bg", SiteFixture.NewEgn(), "FormFiling/CancelMediator/Create"), "UserManagement/GetCurrentUser");
+            var first = Forms.Data(site.SignIn("Мария Георгиева Петрова", egn + "@example.bg", egn), "UserManagement/GetCurrentUser");
+            var again = Forms.Data(site.SignIn("Мария Георгиева Петрова", "other" + egn + "@example.bg", egn, "Mediation/Case/Create"), "UserManagement/GetCurrentUser");
+            var byEmail = Forms.Data(site.SignIn("Мария Георгиева Петрова", egn + "@example.bg", SiteFixture.NewEgn(), "FormFiling/CancelMediator/Create"), "UserManagement/GetCurrentUser");
 
             Assert.Equal((string)first["Id"], (string)again["Id"]);
             Assert.Equal((string)first["Id"], (string)byEmail["Id"]);
@@ -82,8 +77,8 @@ namespace MediationPortal.Tests
         {
             var client = site.SignIn("Георги Петров Стоянов", "employee@mediation.local", "7102020023", "FormFiling/ModifyMediator/Create");
 
-            Assert.Equal("Георги", (string)Get(client, "UserManagement/GetCurrentUser")["FirstName"]);
-            Assert.NotNull(Get(client, "UserManagement/GetAllowedActions")["EmployeeApprove"]);
+            Assert.Equal("Георги", (string)Forms.Data(client, "UserManagement/GetCurrentUser")["FirstName"]);
+            Assert.NotNull(Forms.Data(client, "UserManagement/GetAllowedActions")["EmployeeApprove"]);
         }
     }
 }
