@@ -44,12 +44,12 @@ namespace MediationPortal.Web.Areas.ContentManagement.Controllers
             return this.View("Edit");
         }
 
+        [HttpPost]
         [AllowedAction(eAllowedAction.CMS_Administrator, eAllowedAction.Admin_super)]
         public JsonResult SubmitInformation(InformationModel info)
         {
             var result = _informationService.SubmitInformation(info);
-            // AllowGet lets page scripts call this over GET as well as POST. Without it, MVC
-            // refuses to return JSON for a GET request.
+            // Page scripts call this over POST only; GET requests are not routed to this action.
             return Json(result, JsonRequestBehavior.AllowGet);
         }
 
