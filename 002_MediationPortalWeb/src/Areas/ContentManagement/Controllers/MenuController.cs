@@ -46,6 +46,7 @@ namespace MediationPortal.Web.Areas.ContentManagement.Controllers
             return Json(result, JsonRequestBehavior.AllowGet);
         }
         [AllowedAction(eAllowedAction.CMS_Administrator, eAllowedAction.Admin_super)]
+        [HttpPost]
         public JsonResult CreateMenuDefinition(MenuDefinition model)
         {
             var result = _contentManagementService.CreateMenuDefinition(model);
@@ -53,6 +54,7 @@ namespace MediationPortal.Web.Areas.ContentManagement.Controllers
         }
 
         [AllowedAction(eAllowedAction.CMS_Administrator, eAllowedAction.Admin_super)]
+        [HttpPost]
         public JsonResult UpdateMenuDefinition(MenuDefinition model)
         {
             var result = _contentManagementService.UpdateMenuDefinition(model);
@@ -60,6 +62,7 @@ namespace MediationPortal.Web.Areas.ContentManagement.Controllers
         }
 
         [AllowedAction(eAllowedAction.CMS_Administrator, eAllowedAction.Admin_super)]
+        [HttpPost]
         public JsonResult DeleteMenuDefinition(string id)
         {
             var result = _contentManagementService.DeleteMenuDefinition(id);
