@@ -1,6 +1,10 @@
+using MediationPortal.Services.Helpers;
+using MediationPortal.Services.Models.FormFilingClasses;
+using MediationPortal.Services.Services.Interfaces;
 using Newtonsoft.Json;
 using System;
 using System.IO;
+using System.Linq;
 using System.Text;
 using System.Web.Mvc;
 
@@ -21,6 +25,17 @@ namespace MediationPortal.Web.Controllers {
 
         public Guid NewGuid() {
             return Guid.NewGuid();
+        }
+
+        protected bool CanAccessForm<T>(IFormBaseService<T> formService, IUserManagementService userManagementService, Guid id, params eAllowedAction[] staffActions) where T : FormBase {
+            var allowedActions = userManagementService.GetUserAllowedActions(CustomAppContext.Current.UserId);
+            if (staffActions.Any(allowedActions.Contains)) {
+                return true;
+            }
+
+            var formResult = formService.GetForm(id);
+            return formResult.Type == ResultType.Success
+                && formResult.ResultData.ApplicantUserId == CustomAppContext.Current.UserId;
         }
 
         protected override JsonResult Json(object data, string contentType, Encoding contentEncoding, JsonRequestBehavior behavior) {

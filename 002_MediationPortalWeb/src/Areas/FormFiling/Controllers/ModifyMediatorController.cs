@@ -136,8 +136,8 @@ namespace MediationPortal.Web.Areas.FormFiling.Controllers
 
                     string[] words = text.Split(' ');
                     string fName = words[0];
-                    string mName = words[1];
-                    string lName = words[2];
+                    string mName = words.Length > 2 ? words[1] : string.Empty;
+                    string lName = words.Length > 2 ? words[2] : words[words.Length - 1];
                     string getRole = resp.Status.StatusMessage + " ---> " + assert.AttributeStatement.FirstOrDefault().AttributeValue.ToString();
 
                     ApplicationUser user = UserManager.Users.Where(x => x.EGN == egn).FirstOrDefault();
@@ -469,6 +469,11 @@ namespace MediationPortal.Web.Areas.FormFiling.Controllers
         [AllowedAction(new eAllowedAction[] { eAllowedAction.ApplicantModifyMediatorForm, eAllowedAction.ModifyMediatorsEmployeeView, eAllowedAction.ModifyMediatorsJuristView, eAllowedAction.ModifyMediatorsMinisterView })]
         public ActionResult PrintForm(Guid id)
         {
+            if (!CanAccessForm(_mediatorFormService, _userManagementService, id, eAllowedAction.ModifyMediatorsEmployeeView, eAllowedAction.ModifyMediatorsJuristView, eAllowedAction.ModifyMediatorsMinisterView))
+            {
+                return new HttpStatusCodeResult(System.Net.HttpStatusCode.Forbidden);
+            }
+
             var result = _mediatorFormService.PrintForm(id);
 
             return View(result.ResultData);
@@ -491,8 +496,15 @@ namespace MediationPortal.Web.Areas.FormFiling.Controllers
             return Json(result, JsonRequestBehavior.AllowGet);
         }
 
+        [AllowedAction(new eAllowedAction[] { eAllowedAction.ApplicantModifyMediatorForm, eAllowedAction.ModifyMediatorsEmployeeView, eAllowedAction.ModifyMediatorsJuristView, eAllowedAction.ModifyMediatorsMinisterView })]
         public async Task<JsonResult> CancelProcedure(Guid formGuid, string actionMessage)
         {
+            if (!CanAccessForm(_mediatorFormService, _userManagementService, formGuid, eAllowedAction.ModifyMediatorsEmployeeView, eAllowedAction.ModifyMediatorsJuristView, eAllowedAction.ModifyMediatorsMinisterView))
+            {
+                return Json(OperationResult<RegisterMediatorForm>.Error(
+                    "Нямате права да достъпвате това завление", null), JsonRequestBehavior.AllowGet);
+            }
+
             var result = await _mediatorFormService.CancelProcedure(formGuid, actionMessage);
 
             return Json(result, JsonRequestBehavior.AllowGet);
