@@ -159,8 +159,8 @@ namespace MediationPortal.Web.Areas.FormFiling.Controllers
                     string[] names = CurrentNames.Split(' ');
 
                     var first = names[0];
-                    var middle = names[1];
-                    var last = names[2];
+                    var middle = names.Length > 2 ? names[1] : string.Empty;
+                    var last = names.Length > 2 ? names[2] : names[names.Length - 1];
 
                     string Message = SAMLResponseObj.Status.StatusMessage + " ---> " + assertion.AttributeStatement.FirstOrDefault().AttributeValue.ToString();
 
