@@ -136,13 +136,13 @@ namespace MediationPortal.Web.Areas.FormFiling.Controllers
 
                     var names = userName.Split(' ');
                     var firstName = names[0];
-                    var middleName = names[1];
-                    var lastName = names[2];
+                    var middleName = names.Length > 2 ? names[1] : string.Empty;
+                    var lastName = names.Length > 2 ? names[2] : names[names.Length - 1];
 
                     var statusMessage = samlResponse.Status.StatusMessage + " ---> " + responseAssertion.AttributeStatement.FirstOrDefault().AttributeValue.ToString();
 
                     var userWithEGN = UserManager.Users.Where(x => x.EGN == egn).FirstOrDefault();
-                    var userWithEmail = UserManager.Users.Where(x => x.Email == email).FirstOrDefault();
+                    var userWithEmail = UserManager.Users.Where(x => x.Email == email && (x.EGN == null || x.EGN == "")).FirstOrDefault();
 
                     if (userWithEGN != null)
                     {
