@@ -39,9 +39,10 @@ namespace MediationPortal.Web.Helpers.ActionFilters
                         catch
                         {
                             // Fallback when the logger fails: the entry is appended to
-                            // ExceptionLog.txt at the site root, one field per line, followed by
+                            // ExceptionLog.txt in App_Data, one field per line, followed by
                             // blank lines.
-                            using (var writer = new System.IO.StreamWriter(HttpContext.Current.Server.MapPath("/ExceptionLog.txt"), true))
+                            System.IO.Directory.CreateDirectory(HttpContext.Current.Server.MapPath("~/App_Data"));
+                            using (var writer = new System.IO.StreamWriter(HttpContext.Current.Server.MapPath("~/App_Data/ExceptionLog.txt"), true))
                             {
                                 writer.WriteLine(String.Format("{0}" +
                                                                  "Message: {1}" +
