@@ -35,14 +35,15 @@ namespace MediationPortal.Services.Configuration
                 if (formXML.PrimaryMediatorGUID != null && src.tbl_CaseMediator.Count > 0)
                 {
                     // Takes the first mediator flagged primary, then its active revision whose
-                    // MediatorGUID equals the form's PrimaryMediatorGUID. FirstOrDefault is
-                    // dereferenced directly, so a case with no primary mediator, or no matching
-                    // active revision, throws a NullReferenceException here.
-                    var person = src.tbl_CaseMediator.Where(cm => cm.IsPrimary).Select(m => m.tbl_Mediator).FirstOrDefault().tbl_MediatorRevision.Where(mr => mr.IsActive == true && mr.MediatorGUID == formXML.PrimaryMediatorGUID).FirstOrDefault().tbl_Person;
+                    // MediatorGUID equals the form's PrimaryMediatorGUID. A case with no primary
+                    // mediator, or no matching active revision, leaves MediatorName as the map
+                    // set it.
+                    var person = src.tbl_CaseMediator.Where(cm => cm.IsPrimary).Select(m => m.tbl_Mediator).FirstOrDefault()?.tbl_MediatorRevision.Where(mr => mr.IsActive == true && mr.MediatorGUID == formXML.PrimaryMediatorGUID).FirstOrDefault()?.tbl_Person;
 
                     // Parts are joined with single spaces without skipping empty ones, so a null
                     // MiddleName gives two spaces, e.g. "Ivan  Petrov".
-                    dest.MediatorName = person.FirstName + " " + person.MiddleName + " " + person.LastName;
+                    if (person != null)
+                        dest.MediatorName = person.FirstName + " " + person.MiddleName + " " + person.LastName;
                 }
 
 
