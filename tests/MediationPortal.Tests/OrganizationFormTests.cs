@@ -115,6 +115,8 @@ namespace MediationPortal.Tests
             form["FormStatusGUID"] = "014cbe0a-64fb-4d89-be04-891d4e3006dd";
 
             Forms.Data(citizen, "FormFiling/CancelTrainingOrganization/RegisterForm", new { form });
+            var number = (string)Forms.Data(citizen, "FormFiling/CancelTrainingOrganization/GetFormData?id=" + form["GUID"])["InternalNumber"];
+            Assert.Contains(Directory.GetFiles(SiteFixture.Stored("mail")), f => SiteFixture.MailBody(f).Contains("Заявление №: " + number + " за отписване на обучителна организация беше успешно регистрирано"));
             Forms.ApproveAndExecute(site, "CancelTrainingOrganization", (string)form["GUID"]);
             Assert.Empty(Forms.Data(site.Client, "Register/TrainingOrganizations/SearchTrainingOrganizations?page=1&perpage=10&filters.OrgFullAddress.Address=&filters.EIK=" + eik)["Data"]);
         }
