@@ -45,7 +45,7 @@ namespace MediationPortal.Services.REGIXServices.Implementations
 
             // This is a blocking call. Any fault or transport error propagates out of the method,
             // so no failure result is ever returned from here.
-            var regixResult = client.ExecuteSynchronous(regixReq);
+            var regixResult = ExecuteAndClose(client, () => client.ExecuteSynchronous(regixReq));
             StateOfPlay statePLay = new StateOfPlay();
             // The payload inside Response.Any is deserialized into StateOfPlay. The new
             // StateOfPlay created on the line above is replaced by this result.
@@ -60,10 +60,12 @@ namespace MediationPortal.Services.REGIXServices.Implementations
             }
             if (statePLay.Managers != null)
             {
-                // Managers are added to Owners, not to a representatives list. Each one needs both
-                // RelatedSubject and NaturalPersonSubject to be non-null.
+                // Managers are added to Owners, not to a representatives list. A manager without
+                // RelatedSubject or NaturalPersonSubject is skipped.
                 foreach (var manager in statePLay.Managers)
                 {
+                    if (manager.RelatedSubject == null || manager.RelatedSubject.NaturalPersonSubject == null)
+                        continue;
                     StateOfPayRepresentative dataPerson = new StateOfPayRepresentative();
                     dataPerson.FullName = manager.RelatedSubject.NaturalPersonSubject.CyrillicName;                   
                     dataPerson.EGN = manager.RelatedSubject.NaturalPersonSubject.EGN;
@@ -127,7 +129,7 @@ namespace MediationPortal.Services.REGIXServices.Implementations
                 client.ClientCredentials.ServiceCertificate.SslCertificateAuthentication.CertificateValidationMode = X509CertificateValidationMode.ChainTrust;
             }
 
-            var regixResult = client.ExecuteSynchronous(regixReq);
+            var regixResult = ExecuteAndClose(client, () => client.ExecuteSynchronous(regixReq));
             ActualStateResponseV3 resp = new ActualStateResponseV3();
             resp = new XMLHelper().DeserializeXML<ActualStateResponseV3>(regixResult.Data.Response.Any.OuterXml);
 
@@ -245,6 +247,21 @@ namespace MediationPortal.Services.REGIXServices.Implementations
             xmlDocument.LoadXml(xml);
 
             return xmlDocument.DocumentElement;
+        }
+
+        private static T ExecuteAndClose<T>(ICommunicationObject client, Func<T> call)
+        {
+            try
+            {
+                var result = call();
+                client.Close();
+                return result;
+            }
+            catch
+            {
+                client.Abort();
+                throw;
+            }
         }
 
         #endregion
