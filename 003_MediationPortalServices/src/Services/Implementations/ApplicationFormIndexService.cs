@@ -88,7 +88,7 @@ namespace MediationPortal.Services.Services.Implementations
                 }
                 else
                 {
-                    return x.AspNetUser.EGN == filters.IdentityNumber || x.AspNetUser.EIK == filters.IdentityNumber;
+                    return true;
                 }
                 
             }).AsQueryable();
