@@ -23,7 +23,7 @@ namespace MediationPortal.Services.Services.Implementations
             authnRequestType.AssertionConsumerServiceURL = returnUrl;
             authnRequestType.Destination = "https://eauthn.egov.bg:9445/eAuthenticator/eAuthenticator.seam";
             authnRequestType.ForceAuthn = "true";
-            authnRequestType.ID = "pfx909c5b7c-b21b-ac46-ecdb-b980ba6ff634";
+            authnRequestType.ID = "pfx" + Guid.NewGuid().ToString();
             authnRequestType.IsPassive = "false";
             authnRequestType.IssueInstant = System.DateTime.Now;
             authnRequestType.ProviderName = "Портал за медиация";
@@ -68,7 +68,7 @@ namespace MediationPortal.Services.Services.Implementations
 
                 System.Security.Cryptography.Xml.KeyInfoX509Data clause = new System.Security.Cryptography.Xml.KeyInfoX509Data(cert);
 
-                System.Security.Cryptography.Xml.X509IssuerSerial serial;
+                System.Security.Cryptography.Xml.X509IssuerSerial serial = new System.Security.Cryptography.Xml.X509IssuerSerial();
                 serial.IssuerName = cert.IssuerName.Name;
                 serial.SerialNumber = cert.SerialNumber;
                 clause.AddSubjectName(cert.SubjectName.Name);
