@@ -784,16 +784,17 @@ namespace MediationPortal.Services.Services.Implementations
                         var trainOrg = this.db.tbl_TrainingOrganization.Where(x => x.GUID == formData.TrainingOrganizationGUID).FirstOrDefault();
                         // The name comes from the organization's active revision. The registration
                         // number below is read from the organization row itself.
-                        string activeName = trainOrg.tbl_TrainingOrganizationRevision.Where(x => x.IsActive).FirstOrDefault().Name;
+                        var activeRevision = trainOrg != null ? trainOrg.tbl_TrainingOrganizationRevision.Where(x => x.IsActive).FirstOrDefault() : null;
+                        string activeName = activeRevision != null ? activeRevision.Name : "Няма информация";
                         wordDoc.MainDocumentPart.Document.Body.InnerXml = wordDoc.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.TRAINING_ORGANIZATION, EscapeXml(activeName));
 
-                        wordDoc.MainDocumentPart.Document.Body.InnerXml = wordDoc.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.COURT_REGISTRATION, EscapeXml(trainOrg.RegistrationNumber));
+                        wordDoc.MainDocumentPart.Document.Body.InnerXml = wordDoc.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.COURT_REGISTRATION, EscapeXml(trainOrg != null ? trainOrg.RegistrationNumber : null));
 
-                        var revision = trainOrg.tbl_TrainingOrganizationRevision.Where(x => x.IsActive).FirstOrDefault();
+                        var revision = activeRevision;
 
                         // The training organization's address follows the same five-part,
                         // "-"-filled format as the applicant addresses.
-                        string address = this.GetCountryName(revision.RegistrationAddress.CountryGUID) + ", " + this.GetDistrictName(revision.RegistrationAddress.DistrictGUID) + ", " + this.GetMunicipalityName(revision.RegistrationAddress.MunicipalityGUID) + ", " + this.GetSettlementName(revision.RegistrationAddress.SettlementGUID) + ", " + revision.RegistrationAddress.Address;
+                        string address = revision == null ? null : this.GetCountryName(revision.RegistrationAddress.CountryGUID) + ", " + this.GetDistrictName(revision.RegistrationAddress.DistrictGUID) + ", " + this.GetMunicipalityName(revision.RegistrationAddress.MunicipalityGUID) + ", " + this.GetSettlementName(revision.RegistrationAddress.SettlementGUID) + ", " + revision.RegistrationAddress.Address;
 
                         wordDoc.MainDocumentPart.Document.Body.InnerXml = wordDoc.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.TRAINING_ORGANIZATION_ADDRESS, EscapeXml(address));
 
