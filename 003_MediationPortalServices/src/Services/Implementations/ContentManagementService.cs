@@ -129,12 +129,13 @@ namespace MediationPortal.Services.Services.Implementations
                     for (int l = 0; l < parentDefinitions.Length; l++)
                     {
                         var parentGuid = parentDefinitions[l];
-                        // Children are fresh copies ordered by RowNumber. The copy does not carry
-                        // the source item's own children list.
+                        // Children are fresh copies ordered by RowNumber. The copy carries the
+                        // source item's own children list.
                         var childrenFromLevelDown = menusByLevel.Where(x => x.ParentGUID == parentGuid).Select(x => new MenuDefinition.Child()
                         {
                             active = x.active,
-                            dropdown = false,
+                            dropdown = x.dropdown,
+                            children = x.children,
                             icon = x.icon == null ? string.Empty : x.icon,
                             id = x.id,
                             MenuLabel = x.MenuLabel,
