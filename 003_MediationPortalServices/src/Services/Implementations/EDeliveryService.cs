@@ -85,9 +85,9 @@ namespace MediationPortal.Services.Services.Implementations
             DcMessageDetails dcMessageDetails = eDeliveryIntegrationServiceClient.GetSentMessageStatus(sentMessageId, null);
             if (dcMessageDetails != null)
             {
-                // DateReceived.Value throws when the message has not been received yet, so only
-                // received messages yield a date string.
-                return dcMessageDetails.DateReceived.Value.ToString();
+                // A message not received yet yields an empty string; received messages yield
+                // a date string.
+                return dcMessageDetails.DateReceived.ToString();
             }
             // "no result" is returned only when the service gives back no message details.
             return "no result";
