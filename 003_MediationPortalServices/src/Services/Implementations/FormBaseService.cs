@@ -199,20 +199,22 @@ namespace MediationPortal.Services.Services.Implementations
                 }
 
                 // SaveFormChanges is the staff path for editing forms in Registered status; drafts
-                // are changed through SaveForm and EditForm. ValidateForm runs against the stored
-                // form before the new XML is written.
+                // are changed through SaveForm and EditForm. ValidateForm runs against the new XML
+                // before it is saved.
                 if (currForm.FormStatusGUID != BussinessNomenclatures.eApplicationFormStatus.Registered)
                 {
                     throw new BusinessException("This form cannot be edited");
                 }
 
+                string previousFormXML = currForm.FormXML;
+                currForm.FormXML = SerializeFormContent(formContent);
                 OperationResult<T> validateForm = ValidateForm(formContent.GUID.Value);
                 if (validateForm.Type != ResultType.Success)
                 {
+                    currForm.FormXML = previousFormXML;
                     return validateForm;
                 }
 
-                currForm.FormXML = SerializeFormContent(formContent);
                 currForm.DateLastModified = DateTime.UtcNow;
                 db.SaveChanges();
 
