@@ -54,7 +54,9 @@ namespace MediationPortal.Tests
             Assert.Equal("Поправена новина", (string)Forms.Data(site.Client, "PublicInformation/getInformationContent?section=news&info=" + url)["Title"]);
             Assert.Equal(0, (int)duplicate["Type"]);
             Assert.Equal("Невалиден уникален идентификатор", (string)Forms.Json(cms, "ContentManagement/Information/SubmitInformation", new { info = new { GUID = Guid.Empty, info.Title, info.IsActive, info.URL, info.SectionGUID, info.Files } })["Message"]);
-            Assert.Equal(-1, (int)Forms.Json(site.Client, "PublicInformation/getInformationContent?section=news&info=no-such-" + url)["Type"]);
+            Assert.Equal(0, (int)Forms.Json(site.Client, "PublicInformation/getInformationContent?section=news&info=no-such-" + url)["Type"]);
+            Forms.Data(cms, "ContentManagement/Information/SubmitInformation", new { info = new { GUID = Guid.NewGuid(), Title = "Скрита", IsActive = false, HTMLContent = "<p>Скрит текст</p>", URL = "hidden-" + url, info.SectionGUID, info.Files } });
+            Assert.DoesNotContain("hidden-" + url, site.Client.GetStringAsync("PublicInformation/getInfosBySection?section=news&page=1").Result);
 
             var id = Guid.NewGuid();
             var page = new { Id = id, ParentGUID = id.ToString(), MenuLabel = "Страница", PageHeader = "Тестова страница", URL = "/" + url, Level = 1, HTMLContent = "<p>Съдържание</p>", IsGloballyVisible = true, Is_Active = true, AssignedToRoles = new[] { Guid.Empty.ToString() }, UploadedFiles = new string[0] };

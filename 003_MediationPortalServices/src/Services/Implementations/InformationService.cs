@@ -287,7 +287,7 @@ namespace MediationPortal.Services.Services.Implementations
                 // Sorting newest first must come before Skip/Take, because Entity Framework needs
                 // an ordered query to page. For example, page 3 with perpage 10 skips 20 rows and
                 // returns rows 21 to 30 by creation date.
-                var infos = db.tbl_Information.Where(x => x.SectionGUID == sectionDB.GUID).OrderByDescending(x => x.DateCreated).Skip(skip).Take(perpage).ToList().Select(e =>
+                var infos = db.tbl_Information.Where(x => x.SectionGUID == sectionDB.GUID && x.IsActive == true).OrderByDescending(x => x.DateCreated).Skip(skip).Take(perpage).ToList().Select(e =>
                 {
                     return _mapper.Map<PublicInformationListModel>(e);
                 }).ToList();
@@ -296,7 +296,7 @@ namespace MediationPortal.Services.Services.Implementations
                 // The total counts every page in the section, not just the current page, so the
                 // caller can work out how many pages there are. For example, 45 pages with perpage
                 // 10 gives 5 pages.
-                var total = db.tbl_Information.Where(x => x.SectionGUID == sectionDB.GUID).Count();
+                var total = db.tbl_Information.Where(x => x.SectionGUID == sectionDB.GUID && x.IsActive == true).Count();
 
                 return OperationResult<PublicSectionResult>.Success(new PublicSectionResult
                 {
@@ -326,6 +326,12 @@ namespace MediationPortal.Services.Services.Implementations
                 {
                     return _mapper.Map<PublicInformationModel>(x);
                 }).FirstOrDefault();
+
+                if (info == null)
+                {
+                    return OperationResult<PublicInformationModel>.Error("Несъществуваща информация");
+                }
+
                 info.SectionName = sectionDB.Name;
 
                 return OperationResult<PublicInformationModel>.Success(info);
