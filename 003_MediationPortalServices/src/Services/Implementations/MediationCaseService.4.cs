@@ -158,7 +158,8 @@ namespace MediationPortal.Services.Services.Implementations
                     // Error, that error and its list go back to the caller, but the signature
                     // saved above stays committed.
                     result = await StartMediationProcedure(caseGuid);
-                    result.Message = "Споразуменито е подписано. Процедурата по медиация е започната";
+                    if (caseEntry.StatusGUID == BussinessNomenclatures.eCaseStatus.ProcedureStarted)
+                        result.Message = "Споразуменито е подписано. Процедурата по медиация е започната";
                 }
 
                 return result;
