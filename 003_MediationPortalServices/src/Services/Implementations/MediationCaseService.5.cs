@@ -79,6 +79,8 @@ namespace MediationPortal.Services.Services.Implementations
 
                 caseDB.FormXML = this.SerializeFormContent(form);
                 caseDB.SentProcedureAgreement = true;
+                caseDB.ApplicantSignedClosing = false;
+                caseDB.RespondingPartySignedClosing = false;
 
                 UserInfo userInfo = this._userManagementService.GetCurrentUserInfo(caseGuid, form.PrimaryMediatorGUID, CustomAppContext.Current.UserId).ResultData;
                 // Gives "First Middle Last" when a middle name exists and "First Last" otherwise,
@@ -130,6 +132,10 @@ namespace MediationPortal.Services.Services.Implementations
             try
             {
                 var mCase = db.tbl_Case.Find(caseGuid);
+                if (mCase.SentProcedureAgreement != true || mCase.StatusGUID == BussinessNomenclatures.eCaseStatus.Terminated)
+                {
+                    throw new BusinessException("Невалидни действия");
+                }
                 // The caller must be the applicant, the responding party, or a representative of
                 // either. Representative ids are nullable Guids and are compared as strings.
                 if ((mCase.ApplicantUserId != CustomAppContext.Current.UserId && mCase.RespondingPartyUserId != CustomAppContext.Current.UserId) &&
