@@ -550,10 +550,9 @@ namespace MediationPortal.Services.Services.Implementations
                     // GetMediatorDetails only returns active revisions. The re-query therefore
                     // finds that same active revision, as long as the mapped IsActive is true.
                     var mediatorEGN = db.tbl_MediatorRevision.Where(x => x.MediatorGUID == mediator.MediatorGUID && x.IsActive == mediator.IsActive).FirstOrDefault().tbl_Person.EGN;
-                    // This expects a user account with the mediator's EGN. Without one,
-                    // FirstOrDefault returns null and reading Id throws. This method has no catch,
-                    // so the exception reaches the caller.
-                    mediator.MediatorUserId = db.AspNetUsers.Where(x => x.EGN == mediatorEGN).FirstOrDefault().Id;
+                    // This looks for a user account with the mediator's EGN. Without one,
+                    // MediatorUserId gets the default value of the Id type.
+                    mediator.MediatorUserId = db.AspNetUsers.Where(x => x.EGN == mediatorEGN).Select(x => x.Id).FirstOrDefault();
                     mediators.Add(mediator);
                 }
             }
@@ -571,8 +570,8 @@ namespace MediationPortal.Services.Services.Implementations
             {
                 var form = db.tbl_ApplicationForm.Where(x => x.GUID == revision.BasedOnFormGUID).FirstOrDefault();
                 // Each revision is expected to reference an existing form. A revision without one
-                // makes form null here and throws.
-                if (form.FormTypeGUID == BussinessNomenclatures.eApplicationFormType.RegisterMediatorForm)
+                // is skipped.
+                if (form != null && form.FormTypeGUID == BussinessNomenclatures.eApplicationFormType.RegisterMediatorForm)
                 {
                     _form = form;
                 }
