@@ -148,12 +148,12 @@ namespace MediationPortal.Services.Services.Implementations
                     new List<MainMenuItem>()
                     {
                         new MainMenuItem("Регистрация на Медиатор", "/FormFiling/MediatorForm/CreateMediator", null),
-                        new MainMenuItem("Заличаване на Медиатор", "/FormFiling/MediatorForm/EditMediator", null),
-                        new MainMenuItem("Промяна в обстоятелствата на Медиатор", "/FormFiling/MediatorForm/RemoveMediator", null),
+                        new MainMenuItem("Заличаване на Медиатор", "/FormFiling/MediatorForm/RemoveMediator", null),
+                        new MainMenuItem("Промяна в обстоятелствата на Медиатор", "/FormFiling/MediatorForm/EditMediator", null),
 
                         new MainMenuItem("Регистрация на Организация", "/FormFiling/TrainingOrganizationForm/CreateOrganization", null),
-                        new MainMenuItem("Заличаване на Органзиация", "/FormFiling/TrainingOrganizationForm/EditOrganization", null),
-                        new MainMenuItem("Промяна в обстоятелства на Организация", "/FormFiling/TrainingOrganizationForm/RemoveOrganization", null),
+                        new MainMenuItem("Заличаване на Органзиация", "/FormFiling/TrainingOrganizationForm/RemoveOrganization", null),
+                        new MainMenuItem("Промяна в обстоятелства на Организация", "/FormFiling/TrainingOrganizationForm/EditOrganization", null),
                         
                     }
                 ),
