@@ -474,11 +474,14 @@ namespace MediationPortal.Services.Services.Implementations
 
             // A representative matches only when all four fields are equal. A corrected EGN
             // therefore shows up as one removed and one added entry.
+            int removedCount = 0;
+            int addedCount = 0;
             foreach (var person in form.OrganizationRepresentatives)
             {
                 if (correctingForm.OrganizationRepresentatives.Where(x => (x.FirstName == person.FirstName && x.MiddleName == person.MiddleName && x.LastName == person.LastName && x.EGN == person.EGN)).Count() == 0)
                 {
-                    diff.Add("Премахнат представител", person.FirstName + " " + person.MiddleName + " " + person.LastName + " " + person.EGN);
+                    removedCount++;
+                    diff.Add("Премахнат представител" + (removedCount > 1 ? " " + removedCount : ""), person.FirstName + " " + person.MiddleName + " " + person.LastName + " " + person.EGN);
                 }
             }
 
@@ -486,7 +489,8 @@ namespace MediationPortal.Services.Services.Implementations
             {
                 if (form.OrganizationRepresentatives.Where(x => (x.FirstName == person.FirstName && x.MiddleName == person.MiddleName && x.LastName == person.LastName && x.EGN == person.EGN)).Count() == 0)
                 {
-                    diff.Add("Добавен представител", person.FirstName + " " + person.MiddleName + " " + person.LastName + " " + person.EGN);
+                    addedCount++;
+                    diff.Add("Добавен представител" + (addedCount > 1 ? " " + addedCount : ""), person.FirstName + " " + person.MiddleName + " " + person.LastName + " " + person.EGN);
                 }
             }
 
