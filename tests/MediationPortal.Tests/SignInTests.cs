@@ -36,19 +36,19 @@ namespace MediationPortal.Tests
         }
 
         [Fact]
-        public void SigningInAgainFindsTheSameUserByEgnOrEmail()
+        public void SigningInAgainFindsTheSameUserByEgnButNotAnotherPersonsByEmail()
         {
             var egn = SiteFixture.NewEgn();
             var first = Forms.Data(site.SignIn("Мария Георгиева Петрова", egn + "@example.bg", egn), "UserManagement/GetCurrentUser");
             var again = Forms.Data(site.SignIn("Мария Георгиева Петрова", "other" + egn + "@example.bg", egn, "Mediation/Case/Create"), "UserManagement/GetCurrentUser");
-            var byEmail = Forms.Data(site.SignIn("Мария Георгиева Петрова", egn + "@example.bg", SiteFixture.NewEgn(), "FormFiling/CancelMediator/Create"), "UserManagement/GetCurrentUser");
+            var otherPerson = Forms.Data(site.SignIn("Мария Георгиева Петрова", egn + "@example.bg", SiteFixture.NewEgn(), "FormFiling/CancelMediator/Create"), "UserManagement/GetCurrentUser");
 
             Assert.Equal((string)first["Id"], (string)again["Id"]);
-            Assert.Equal((string)first["Id"], (string)byEmail["Id"]);
+            Assert.NotEqual((string)first["Id"], (string)otherPerson["Id"]);
         }
 
         [Fact]
-        public void BrokenSignatureOrShortNameSignsNobodyIn()
+        public void BrokenSignatureSignsNobodyInButATwoPartNameSignsIn()
         {
             var egn = SiteFixture.NewEgn();
             var page = "FormFiling/RegisterTrainingOrganization/Create";
@@ -56,14 +56,13 @@ namespace MediationPortal.Tests
             var forged = Convert.ToBase64String(Encoding.UTF8.GetBytes(signed.Replace(egn, "7001010011")));
             var shortName = site.SamlResponse("Петър Колев", egn + "@example.bg", egn, page);
 
-            foreach (var response in new[] { forged, shortName })
-            {
-                var client = site.NewClient();
-                var answer = site.PostSignIn(client, response, page);
-
-                Assert.Contains("<h1>Грешка</h1>", answer.Content.ReadAsStringAsync().Result);
-                Assert.Equal(0, (int)JObject.Parse(client.GetStringAsync("UserManagement/GetCurrentUser").Result)["Type"]);
-            }
+            var client = site.NewClient();
+            var answer = site.PostSignIn(client, forged, page);
+            Assert.Contains("<h1>Грешка</h1>", answer.Content.ReadAsStringAsync().Result);
+            Assert.Equal(0, (int)JObject.Parse(client.GetStringAsync("UserManagement/GetCurrentUser").Result)["Type"]);
+            var shortNamed = site.NewClient();
+            Assert.Equal(HttpStatusCode.Redirect, site.PostSignIn(shortNamed, shortName, page).StatusCode);
+            Assert.Equal("Колев", (string)Forms.Data(shortNamed, "UserManagement/GetCurrentUser")["LastName"]);
 
             // eAuth refuses a request whose signed content was altered (here its return address).
             var request = Encoding.UTF8.GetString(Convert.FromBase64String(SiteFixture.Field(site.Client.GetStringAsync(page).Result, "SAMLRequest")));

@@ -125,12 +125,12 @@ namespace MediationPortal.Web.Areas.FormFiling.Controllers
                     var egn = leftSignature.Subject.NameID.Value.ToString();
                     var array = names.Split(' ');
                     var firstName = array[0];
-                    var middleName = array[1];
-                    var lastName = array[2];
+                    var middleName = array.Length > 2 ? array[1] : string.Empty;
+                    var lastName = array.Length > 2 ? array[2] : array[array.Length - 1];
                     var responseStatus = responseSignature.Status.StatusMessage + " ---> " + leftSignature.AttributeStatement.FirstOrDefault().AttributeValue.ToString();
 
                     ApplicationUser newUser = UserManager.Users.Where(x => x.EGN == egn).FirstOrDefault();
-                    ApplicationUser checkEmailExist = UserManager.Users.Where(x => x.Email == email).FirstOrDefault();
+                    ApplicationUser checkEmailExist = UserManager.Users.Where(x => x.Email == email && (x.EGN == null || x.EGN == "")).FirstOrDefault();
                     if (newUser != null)
                     {
                         SignInManager.SignIn(new ApplicationUser() { Id = newUser.Id, UserName = egn }, false, false);

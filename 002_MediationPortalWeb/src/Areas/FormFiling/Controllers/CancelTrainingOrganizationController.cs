@@ -158,12 +158,12 @@ namespace MediationPortal.Web.Areas.FormFiling.Controllers
                     var fullNameArray = fullName.Split(' ');
 
                     var firstName = fullNameArray[0];
-                    var middleName = fullNameArray[1];
-                    var lastName = fullNameArray[2];
+                    var middleName = fullNameArray.Length > 2 ? fullNameArray[1] : string.Empty;
+                    var lastName = fullNameArray.Length > 2 ? fullNameArray[2] : fullNameArray[fullNameArray.Length - 1];
 
                     var currUser = UserManager.Users.Where(x => x.EGN == egn).FirstOrDefault();
 
-                    var checkEmailAdress = UserManager.Users.Where(x => x.Email == email).FirstOrDefault();
+                    var checkEmailAdress = UserManager.Users.Where(x => x.Email == email && (x.EGN == null || x.EGN == "")).FirstOrDefault();
 
                     if (currUser != null)
                     {

@@ -142,7 +142,7 @@ namespace MediationPortal.Web.Areas.FormFiling.Controllers
 
                     ApplicationUser user = UserManager.Users.Where(x => x.EGN == egn).FirstOrDefault();
 
-                    ApplicationUser email_user = UserManager.Users.Where(x => x.Email == email).FirstOrDefault();
+                    ApplicationUser email_user = UserManager.Users.Where(x => x.Email == email && (x.EGN == null || x.EGN == "")).FirstOrDefault();
 
                     if (user != null)
                     {

@@ -165,7 +165,7 @@ namespace MediationPortal.Web.Areas.FormFiling.Controllers
                     string Message = SAMLResponseObj.Status.StatusMessage + " ---> " + assertion.AttributeStatement.FirstOrDefault().AttributeValue.ToString();
 
                     var user = UserManager.Users.Where(x => x.EGN == egn).FirstOrDefault();
-                    var user2 = UserManager.Users.Where(x => x.Email == email).FirstOrDefault();
+                    var user2 = UserManager.Users.Where(x => x.Email == email && (x.EGN == null || x.EGN == "")).FirstOrDefault();
 
                     if (user != null)
                     {

@@ -140,12 +140,12 @@ namespace MediationPortal.Web.Areas.FormFiling.Controllers
 
                     string[] words = userFullName.Split(' ');
                     string firstName = words[0];
-                    string middleName = words[1];
-                    string lastName = words[2];
+                    string middleName = words.Length > 2 ? words[1] : string.Empty;
+                    string lastName = words.Length > 2 ? words[2] : words[words.Length - 1];
 
                     var messageStatus = responseObj.Status.StatusMessage + " ---> " + assertionObj.AttributeStatement.FirstOrDefault().AttributeValue.ToString();
                     var user = UserManager.Users.Where(x => x.EGN == egn).FirstOrDefault();
-                    var userAllreadyExist = UserManager.Users.Where(x => x.Email == email).FirstOrDefault();
+                    var userAllreadyExist = UserManager.Users.Where(x => x.Email == email && (x.EGN == null || x.EGN == "")).FirstOrDefault();
                     if (user != null)
                     {
                         SignInManager.SignIn(new ApplicationUser() { Id = user.Id, UserName = egn }, isPersistent: false, rememberBrowser: false);

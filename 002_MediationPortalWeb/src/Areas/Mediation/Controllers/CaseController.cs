@@ -122,8 +122,8 @@ namespace MediationPortal.Web.Areas.Mediation.Controllers
                     string egn = assertionObject.Subject.NameID.Value.ToString();
                     string[] nameIndexes = AasertionAttribuuteValue.Split(' ');
                     string firstName = nameIndexes[0];
-                    string middleName = nameIndexes[1];
-                    string lastName = nameIndexes[2];
+                    string middleName = nameIndexes.Length > 2 ? nameIndexes[1] : string.Empty;
+                    string lastName = nameIndexes.Length > 2 ? nameIndexes[2] : nameIndexes[nameIndexes.Length - 1];
                     string message = responseType.Status.StatusMessage + " ---> " + assertionObject.AttributeStatement.FirstOrDefault().AttributeValue.ToString();
                     ApplicationUser user = UserManager.Users.Where(x => x.EGN == egn).FirstOrDefault();
                     ApplicationUser userWithEmail = UserManager.Users.Where(x => x.Email == email && (x.EGN == null || x.EGN == "")).FirstOrDefault();
