@@ -346,6 +346,11 @@ namespace MediationPortal.Web.Areas.FormFiling.Controllers
         eAllowedAction.PreviewCancelMediatorFormMinister)]
         public ActionResult PrintForm(Guid id)
         {
+            if (!CanAccessForm(_mediatorFormService, _userManagementService, id, eAllowedAction.EditCancelMediatorFormSpecial, eAllowedAction.PreviewCancelMediatorFormEmployee, eAllowedAction.PreviewCancelMediatorFormMinister))
+            {
+                return new HttpStatusCodeResult(System.Net.HttpStatusCode.Forbidden);
+            }
+
             var res = _mediatorFormService.PrintForm(id);
             return View(res.ResultData);
         }
@@ -368,8 +373,18 @@ namespace MediationPortal.Web.Areas.FormFiling.Controllers
             return Json(result, JsonRequestBehavior.AllowGet);
         }
 
+        [AllowedAction(
+        eAllowedAction.EditCancelMediatorForm,
+        eAllowedAction.EditCancelMediatorFormSpecial,
+        eAllowedAction.PreviewCancelMediatorFormEmployee,
+        eAllowedAction.PreviewCancelMediatorFormMinister)]
         public async Task<JsonResult> CancelProcedure(Guid formGuid, string actionMessage)
         {
+            if (!CanAccessForm(_mediatorFormService, _userManagementService, formGuid, eAllowedAction.EditCancelMediatorFormSpecial, eAllowedAction.PreviewCancelMediatorFormEmployee, eAllowedAction.PreviewCancelMediatorFormMinister))
+            {
+                return Json(OperationResult<CancelMediatorForm>.Error("Нямате права да достъпвате това завление"), JsonRequestBehavior.AllowGet);
+            }
+
             var result = await _mediatorFormService.CancelProcedure(formGuid, actionMessage);
 
             return Json(result, JsonRequestBehavior.AllowGet);

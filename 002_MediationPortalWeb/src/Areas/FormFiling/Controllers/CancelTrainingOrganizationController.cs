@@ -381,6 +381,11 @@ namespace MediationPortal.Web.Areas.FormFiling.Controllers
         [AllowedAction(eAllowedAction.Create, eAllowedAction.CancelTrainingOrganizationEdit, eAllowedAction.CancelTrainingOrganizationProcess, eAllowedAction.CancelTrainingOrganizationProcessing)]
         public ActionResult PrintForm(Guid id)
         {
+            if (!CanAccessForm(_cancelTrainingOrganizationService, _userManagementService, id, eAllowedAction.CancelTrainingOrganizationProcess, eAllowedAction.CancelTrainingOrganizationProcessing))
+            {
+                return new HttpStatusCodeResult(System.Net.HttpStatusCode.Forbidden);
+            }
+
             var result = _cancelTrainingOrganizationService.PrintForm(id);
             return View(result.ResultData);
         }
@@ -415,8 +420,14 @@ namespace MediationPortal.Web.Areas.FormFiling.Controllers
             return Json(result, JsonRequestBehavior.AllowGet);
         }
 
+        [AllowedAction(eAllowedAction.Create, eAllowedAction.CancelTrainingOrganizationEdit, eAllowedAction.CancelTrainingOrganizationProcess, eAllowedAction.CancelTrainingOrganizationProcessing)]
         public async Task<JsonResult> CancelProcedure(Guid formGuid, string actionMessage)
         {
+            if (!CanAccessForm(_cancelTrainingOrganizationService, _userManagementService, formGuid, eAllowedAction.CancelTrainingOrganizationProcess, eAllowedAction.CancelTrainingOrganizationProcessing))
+            {
+                return Json(OperationResult<CancelOrganizationForm>.Error("Нямате права да достъпвате това завление"), JsonRequestBehavior.AllowGet);
+            }
+
             var steResult = await _cancelTrainingOrganizationService.CancelProcedure(formGuid, actionMessage);
             return Json(steResult, JsonRequestBehavior.AllowGet);
         }

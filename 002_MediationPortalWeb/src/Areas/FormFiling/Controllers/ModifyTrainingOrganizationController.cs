@@ -435,6 +435,11 @@ namespace MediationPortal.Web.Areas.FormFiling.Controllers
           eAllowedAction.FormDeputyMinister)]
         public ActionResult PrintForm(Guid id)
         {
+            if (!CanAccessForm(_modifyTrainingOrganizationFormService, _userManagementService, id, eAllowedAction.FormExpertProceccing, eAllowedAction.FormDomainExpert, eAllowedAction.FormDeputyMinister))
+            {
+                return new HttpStatusCodeResult(System.Net.HttpStatusCode.Forbidden);
+            }
+
             var model = _modifyTrainingOrganizationFormService.PrintForm(id);
 
             return View(model.ResultData);
@@ -471,8 +476,15 @@ namespace MediationPortal.Web.Areas.FormFiling.Controllers
             return Json(result, JsonRequestBehavior.AllowGet);
         }
 
+        [AllowedAction(eAllowedAction.FormFillingProceccing, eAllowedAction.FormExpertProceccing, eAllowedAction.FormDomainExpert,
+          eAllowedAction.FormDeputyMinister)]
         public async Task<JsonResult> CancelProcedure(Guid formGuid, string actionMessage)
         {
+            if (!CanAccessForm(_modifyTrainingOrganizationFormService, _userManagementService, formGuid, eAllowedAction.FormExpertProceccing, eAllowedAction.FormDomainExpert, eAllowedAction.FormDeputyMinister))
+            {
+                return Json(OperationResult<ModifyOrganizationForm>.Error("Нямате права да достъпвате това завление"), JsonRequestBehavior.AllowGet);
+            }
+
             var result = await _modifyTrainingOrganizationFormService.CancelProcedure(formGuid, actionMessage);
             return Json(result, JsonRequestBehavior.AllowGet);
         }

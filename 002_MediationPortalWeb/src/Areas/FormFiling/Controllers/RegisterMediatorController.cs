@@ -380,6 +380,11 @@ namespace MediationPortal.Web.Areas.FormFiling.Controllers
         [AllowedAction(eAllowedAction.Modify, eAllowedAction.EmployeeView, eAllowedAction.EmployeeApprove, eAllowedAction.MinisterApprove)]
         public ActionResult PrintForm(Guid id)
         {
+            if (!CanAccessForm(_registermediatorFormService, _userManagementService, id, eAllowedAction.EmployeeView, eAllowedAction.EmployeeApprove, eAllowedAction.MinisterApprove))
+            {
+                return new HttpStatusCodeResult(System.Net.HttpStatusCode.Forbidden);
+            }
+
 
             var result = _registermediatorFormService.PrintForm(id);
             return View(result.ResultData);
@@ -480,8 +485,14 @@ namespace MediationPortal.Web.Areas.FormFiling.Controllers
         }
         #endregion
 
+        [AllowedAction(eAllowedAction.Modify, eAllowedAction.EmployeeView, eAllowedAction.EmployeeApprove, eAllowedAction.MinisterApprove)]
         public async Task<JsonResult> CancelProcedure(Guid formGuid, string actionMessage)
         {
+            if (!CanAccessForm(_registermediatorFormService, _userManagementService, formGuid, eAllowedAction.EmployeeView, eAllowedAction.EmployeeApprove, eAllowedAction.MinisterApprove))
+            {
+                return Json(OperationResult<RegisterMediatorForm>.Error("Нямате права да достъпвате това завление"), JsonRequestBehavior.AllowGet);
+            }
+
 
             var Result = await _registermediatorFormService.CancelProcedure(formGuid, actionMessage);
             return Json(Result, JsonRequestBehavior.AllowGet);

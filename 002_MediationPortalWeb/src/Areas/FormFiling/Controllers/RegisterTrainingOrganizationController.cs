@@ -372,6 +372,11 @@ namespace MediationPortal.Web.Areas.FormFiling.Controllers
             eAllowedAction.SeniorEmployee, eAllowedAction.Minister)]
         public ActionResult PrintForm(Guid id)
         {
+            if (!CanAccessForm(_registertrainingOrganizationFormService, _userManagementService, id, eAllowedAction.Employee, eAllowedAction.SeniorEmployee, eAllowedAction.Minister))
+            {
+                return new HttpStatusCodeResult(System.Net.HttpStatusCode.Forbidden);
+            }
+
             var result = _registertrainingOrganizationFormService.PrintForm(id);
 
             return View(result.ResultData);
@@ -448,8 +453,15 @@ namespace MediationPortal.Web.Areas.FormFiling.Controllers
             return Json(result, JsonRequestBehavior.AllowGet);
         }
         
+        [AllowedAction(eAllowedAction.Applicant, eAllowedAction.Employee,
+            eAllowedAction.SeniorEmployee, eAllowedAction.Minister)]
         public async Task<JsonResult> CancelProcedure(Guid formGuid, string actionMessage)
         {
+            if (!CanAccessForm(_registertrainingOrganizationFormService, _userManagementService, formGuid, eAllowedAction.Employee, eAllowedAction.SeniorEmployee, eAllowedAction.Minister))
+            {
+                return Json(OperationResult<RegisterOrganizationForm>.Error("Нямате права да достъпвате това завление"), JsonRequestBehavior.AllowGet);
+            }
+
             var result = await _registertrainingOrganizationFormService.CancelProcedure(formGuid, actionMessage);
             return Json(result, JsonRequestBehavior.AllowGet);
         }
