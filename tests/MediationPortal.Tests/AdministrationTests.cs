@@ -69,7 +69,7 @@ namespace MediationPortal.Tests
             Assert.Equal("Поправена страница", (string)Forms.Data(cms, "ContentManagement/Pages/GetPageData?id=" + id)["PageHeader"]);
             Assert.Contains(page.HTMLContent, cms.GetStringAsync("ContentManagement/Pages/GetPage?id=/" + url).Result);
             Assert.Equal("/" + url, (string)Forms.Data(cms, "ContentManagement/Menu/GetSingleMenuDefinitions?id=" + id)["url"]);
-            Forms.Data(cms, "ContentManagement/Pages/DeletePageFile?pageGuid=" + id + "&attachmentGuid=" + file);
+            Forms.Data(cms, "ContentManagement/Pages/DeletePageFile", new { pageGuid = id, attachmentGuid = file });
             Assert.Empty(Forms.Data(cms, "ContentManagement/Pages/GetPageData?id=" + id)["UploadedFiles"]);
 
             var service = "58faa6fa-e61c-41b4-9a37-389a45fb4b82";

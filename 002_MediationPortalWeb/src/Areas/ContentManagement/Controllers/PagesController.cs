@@ -52,6 +52,7 @@ namespace MediationPortal.Web.Areas.ContentManagement.Controllers
             return this.View("ModifyPage");
         }
 
+        [HttpPost]
         [AllowedAction(eAllowedAction.CMS_Administrator, eAllowedAction.Admin_super)]
         public JsonResult SubmitPage(MenuDefinition page)
         {
@@ -80,6 +81,7 @@ namespace MediationPortal.Web.Areas.ContentManagement.Controllers
             ViewBag.GetPageContent = _contentManagementService.GetPage(id);
             return View();
         }
+        [HttpPost]
         [AllowedAction(eAllowedAction.CMS_Administrator, eAllowedAction.Admin_super)]
         public JsonResult DeletePageFile(Guid pageGuid, Guid attachmentGuid)
         {

@@ -54,6 +54,7 @@ namespace MediationPortal.Web.Areas.ContentManagement.Controllers
             return this.View("ModifyService");
         }
 
+        [HttpPost]
         [AllowedAction(eAllowedAction.CMS_Administrator, eAllowedAction.Admin_super)]
         public JsonResult SubmitService(ServicesViewModel model)
         {
@@ -84,6 +85,7 @@ namespace MediationPortal.Web.Areas.ContentManagement.Controllers
             return Json(result, JsonRequestBehavior.AllowGet);
         } 
 
+        [HttpPost]
         [AllowedAction(eAllowedAction.CMS_Administrator, eAllowedAction.Admin_super)]
         public JsonResult DeleteServiceFile(Guid serviceGuid, Guid attachmentGuid)
         {
