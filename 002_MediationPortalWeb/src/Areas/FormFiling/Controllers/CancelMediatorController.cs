@@ -118,16 +118,16 @@ namespace MediationPortal.Web.Areas.FormFiling.Controllers
                     var responseSignature = new XMLHelper().DeserializeXML<ResponseType>(loginSignatureResp);
                     var responseObject = responseSignature.Items.FirstOrDefault();
 
-                    var leftSignature = new XMLHelper().DeserializeXML<Assertion>(new XMLHelper().SerializeToXMLNamespase(responseObject, null));
+                    var assertion = new XMLHelper().DeserializeXML<Assertion>(new XMLHelper().SerializeToXMLNamespase(responseObject, null));
 
-                    var names = leftSignature.AttributeStatement[0].AttributeValue.ToString();
-                    var email = leftSignature.AttributeStatement[1].AttributeValue.ToString();
-                    var egn = leftSignature.Subject.NameID.Value.ToString();
+                    var names = assertion.AttributeStatement[0].AttributeValue.ToString();
+                    var email = assertion.AttributeStatement[1].AttributeValue.ToString();
+                    var egn = assertion.Subject.NameID.Value.ToString();
                     var array = names.Split(' ');
                     var firstName = array[0];
                     var middleName = array.Length > 2 ? array[1] : string.Empty;
                     var lastName = array.Length > 2 ? array[2] : array[array.Length - 1];
-                    var responseStatus = responseSignature.Status.StatusMessage + " ---> " + leftSignature.AttributeStatement.FirstOrDefault().AttributeValue.ToString();
+                    var responseStatus = responseSignature.Status.StatusMessage + " ---> " + assertion.AttributeStatement.FirstOrDefault().AttributeValue.ToString();
 
                     ApplicationUser newUser = UserManager.Users.Where(x => x.EGN == egn).FirstOrDefault();
                     ApplicationUser checkEmailExist = UserManager.Users.Where(x => x.Email == email && (x.EGN == null || x.EGN == "")).FirstOrDefault();

@@ -127,8 +127,8 @@ namespace MediationPortal.Web.Areas.FormFiling.Controllers
                 if (_authenticationService.ValidateXml(xDoc, _authenticationService.GetPublicCertificate(), "ds:Signature"))
                 {
                     var resp = new XMLHelper().DeserializeXML<ResponseType>(decodedResponse);
-                    var moodle = resp.Items.FirstOrDefault();
-                    Assertion assert = new XMLHelper().DeserializeXML<Assertion>(new XMLHelper().SerializeToXMLNamespase(moodle, null));
+                    var assertionItem = resp.Items.FirstOrDefault();
+                    Assertion assert = new XMLHelper().DeserializeXML<Assertion>(new XMLHelper().SerializeToXMLNamespase(assertionItem, null));
                     string text = assert.AttributeStatement[0].AttributeValue.ToString();
 
                     string email = assert.AttributeStatement[1].AttributeValue.ToString();

@@ -149,8 +149,8 @@ namespace MediationPortal.Web.Areas.FormFiling.Controllers
                 {
                     var xmlHelper = new XMLHelper();
                     var SAMLResponseObj = xmlHelper.DeserializeXML<ResponseType>(Base64Result);
-                    var obje = SAMLResponseObj.Items.FirstOrDefault();
-                    var assertion = xmlHelper.DeserializeXML<Assertion>(xmlHelper.SerializeToXMLNamespase(obje));
+                    var assertionItem = SAMLResponseObj.Items.FirstOrDefault();
+                    var assertion = xmlHelper.DeserializeXML<Assertion>(xmlHelper.SerializeToXMLNamespase(assertionItem));
 
                     var CurrentNames = assertion.AttributeStatement[0].AttributeValue.ToString();
                     var email = assertion.AttributeStatement[1].AttributeValue.ToString();
@@ -165,16 +165,16 @@ namespace MediationPortal.Web.Areas.FormFiling.Controllers
                     string Message = SAMLResponseObj.Status.StatusMessage + " ---> " + assertion.AttributeStatement.FirstOrDefault().AttributeValue.ToString();
 
                     var user = UserManager.Users.Where(x => x.EGN == egn).FirstOrDefault();
-                    var user2 = UserManager.Users.Where(x => x.Email == email && (x.EGN == null || x.EGN == "")).FirstOrDefault();
+                    var userWithEmail = UserManager.Users.Where(x => x.Email == email && (x.EGN == null || x.EGN == "")).FirstOrDefault();
 
                     if (user != null)
                     {
                         SignInManager.SignIn(new ApplicationUser { Id = user.Id, UserName = egn }, isPersistent: false, rememberBrowser: false);
                         return true;
                     }
-                    else if (user2 != null)
+                    else if (userWithEmail != null)
                     {
-                        SignInManager.SignIn(new ApplicationUser { Id = user2.Id, UserName = egn }, isPersistent: false, rememberBrowser: false);
+                        SignInManager.SignIn(new ApplicationUser { Id = userWithEmail.Id, UserName = egn }, isPersistent: false, rememberBrowser: false);
                         return true;
                     }
                     else

@@ -125,9 +125,9 @@ namespace MediationPortal.Web.Areas.FormFiling.Controllers
                 if (_authenticationService.ValidateXml(doc, _authenticationService.GetPublicCertificate(), "ds:Signature"))
                 {
                     ResponseType samlResponse = new MediationPortal.Services.Helpers.XMLHelper().DeserializeXML<ResponseType>(decodedXml);
-                    var testTest = samlResponse.Items.FirstOrDefault();
+                    var assertionItem = samlResponse.Items.FirstOrDefault();
 
-                    var responseAssertion = new MediationPortal.Services.Helpers.XMLHelper().DeserializeXML<Assertion>(new MediationPortal.Services.Helpers.XMLHelper().SerializeToXMLNamespase(testTest, null));
+                    var responseAssertion = new MediationPortal.Services.Helpers.XMLHelper().DeserializeXML<Assertion>(new MediationPortal.Services.Helpers.XMLHelper().SerializeToXMLNamespase(assertionItem, null));
 
                     string userName = responseAssertion.AttributeStatement[0].AttributeValue.ToString();
                     string email = responseAssertion.AttributeStatement[1].AttributeValue.ToString();

@@ -117,10 +117,10 @@ namespace MediationPortal.Web.Areas.Mediation.Controllers
                     string assertionXMLString = (new XMLHelper()).SerializeToXMLNamespase(assertion, null);
                     Assertion assertionObject = (new XMLHelper()).DeserializeXML<Assertion>(assertionXMLString);
 
-                    string AasertionAttribuuteValue = assertionObject.AttributeStatement[0].AttributeValue.ToString();
+                    string fullName = assertionObject.AttributeStatement[0].AttributeValue.ToString();
                     string email = assertionObject.AttributeStatement[1].AttributeValue.ToString();
                     string egn = assertionObject.Subject.NameID.Value.ToString();
-                    string[] nameIndexes = AasertionAttribuuteValue.Split(' ');
+                    string[] nameIndexes = fullName.Split(' ');
                     string firstName = nameIndexes[0];
                     string middleName = nameIndexes.Length > 2 ? nameIndexes[1] : string.Empty;
                     string lastName = nameIndexes.Length > 2 ? nameIndexes[2] : nameIndexes[nameIndexes.Length - 1];
