@@ -131,11 +131,16 @@ namespace MediationPortal.Tests
             Assert.Contains("Моля въведете ЕГН на упълномощеното лице.", Forms.Json(applicant, "Mediation/Case/SignInRepresentativeApplicant", new { form })["AdditionalMessages"].Select(m => (string)m));
 
             form["ApplicantRepresentativePerson"]["EGN"] = egn;
+            var subject = (string)form["SubjectDisputeDescription"];
+            form["SubjectDisputeDescription"] = "Променен предмет";
             Forms.Data(applicant, "Mediation/Case/SignInRepresentativeApplicant", new { form });
+            Assert.Equal(subject, (string)Forms.Data(applicant, "Mediation/Case/GetFormData?id=" + id)["SubjectDisputeDescription"]);
             var representative = site.NewClient();
             var link = "Mediation/Case/RepresentativePartyConfirmation?caseGuid=" + id + "&cred=" + cred;
             Assert.Equal(HttpStatusCode.OK, site.PostSignIn(representative, site.SamlResponse("Мария Петрова Илиева", egn + "@example.bg", egn, link), link).StatusCode);
             Forms.Data(representative, "Mediation/Case/ConfirmRepresentativePerson?caseGuid=" + id + "&cred=" + cred);
+            Forms.Json(applicant, "Mediation/Case/ConfirmRepresentativePerson?caseGuid=" + id + "&cred=" + Guid.Empty);
+            Forms.Json(applicant, "Mediation/Case/RejectRepresentativePerson?caseGuid=" + id + "&cred=" + Guid.Empty);
 
             Assert.Equal((string)Forms.Data(representative, "UserManagement/GetCurrentUser")["Id"], (string)Forms.Data(applicant, "Mediation/Case/GetFormData?id=" + id)["RepresentativeApplicantUserId"]);
         }
@@ -154,6 +159,7 @@ namespace MediationPortal.Tests
             Forms.Data(mediator, "MediationCaseEvent/Event/SubmitEvent", new { model = new { meeting.GUID, meeting.CaseGuid, meeting.TypeGUID, meeting.StartDate, meeting.Duration, meeting.Description, CaseParticipants = participants.Concat(new[] { mediatorUser }), CaseThirdPerson = new[] { thirdPerson } } });
             var partyUser = (string)Forms.Data(party, "UserManagement/GetCurrentUser")["Id"];
             Assert.Equal("Първа среща", (string)Forms.Data(party, "MediationCaseEvent/Event/GetEventData?caseGuid=" + id + "&eventGuid=" + meeting.GUID + "&cred=" + partyUser)["Description"]);
+            Assert.NotEqual(1, (int)Forms.Json(mediator, "MediationCaseEvent/Event/ConfirmEventParticipating?eventGuid=" + meeting.GUID + "&cred=" + partyUser)["Type"]);
             Forms.Data(party, "MediationCaseEvent/Event/ConfirmEventParticipating?eventGuid=" + meeting.GUID + "&cred=" + partyUser);
             Forms.Data(applicant, "MediationCaseEvent/Event/RejectEventParticipating?eventGuid=" + meeting.GUID + "&cred=" + Forms.Data(applicant, "UserManagement/GetCurrentUser")["Id"]);
             var invitation = SiteFixture.MailBody(Directory.GetFiles(SiteFixture.Stored("mail")).Single(f => File.ReadAllText(f).Contains("To: " + thirdPerson.Email)));
@@ -169,6 +175,9 @@ namespace MediationPortal.Tests
             Assert.NotNull((DateTime?)held["EndDate"]);
             Assert.Equal(2, (int)held["ConfirmedParticipants"]);
             Assert.Equal("protocol.txt", (string)held["Documents"].Single()["FileName"]);
+            var withoutParty = Guid.NewGuid();
+            Forms.Data(mediator, "MediationCaseEvent/Event/SubmitEvent", new { model = new { GUID = withoutParty, meeting.CaseGuid, meeting.TypeGUID, meeting.StartDate, meeting.Duration, Description = "Среща с медиатора", CaseParticipants = new[] { mediatorUser, (string)Forms.Data(applicant, "UserManagement/GetCurrentUser")["Id"] } } });
+            Forms.Data(party, "MediationCaseEvent/Event/UploadEventFile?eventGuid=" + withoutParty + "&fileGuid=" + upload);
         }
 
         [Fact]

@@ -31,7 +31,7 @@ namespace MediationPortal.Tests
             var egn = SiteFixture.NewEgn();
             citizen = site.SignIn("Тест Тестов Тестов", egn + "@example.bg", egn);
             eik = Forms.NewEik();
-            var form = Forms.Organization(citizen, eik, "Обучаваща организация " + eik);
+            var form = Forms.Organization(citizen, eik, "Обучаваща организация & Ко " + eik);
             Forms.Data(citizen, "FormFiling/RegisterTrainingOrganization/PreregisterForm", new { form });
             Forms.Pay(citizen, (string)form["GUID"], "RegisterTrainingOrganization");
             foreach (var reviewer in Reviewers())
@@ -68,17 +68,24 @@ namespace MediationPortal.Tests
             var invalid = Forms.Organization(citizen, "123456789", "Грешен ЕИК");
             Assert.Contains(Forms.Json(citizen, "FormFiling/RegisterTrainingOrganization/PreregisterForm", new { form = invalid })["AdditionalMessages"], m => (string)m == "Въведете валиден ЕИК");
 
+            var unpaid = Forms.Organization(citizen, Forms.NewEik(), "Неплатена организация");
+            Forms.Data(citizen, "FormFiling/RegisterTrainingOrganization/PreregisterForm", new { form = unpaid });
+            Forms.Data(Reviewers()[0], "FormFiling/RegisterTrainingOrganization/SavePayment", new { form = new { GUID = unpaid["GUID"], IsPaid = false, PaymentDescription = "Очаква плащане" } });
+            Assert.False(Forms.IsPaid(citizen, (string)unpaid["GUID"], "RegisterTrainingOrganization"));
+
             string eik;
+            var stranger = citizen;
             var organization = Register(out citizen, out eik);
             Assert.Equal("Одобрена", (string)Registered(eik)["StatusName"]);
             Assert.Equal("Фирмено дело " + eik, (string)Forms.Data(site.Client, "Register/TrainingOrganizations/GetTrainingOrganizationDetails?id=" + organization)["CourtRegistration"]);
             Assert.Contains("\"CourtRegistration\":\"Фирмено дело " + eik + "\",\"MinisterOrder\":\"Заповед № ", site.Client.GetStringAsync("Register/TrainingOrganizations/ExportTrainingOrganizationsToJsonDATA").Result);
 
             var form = (string)Forms.Data(site.Client, "Register/TrainingOrganizations/GetTrainingOrganizationDetails?id=" + organization)["BasedOnFormGUID"];
+            Assert.Equal("Нямате права да достъпвате това завление", (string)Forms.Json(stranger, "FormFiling/RegisterTrainingOrganization/GetApplicationForPaymentInstructionsForm?id=" + form)["Message"]);
             var document = Reviewers()[0].GetByteArrayAsync("FormFiling/RegisterTrainingOrganization/GenerateDocument?docGuid=8234db34-de59-4947-a51f-71b4c813cf88&formGuid=" + form).Result;
             using (var docx = new ZipArchive(new MemoryStream(document)))
             {
-                Assert.Contains("организация Обучаваща организация " + eik + ", ЕИК " + eik, new StreamReader(docx.GetEntry("word/document.xml").Open()).ReadToEnd());
+                Assert.Contains("организация Обучаваща организация &amp; Ко " + eik + ", ЕИК " + eik, new StreamReader(docx.GetEntry("word/document.xml").Open()).ReadToEnd());
             }
         }
 

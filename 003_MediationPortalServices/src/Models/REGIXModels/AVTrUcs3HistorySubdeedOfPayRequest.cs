@@ -46,8 +46,8 @@ namespace MediationPortal.Services.Models.REGIXModels
     }
 
     /// <summary>
-    /// Person part of an actual owner. Here CountryID is a byte while the manager and
-    /// representative types use string, so a value above 255 or non-numeric fails to read.
+    /// Person part of an actual owner. CountryID is a string, as in the manager and
+    /// representative types.
     /// </summary>
     [System.SerializableAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
@@ -61,7 +61,7 @@ namespace MediationPortal.Services.Models.REGIXModels
 
         private string indentTypeField;
 
-        private byte countryIDField;
+        private string countryIDField;
 
         private string countryNameField;
 
@@ -103,7 +103,7 @@ namespace MediationPortal.Services.Models.REGIXModels
             }
         }
 
-        public byte CountryID
+        public string CountryID
         {
             get
             {

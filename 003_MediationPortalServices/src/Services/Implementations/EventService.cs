@@ -528,7 +528,7 @@ namespace MediationPortal.Services.Services.Implementations
                 {
                     var participant = caseEventParticipants.FirstOrDefault(x => x.UserId == CustomAppContext.Current.UserId.ToString());
 
-                    if (participant.IsParticipating == null)
+                    if (participant != null && participant.IsParticipating == null)
                     {
                         participant.IsParticipating = true;
                     }
@@ -882,7 +882,7 @@ namespace MediationPortal.Services.Services.Implementations
                 throw new BusinessException("Invalid credentials");
             }
 
-            var isEventParticipant = this.db.tbl_CaseEventParticipant.Any(x => x.UserId == cred.ToString());
+            var isEventParticipant = cred.ToString() == CustomAppContext.Current.UserId && this.db.tbl_CaseEventParticipant.Any(x => x.UserId == cred.ToString());
             var isThirdPersen = this.db.tbl_CaseThirdPerson.Any(x => x.AccessToken == cred);
 
             if (isEventParticipant)

@@ -234,7 +234,15 @@ namespace MediationPortal.Services.Services.Implementations
                     return OperationResult<RepresentativePerson>.Error("Грешка при изпращане на имейл");
                 }
 
-                mCase.FormXML = SerializeFormContent(form);
+                if (isApplicantRepresentative)
+                {
+                    mCaseFormOld.ApplicantRepresentativePerson = form.ApplicantRepresentativePerson;
+                }
+                else
+                {
+                    mCaseFormOld.RespondingPartyRepresentativePerson = form.RespondingPartyRepresentativePerson;
+                }
+                mCase.FormXML = SerializeFormContent(mCaseFormOld);
                 mCase.LastModified = DateTime.Now;
                 db.SaveChanges();
                 return OperationResult<RepresentativePerson>.Success("Успешно добавяне на упълномощено лице");
@@ -260,7 +268,7 @@ namespace MediationPortal.Services.Services.Implementations
                 string emailSide = "";
                 string sideFullName = "";
 
-                if (mCaseOld.ApplicantRepresentativePerson != null && mCaseOld.ApplicantRepresentativePerson.AccessToken == cred)
+                if (cred != Guid.Empty && mCaseOld.ApplicantRepresentativePerson != null && mCaseOld.ApplicantRepresentativePerson.AccessToken == cred)
                 {
                     mCase.RepresentativeApplicantUserId = Guid.Parse(CustomAppContext.Current.UserId);
                     mCaseOld.ApplicantRepresentativePerson.AccessToken = Guid.Empty;
@@ -269,7 +277,7 @@ namespace MediationPortal.Services.Services.Implementations
                     emailSide = db.AspNetUsers.FirstOrDefault(x => x.Id == mCase.ApplicantUserId).Email;
                     representativeEmail = mCaseOld.ApplicantRepresentativePerson.Email;
                 }
-                else if (mCaseOld.RespondingPartyRepresentativePerson != null && mCaseOld.RespondingPartyRepresentativePerson.AccessToken == cred)
+                else if (cred != Guid.Empty && mCaseOld.RespondingPartyRepresentativePerson != null && mCaseOld.RespondingPartyRepresentativePerson.AccessToken == cred)
                 {
                     mCase.RepresentativeRespondingPartyUserId = Guid.Parse(CustomAppContext.Current.UserId);
                     mCaseOld.RespondingPartyRepresentativePerson.AccessToken = Guid.Empty;
@@ -304,7 +312,7 @@ namespace MediationPortal.Services.Services.Implementations
             string emailSide = "";
             string sideFullName = "";
             string representativeFullName = "";
-            if (mCaseOld.ApplicantRepresentativePerson != null && mCaseOld.ApplicantRepresentativePerson.AccessToken == cred)
+            if (cred != Guid.Empty && mCaseOld.ApplicantRepresentativePerson != null && mCaseOld.ApplicantRepresentativePerson.AccessToken == cred)
             {
                 representativeFullName = this.getUserFullName(mCaseOld.ApplicantRepresentativePerson.FirstName, mCaseOld.ApplicantRepresentativePerson.MiddleName, mCaseOld.ApplicantRepresentativePerson.LastName);
                 representativeEmail = mCaseOld.ApplicantRepresentativePerson.Email;
@@ -314,7 +322,7 @@ namespace MediationPortal.Services.Services.Implementations
                 mCaseOld.ApplicantRepresentativePerson = null;
                 mCase.RepresentativeApplicantUserId = null;
             }
-            if (mCaseOld.RespondingPartyRepresentativePerson != null && mCaseOld.RespondingPartyRepresentativePerson.AccessToken == cred)
+            if (cred != Guid.Empty && mCaseOld.RespondingPartyRepresentativePerson != null && mCaseOld.RespondingPartyRepresentativePerson.AccessToken == cred)
             {
                 representativeFullName = this.getUserFullName(mCaseOld.RespondingPartyRepresentativePerson.FirstName, mCaseOld.RespondingPartyRepresentativePerson.MiddleName, mCaseOld.RespondingPartyRepresentativePerson.LastName);
                 representativeEmail = mCaseOld.RespondingPartyRepresentativePerson.Email;

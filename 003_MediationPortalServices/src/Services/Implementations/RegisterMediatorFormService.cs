@@ -19,6 +19,7 @@ using System.Collections.Generic;
 using System.Data.Entity;
 using System.IO;
 using System.Linq;
+using System.Security;
 using System.Text;
 using Text = DocumentFormat.OpenXml.Wordprocessing.Text;
 
@@ -771,23 +772,23 @@ namespace MediationPortal.Services.Services.Implementations
                         //employee information
                         var employeeData = _userManagementService.GetUserInfo(CustomAppContext.Current.UserId).ResultData;
                         string employeeName = employeeData.FirstName + " " + employeeData.LastName;
-                        document.MainDocumentPart.Document.Body.InnerXml = document.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.EMPLOYEE_NAME, employeeName);
+                        document.MainDocumentPart.Document.Body.InnerXml = document.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.EMPLOYEE_NAME, SecurityElement.Escape(employeeName));
 
                         //form numbers
-                        document.MainDocumentPart.Document.Body.InnerXml = document.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.INCOMING_NUMBER, formData.IncomingNumber);
-                        document.MainDocumentPart.Document.Body.InnerXml = document.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.INTERNAL_NUMBER, formData.InternalNumber);
+                        document.MainDocumentPart.Document.Body.InnerXml = document.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.INCOMING_NUMBER, SecurityElement.Escape(formData.IncomingNumber));
+                        document.MainDocumentPart.Document.Body.InnerXml = document.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.INTERNAL_NUMBER, SecurityElement.Escape(formData.InternalNumber));
 
                         //mediator information                    
                         string mediatorName = formData.PersonInfo.FirstName + " " + formData.PersonInfo.MiddleName + " " + formData.PersonInfo.LastName;
-                        document.MainDocumentPart.Document.Body.InnerXml = document.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.APPLICANT_NAME, mediatorName);
-                        document.MainDocumentPart.Document.Body.InnerXml = document.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.APPLICANT_FIRST_NAME, formData.PersonInfo.FirstName);
-                        document.MainDocumentPart.Document.Body.InnerXml = document.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.APPLICANT_MIDDLE_NAME, formData.PersonInfo.MiddleName);
-                        document.MainDocumentPart.Document.Body.InnerXml = document.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.APPLICANT_LAST_NAME, formData.PersonInfo.LastName);
-                        document.MainDocumentPart.Document.Body.InnerXml = document.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.APPLICANT_EGN, formData.PersonInfo.EGN);
+                        document.MainDocumentPart.Document.Body.InnerXml = document.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.APPLICANT_NAME, SecurityElement.Escape(mediatorName));
+                        document.MainDocumentPart.Document.Body.InnerXml = document.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.APPLICANT_FIRST_NAME, SecurityElement.Escape(formData.PersonInfo.FirstName));
+                        document.MainDocumentPart.Document.Body.InnerXml = document.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.APPLICANT_MIDDLE_NAME, SecurityElement.Escape(formData.PersonInfo.MiddleName));
+                        document.MainDocumentPart.Document.Body.InnerXml = document.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.APPLICANT_LAST_NAME, SecurityElement.Escape(formData.PersonInfo.LastName));
+                        document.MainDocumentPart.Document.Body.InnerXml = document.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.APPLICANT_EGN, SecurityElement.Escape(formData.PersonInfo.EGN));
 
-                        document.MainDocumentPart.Document.Body.InnerXml = document.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.APPLICANT_EMAIL, formData.ContactInfo.Email);
-                        document.MainDocumentPart.Document.Body.InnerXml = document.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.APPLICANT_PHONE, formData.ContactInfo.LandlinePhone);
-                        document.MainDocumentPart.Document.Body.InnerXml = document.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.APPLICANT_MOBILE_PHONE, formData.ContactInfo.MobilePhone);
+                        document.MainDocumentPart.Document.Body.InnerXml = document.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.APPLICANT_EMAIL, SecurityElement.Escape(formData.ContactInfo.Email));
+                        document.MainDocumentPart.Document.Body.InnerXml = document.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.APPLICANT_PHONE, SecurityElement.Escape(formData.ContactInfo.LandlinePhone));
+                        document.MainDocumentPart.Document.Body.InnerXml = document.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.APPLICANT_MOBILE_PHONE, SecurityElement.Escape(formData.ContactInfo.MobilePhone));
 
                         List<string> citGUIDS = new List<string>();
                         foreach (Guid cit in formData.Citizenships)
@@ -795,7 +796,7 @@ namespace MediationPortal.Services.Services.Implementations
                             citGUIDS.Add((db.nom_Citizenship.Where(x => x.GUID == cit).FirstOrDefault()).Name);
                         }
                         string citStr = string.Join(", ", citGUIDS);
-                        document.MainDocumentPart.Document.Body.InnerXml = document.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.APPLICANT_CITIZENSHIP, citStr);
+                        document.MainDocumentPart.Document.Body.InnerXml = document.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.APPLICANT_CITIZENSHIP, SecurityElement.Escape(citStr));
 
                         //PERMANENT
                         string perAddr = GetCountryName(formData.PermanentAddress.CountryGUID)
@@ -817,26 +818,26 @@ namespace MediationPortal.Services.Services.Implementations
                             + ", " + formData.MailingAddress.Address;
 
 
-                        document.MainDocumentPart.Document.Body.InnerXml = document.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.APPLICANT_PERMANENT_ADDRESS, perAddr);
-                        document.MainDocumentPart.Document.Body.InnerXml = document.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.APPLICANT_PERMANENT_ADDRESS_COUNTRY, GetCountryName(formData.PermanentAddress.CountryGUID));
-                        document.MainDocumentPart.Document.Body.InnerXml = document.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.APPLICANT_PERMANENT_ADDRESS_DISTINCT, GetDistrictName(formData.PermanentAddress.DistrictGUID));
-                        document.MainDocumentPart.Document.Body.InnerXml = document.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.APPLICANT_PERMANENT_ADDRESS_MUNICIPALITY, GetMunicipalityName(formData.PermanentAddress.MunicipalityGUID));
-                        document.MainDocumentPart.Document.Body.InnerXml = document.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.APPLICANT_PERMANENT_ADDRESS_SETTLEMENT, GetSettlementName(formData.PermanentAddress.SettlementGUID));
-                        document.MainDocumentPart.Document.Body.InnerXml = document.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.APPLICANT_PERMANENT_ADDRESS_ADDRESS, formData.PermanentAddress.Address);
+                        document.MainDocumentPart.Document.Body.InnerXml = document.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.APPLICANT_PERMANENT_ADDRESS, SecurityElement.Escape(perAddr));
+                        document.MainDocumentPart.Document.Body.InnerXml = document.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.APPLICANT_PERMANENT_ADDRESS_COUNTRY, SecurityElement.Escape(GetCountryName(formData.PermanentAddress.CountryGUID)));
+                        document.MainDocumentPart.Document.Body.InnerXml = document.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.APPLICANT_PERMANENT_ADDRESS_DISTINCT, SecurityElement.Escape(GetDistrictName(formData.PermanentAddress.DistrictGUID)));
+                        document.MainDocumentPart.Document.Body.InnerXml = document.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.APPLICANT_PERMANENT_ADDRESS_MUNICIPALITY, SecurityElement.Escape(GetMunicipalityName(formData.PermanentAddress.MunicipalityGUID)));
+                        document.MainDocumentPart.Document.Body.InnerXml = document.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.APPLICANT_PERMANENT_ADDRESS_SETTLEMENT, SecurityElement.Escape(GetSettlementName(formData.PermanentAddress.SettlementGUID)));
+                        document.MainDocumentPart.Document.Body.InnerXml = document.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.APPLICANT_PERMANENT_ADDRESS_ADDRESS, SecurityElement.Escape(formData.PermanentAddress.Address));
 
-                        document.MainDocumentPart.Document.Body.InnerXml = document.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.APPLICANT_CURRENT_ADDRESS, curAddr);
-                        document.MainDocumentPart.Document.Body.InnerXml = document.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.APPLICANT_CURRENT_ADDRESS_COUNTRY, GetCountryName(formData.CurrentAddress.CountryGUID));
-                        document.MainDocumentPart.Document.Body.InnerXml = document.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.APPLICANT_CURRENT_ADDRESS_DISTINCT, GetDistrictName(formData.CurrentAddress.DistrictGUID));
-                        document.MainDocumentPart.Document.Body.InnerXml = document.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.APPLICANT_CURRENT_ADDRESS_MUNICIPALITY, GetMunicipalityName(formData.CurrentAddress.MunicipalityGUID));
-                        document.MainDocumentPart.Document.Body.InnerXml = document.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.APPLICANT_CURRENT_ADDRESS_SETTLEMENT, GetSettlementName(formData.CurrentAddress.SettlementGUID));
-                        document.MainDocumentPart.Document.Body.InnerXml = document.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.APPLICANT_CURRENT_ADDRESS_ADDRESS, formData.CurrentAddress.Address);
+                        document.MainDocumentPart.Document.Body.InnerXml = document.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.APPLICANT_CURRENT_ADDRESS, SecurityElement.Escape(curAddr));
+                        document.MainDocumentPart.Document.Body.InnerXml = document.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.APPLICANT_CURRENT_ADDRESS_COUNTRY, SecurityElement.Escape(GetCountryName(formData.CurrentAddress.CountryGUID)));
+                        document.MainDocumentPart.Document.Body.InnerXml = document.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.APPLICANT_CURRENT_ADDRESS_DISTINCT, SecurityElement.Escape(GetDistrictName(formData.CurrentAddress.DistrictGUID)));
+                        document.MainDocumentPart.Document.Body.InnerXml = document.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.APPLICANT_CURRENT_ADDRESS_MUNICIPALITY, SecurityElement.Escape(GetMunicipalityName(formData.CurrentAddress.MunicipalityGUID)));
+                        document.MainDocumentPart.Document.Body.InnerXml = document.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.APPLICANT_CURRENT_ADDRESS_SETTLEMENT, SecurityElement.Escape(GetSettlementName(formData.CurrentAddress.SettlementGUID)));
+                        document.MainDocumentPart.Document.Body.InnerXml = document.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.APPLICANT_CURRENT_ADDRESS_ADDRESS, SecurityElement.Escape(formData.CurrentAddress.Address));
 
-                        document.MainDocumentPart.Document.Body.InnerXml = document.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.APPLICANT_MAILING_ADDRESS, mAddr);
-                        document.MainDocumentPart.Document.Body.InnerXml = document.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.APPLICANT_MAILING_ADDRESS_COUNTRY, GetCountryName(formData.MailingAddress.CountryGUID));
-                        document.MainDocumentPart.Document.Body.InnerXml = document.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.APPLICANT_MAILING_ADDRESS_DISTINCT, GetDistrictName(formData.MailingAddress.DistrictGUID));
-                        document.MainDocumentPart.Document.Body.InnerXml = document.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.APPLICANT_MAILING_ADDRESS_MUNICIPALITY, GetMunicipalityName(formData.MailingAddress.MunicipalityGUID));
-                        document.MainDocumentPart.Document.Body.InnerXml = document.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.APPLICANT_MAILING_ADDRESS_SETTLEMENT, GetSettlementName(formData.MailingAddress.SettlementGUID));
-                        document.MainDocumentPart.Document.Body.InnerXml = document.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.APPLICANT_MAILING_ADDRESS_ADDRESS, formData.MailingAddress.Address);
+                        document.MainDocumentPart.Document.Body.InnerXml = document.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.APPLICANT_MAILING_ADDRESS, SecurityElement.Escape(mAddr));
+                        document.MainDocumentPart.Document.Body.InnerXml = document.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.APPLICANT_MAILING_ADDRESS_COUNTRY, SecurityElement.Escape(GetCountryName(formData.MailingAddress.CountryGUID)));
+                        document.MainDocumentPart.Document.Body.InnerXml = document.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.APPLICANT_MAILING_ADDRESS_DISTINCT, SecurityElement.Escape(GetDistrictName(formData.MailingAddress.DistrictGUID)));
+                        document.MainDocumentPart.Document.Body.InnerXml = document.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.APPLICANT_MAILING_ADDRESS_MUNICIPALITY, SecurityElement.Escape(GetMunicipalityName(formData.MailingAddress.MunicipalityGUID)));
+                        document.MainDocumentPart.Document.Body.InnerXml = document.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.APPLICANT_MAILING_ADDRESS_SETTLEMENT, SecurityElement.Escape(GetSettlementName(formData.MailingAddress.SettlementGUID)));
+                        document.MainDocumentPart.Document.Body.InnerXml = document.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.APPLICANT_MAILING_ADDRESS_ADDRESS, SecurityElement.Escape(formData.MailingAddress.Address));
 
                         StringBuilder edBuilder = new StringBuilder();
                         List<string> edsArr = new List<string>();
@@ -888,7 +889,7 @@ namespace MediationPortal.Services.Services.Implementations
                             professions.Add(GetProfessionName(guid));
                         }
                         string professionStr = String.Join(", ", professions);
-                        document.MainDocumentPart.Document.Body.InnerXml = document.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.APPLICANT_PROFESSIONS, professionStr);
+                        document.MainDocumentPart.Document.Body.InnerXml = document.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.APPLICANT_PROFESSIONS, SecurityElement.Escape(professionStr));
 
                         List<string> specializations = new List<string>();
                         foreach (Guid guid in formData.Specializations)
@@ -896,7 +897,7 @@ namespace MediationPortal.Services.Services.Implementations
                             specializations.Add(GetSpecializationName(guid));
                         }
                         string specializationStr = String.Join(", ", specializations);
-                        document.MainDocumentPart.Document.Body.InnerXml = document.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.APPLICANT_SPECIALIZATIONS, specializationStr);
+                        document.MainDocumentPart.Document.Body.InnerXml = document.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.APPLICANT_SPECIALIZATIONS, SecurityElement.Escape(specializationStr));
 
                         List<string> forgLanguagesText = new List<string>();
                         foreach (Guid guid in formData.ForeignLanguages)
@@ -904,7 +905,7 @@ namespace MediationPortal.Services.Services.Implementations
                             forgLanguagesText.Add(GetForeignLanguageName(guid));
                         }
                         string langauggesStr = String.Join(", ", forgLanguagesText);
-                        document.MainDocumentPart.Document.Body.InnerXml = document.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.APPLICANT_FOREIGNLANGUAGES, langauggesStr);
+                        document.MainDocumentPart.Document.Body.InnerXml = document.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.APPLICANT_FOREIGNLANGUAGES, SecurityElement.Escape(langauggesStr));
 
 
                         //training organization data
@@ -912,20 +913,20 @@ namespace MediationPortal.Services.Services.Implementations
                         string tOrgName = tOrg.tbl_TrainingOrganizationRevision.FirstOrDefault(x => x.IsActive).Name;
                         Guid? trainingOrganizationRegisterFormGuid = tOrg.tbl_TrainingOrganizationRevision.OrderBy(x => x.EffectiveFrom).FirstOrDefault().BasedOnFormGUID;
                         string tOrgOrderString = db.log_ApplicationFormLog.Where(x => x.ApplicationFormGUID == trainingOrganizationRegisterFormGuid && x.ActionTypeGUID == BussinessNomenclatures.eApplicationFormActionType.MinisterApproval).FirstOrDefault().Message;
-                        document.MainDocumentPart.Document.Body.InnerXml = document.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.TRAINING_ORGANIZATION, tOrgName);
-                        document.MainDocumentPart.Document.Body.InnerXml = document.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.COURT_REGISTRATION, tOrg.RegistrationNumber);
-                        document.MainDocumentPart.Document.Body.InnerXml = document.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.TRAINING_ORGANIZATION_MINISTER_ORDER, tOrgOrderString);
+                        document.MainDocumentPart.Document.Body.InnerXml = document.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.TRAINING_ORGANIZATION, SecurityElement.Escape(tOrgName));
+                        document.MainDocumentPart.Document.Body.InnerXml = document.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.COURT_REGISTRATION, SecurityElement.Escape(tOrg.RegistrationNumber));
+                        document.MainDocumentPart.Document.Body.InnerXml = document.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.TRAINING_ORGANIZATION_MINISTER_ORDER, SecurityElement.Escape(tOrgOrderString));
                         var tOrgRev = tOrg.tbl_TrainingOrganizationRevision.FirstOrDefault(x => x.IsActive);
                         string tOrgAdress = GetCountryName(tOrgRev.RegistrationAddress.CountryGUID) + ", " +
                             GetDistrictName(tOrgRev.RegistrationAddress.DistrictGUID) + ", " +
                             GetMunicipalityName(tOrgRev.RegistrationAddress.MunicipalityGUID) + ", " +
                             GetSettlementName(tOrgRev.RegistrationAddress.SettlementGUID) + ", " +
                             tOrgRev.RegistrationAddress.Address;
-                        document.MainDocumentPart.Document.Body.InnerXml = document.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.TRAINING_ORGANIZATION_ADDRESS, tOrgAdress);
+                        document.MainDocumentPart.Document.Body.InnerXml = document.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.TRAINING_ORGANIZATION_ADDRESS, SecurityElement.Escape(tOrgAdress));
 
                         //other data
-                        document.MainDocumentPart.Document.Body.InnerXml = document.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.APPLICANT_ORG_MEMBERSHIPS, String.Join(", ", formData.OrganizationMemberships));
-                        document.MainDocumentPart.Document.Body.InnerXml = document.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.APPLICANT_ADDIT_QUALIFICATIONS, String.Join(", ", formData.AdditionalQualifications));
+                        document.MainDocumentPart.Document.Body.InnerXml = document.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.APPLICANT_ORG_MEMBERSHIPS, SecurityElement.Escape(String.Join(", ", formData.OrganizationMemberships)));
+                        document.MainDocumentPart.Document.Body.InnerXml = document.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.APPLICANT_ADDIT_QUALIFICATIONS, SecurityElement.Escape(String.Join(", ", formData.AdditionalQualifications)));
 
                         //documents
                         List<string> docs = new List<string>();
@@ -934,7 +935,7 @@ namespace MediationPortal.Services.Services.Implementations
                             docs.Add(doc.AttachmentTypeName);
                         }
                         string docsStr = String.Join(", ", docs);
-                        document.MainDocumentPart.Document.Body.InnerXml = document.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.DOCUMENTS, docsStr);
+                        document.MainDocumentPart.Document.Body.InnerXml = document.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.DOCUMENTS, SecurityElement.Escape(docsStr));
 
                     }
                     return new FileVM()

@@ -15,6 +15,7 @@ using System.Collections.Generic;
 using System.Data.Entity;
 using System.IO;
 using System.Linq;
+using System.Security;
 using System.Threading.Tasks;
 
 namespace MediationPortal.Services.Services.Implementations
@@ -406,7 +407,7 @@ namespace MediationPortal.Services.Services.Implementations
                         }
                     }
 
-                    formContent.IsPaid = true;
+                    formContent.IsPaid = formContent.IsPaid || form.IsPaid && formContent.FormStatusGUID == BussinessNomenclatures.eApplicationFormStatus.PendingPayment;
                     formContent.PaymentDescription = form.PaymentDescription;
                     application.FormXML = SerializeFormContent(formContent);
                     application.DateLastModified = DateTime.UtcNow;
@@ -692,20 +693,20 @@ namespace MediationPortal.Services.Services.Implementations
                     {
                         var userInfo = _userManagementService.GetUserInfo(CustomAppContext.Current.UserId).ResultData;
                         var employeeName = $"{userInfo.FirstName} {userInfo.LastName}";
-                        word.MainDocumentPart.Document.Body.InnerXml = word.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.EMPLOYEE_NAME, employeeName);
+                        word.MainDocumentPart.Document.Body.InnerXml = word.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.EMPLOYEE_NAME, SecurityElement.Escape(employeeName));
 
-                        word.MainDocumentPart.Document.Body.InnerXml = word.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.INCOMING_NUMBER, model.IncomingNumber);
-                        word.MainDocumentPart.Document.Body.InnerXml = word.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.INTERNAL_NUMBER, model.InternalNumber);
-                        word.MainDocumentPart.Document.Body.InnerXml = word.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.COURT_REGISTRATION, model.CourtRegistration);
+                        word.MainDocumentPart.Document.Body.InnerXml = word.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.INCOMING_NUMBER, SecurityElement.Escape(model.IncomingNumber));
+                        word.MainDocumentPart.Document.Body.InnerXml = word.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.INTERNAL_NUMBER, SecurityElement.Escape(model.InternalNumber));
+                        word.MainDocumentPart.Document.Body.InnerXml = word.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.COURT_REGISTRATION, SecurityElement.Escape(model.CourtRegistration));
 
 
 
-                        word.MainDocumentPart.Document.Body.InnerXml = word.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.TRAINING_ORGANIZATION, model.OrganizationName);
-                        word.MainDocumentPart.Document.Body.InnerXml = word.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.APPLICANT_EIK, model.OrganizationEIK);
-                        word.MainDocumentPart.Document.Body.InnerXml = word.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.APPLICANT_EMAIL, model.OrganizationContact.Email);
-                        word.MainDocumentPart.Document.Body.InnerXml = word.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.APPLICANT_PHONE, model.OrganizationContact.LandlinePhone);
-                        word.MainDocumentPart.Document.Body.InnerXml = word.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.APPLICANT_MOBILE_PHONE, model.OrganizationContact.MobilePhone);
-                        word.MainDocumentPart.Document.Body.InnerXml = word.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.APPLICANT_FAX, model.OrganizationContact.Fax);
+                        word.MainDocumentPart.Document.Body.InnerXml = word.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.TRAINING_ORGANIZATION, SecurityElement.Escape(model.OrganizationName));
+                        word.MainDocumentPart.Document.Body.InnerXml = word.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.APPLICANT_EIK, SecurityElement.Escape(model.OrganizationEIK));
+                        word.MainDocumentPart.Document.Body.InnerXml = word.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.APPLICANT_EMAIL, SecurityElement.Escape(model.OrganizationContact.Email));
+                        word.MainDocumentPart.Document.Body.InnerXml = word.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.APPLICANT_PHONE, SecurityElement.Escape(model.OrganizationContact.LandlinePhone));
+                        word.MainDocumentPart.Document.Body.InnerXml = word.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.APPLICANT_MOBILE_PHONE, SecurityElement.Escape(model.OrganizationContact.MobilePhone));
+                        word.MainDocumentPart.Document.Body.InnerXml = word.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.APPLICANT_FAX, SecurityElement.Escape(model.OrganizationContact.Fax));
 
                         List<string> representatives = new List<string>();
                         foreach (var rep in model.OrganizationRepresentatives)
@@ -713,25 +714,25 @@ namespace MediationPortal.Services.Services.Implementations
                             representatives.Add(rep.FirstName + " " + rep.MiddleName + " " + rep.LastName);
                         }
                         string reps = string.Join(", ", representatives);
-                        word.MainDocumentPart.Document.Body.InnerXml = word.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.TRAINING_ORGANIZATION_REPRESENTATIVES, reps);
+                        word.MainDocumentPart.Document.Body.InnerXml = word.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.TRAINING_ORGANIZATION_REPRESENTATIVES, SecurityElement.Escape(reps));
                         var regAddress = this.GetCountryName(model.RegistrationAddress.CountryGUID) + ", " + this.GetDistrictName(model.RegistrationAddress.DistrictGUID)
                                 + ", " + this.GetMunicipalityName(model.RegistrationAddress.MunicipalityGUID) + ", " + this.GetSettlementName(model.RegistrationAddress.SettlementGUID)
                                 + ", " + model.RegistrationAddress.Address;
                         var mailAddress = this.GetCountryName(model.MailingAddress.CountryGUID) + ", " + this.GetDistrictName(model.MailingAddress.DistrictGUID)
                                + ", " + this.GetMunicipalityName(model.MailingAddress.MunicipalityGUID) + ", " + this.GetSettlementName(model.MailingAddress.SettlementGUID)
                                + ", " + model.MailingAddress.Address;
-                        word.MainDocumentPart.Document.Body.InnerXml = word.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.APPLICANT_REG_ADDRESS, regAddress);
-                        word.MainDocumentPart.Document.Body.InnerXml = word.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.APPLICANT_REG_ADDRESS_COUNTRY, this.GetCountryName(model.RegistrationAddress.CountryGUID));
-                        word.MainDocumentPart.Document.Body.InnerXml = word.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.APPLICANT_REG_ADDRESS_DISTINCT, this.GetDistrictName(model.RegistrationAddress.DistrictGUID));
-                        word.MainDocumentPart.Document.Body.InnerXml = word.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.APPLICANT_REG_ADDRESS_MUNICIPALITY, this.GetMunicipalityName(model.RegistrationAddress.MunicipalityGUID));
-                        word.MainDocumentPart.Document.Body.InnerXml = word.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.APPLICANT_REG_ADDRESS_SETTLEMENT, this.GetSettlementName(model.RegistrationAddress.SettlementGUID));
-                        word.MainDocumentPart.Document.Body.InnerXml = word.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.APPLICANT_REG_ADDRESS_ADDRESS, model.RegistrationAddress.Address);
-                        word.MainDocumentPart.Document.Body.InnerXml = word.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.APPLICANT_MAILING_ADDRESS, mailAddress);
-                        word.MainDocumentPart.Document.Body.InnerXml = word.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.APPLICANT_MAILING_ADDRESS_COUNTRY, this.GetCountryName(model.MailingAddress.CountryGUID));
-                        word.MainDocumentPart.Document.Body.InnerXml = word.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.APPLICANT_MAILING_ADDRESS_DISTINCT, this.GetDistrictName(model.MailingAddress.DistrictGUID));
-                        word.MainDocumentPart.Document.Body.InnerXml = word.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.APPLICANT_MAILING_ADDRESS_MUNICIPALITY, this.GetMunicipalityName(model.MailingAddress.MunicipalityGUID));
-                        word.MainDocumentPart.Document.Body.InnerXml = word.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.APPLICANT_MAILING_ADDRESS_SETTLEMENT, this.GetSettlementName(model.MailingAddress.SettlementGUID));
-                        word.MainDocumentPart.Document.Body.InnerXml = word.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.APPLICANT_MAILING_ADDRESS_ADDRESS, model.MailingAddress.Address);
+                        word.MainDocumentPart.Document.Body.InnerXml = word.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.APPLICANT_REG_ADDRESS, SecurityElement.Escape(regAddress));
+                        word.MainDocumentPart.Document.Body.InnerXml = word.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.APPLICANT_REG_ADDRESS_COUNTRY, SecurityElement.Escape(this.GetCountryName(model.RegistrationAddress.CountryGUID)));
+                        word.MainDocumentPart.Document.Body.InnerXml = word.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.APPLICANT_REG_ADDRESS_DISTINCT, SecurityElement.Escape(this.GetDistrictName(model.RegistrationAddress.DistrictGUID)));
+                        word.MainDocumentPart.Document.Body.InnerXml = word.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.APPLICANT_REG_ADDRESS_MUNICIPALITY, SecurityElement.Escape(this.GetMunicipalityName(model.RegistrationAddress.MunicipalityGUID)));
+                        word.MainDocumentPart.Document.Body.InnerXml = word.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.APPLICANT_REG_ADDRESS_SETTLEMENT, SecurityElement.Escape(this.GetSettlementName(model.RegistrationAddress.SettlementGUID)));
+                        word.MainDocumentPart.Document.Body.InnerXml = word.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.APPLICANT_REG_ADDRESS_ADDRESS, SecurityElement.Escape(model.RegistrationAddress.Address));
+                        word.MainDocumentPart.Document.Body.InnerXml = word.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.APPLICANT_MAILING_ADDRESS, SecurityElement.Escape(mailAddress));
+                        word.MainDocumentPart.Document.Body.InnerXml = word.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.APPLICANT_MAILING_ADDRESS_COUNTRY, SecurityElement.Escape(this.GetCountryName(model.MailingAddress.CountryGUID)));
+                        word.MainDocumentPart.Document.Body.InnerXml = word.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.APPLICANT_MAILING_ADDRESS_DISTINCT, SecurityElement.Escape(this.GetDistrictName(model.MailingAddress.DistrictGUID)));
+                        word.MainDocumentPart.Document.Body.InnerXml = word.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.APPLICANT_MAILING_ADDRESS_MUNICIPALITY, SecurityElement.Escape(this.GetMunicipalityName(model.MailingAddress.MunicipalityGUID)));
+                        word.MainDocumentPart.Document.Body.InnerXml = word.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.APPLICANT_MAILING_ADDRESS_SETTLEMENT, SecurityElement.Escape(this.GetSettlementName(model.MailingAddress.SettlementGUID)));
+                        word.MainDocumentPart.Document.Body.InnerXml = word.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.APPLICANT_MAILING_ADDRESS_ADDRESS, SecurityElement.Escape(model.MailingAddress.Address));
 
                         List<string> documents = new List<string>();
                         foreach (var doc in model.Documents)
@@ -740,7 +741,7 @@ namespace MediationPortal.Services.Services.Implementations
                         }
                         string docs = string.Join(", ", documents);
 
-                        word.MainDocumentPart.Document.Body.InnerXml = word.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.DOCUMENTS, docs);
+                        word.MainDocumentPart.Document.Body.InnerXml = word.MainDocumentPart.Document.Body.InnerXml.Replace(MediatorTemplateDocumentsConstants.DOCUMENTS, SecurityElement.Escape(docs));
 
                         
                     }

@@ -107,7 +107,7 @@ namespace MediationPortal.Services.Services.Implementations
                 foreach (var person in persons)
                 {
                     // Взема се само активната ревизия
-                    mediatorRevision = person.tbl_MediatorRevision.FirstOrDefault(mr => mr.IsActive && mr.PersonGUID == person.GUID);
+                    mediatorRevision = mediatorRevision ?? person.tbl_MediatorRevision.FirstOrDefault(mr => mr.IsActive && mr.PersonGUID == person.GUID);
 
                 }
 
@@ -190,7 +190,7 @@ namespace MediationPortal.Services.Services.Implementations
                         foreach (var person in persons)
                         {
                             // Взема се само активната ревизия
-                            mediatorRevision = person.tbl_MediatorRevision.FirstOrDefault(mr => mr.IsActive && mr.PersonGUID == person.GUID);
+                            mediatorRevision = mediatorRevision ?? person.tbl_MediatorRevision.FirstOrDefault(mr => mr.IsActive && mr.PersonGUID == person.GUID);
 
                         }
 

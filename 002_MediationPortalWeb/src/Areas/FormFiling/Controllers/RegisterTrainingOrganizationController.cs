@@ -426,7 +426,7 @@ namespace MediationPortal.Web.Areas.FormFiling.Controllers
             var result = _registertrainingOrganizationFormService.GetApplicationForPaymentInstructionsForm(id, baseUrl);
 
             var userActions = _userManagementService.GetUserAllowedActions(CustomAppContext.Current.UserId);
-            var isPortalAdmin = userActions.Contains(eAllowedAction.Applicant);
+            var isPortalAdmin = userActions.Contains(eAllowedAction.PortalAdmin);
             if (result.ResultData.ApplicantUserId != CustomAppContext.Current.UserId && !isPortalAdmin)
             {
                 return Json(OperationResult<RegisterOrganizationForm>.Error("Нямате права да достъпвате това завление"), JsonRequestBehavior.AllowGet);
